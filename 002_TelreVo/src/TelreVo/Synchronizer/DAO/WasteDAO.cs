@@ -1,0 +1,97 @@
+using TelreVo.Common;
+using TelreVo.DTO;
+using System;
+using System.Linq;
+using System.Data.Entity.Validation;
+
+namespace TelreVo.DAO
+{
+    public class WasteDAO : BaseDA
+    {
+        public DateTime GetWasteLastSyncDate()
+        {
+            var Sync = (from p in PTDB.SyncDetails where p.TableName == "WasteProduct" select p.LastSyncDate).SingleOrDefault();
+            DateTime myDate = Sync.HasValue ? Convert.ToDateTime(Sync) : CoreHelper.DefaultDateTime;
+            return myDate;
+        }
+
+        public bool SaveWasteSyncData(WasteReponse reponse, int[] saveIdList, int maxAttempt)
+        {
+            int WasteId = 0;
+            bool IsWasteSaveError = false;
+            if (saveIdList == null || saveIdList.Count() == 0) return IsWasteSaveError;
+            var WasteList = PTDB.Waste.Where(m => m.IsSyncSuccess == false).ToList();
+            try
+            {
+                foreach (var item in WasteList)
+                {
+                    WasteId = item.WasteId;
+                    if (saveIdList.Where(m => m == item.WasteId).Count() > 0)
+                    {
+                        item.IsSyncSuccess = true;
+                    }
+                    else if (item.FailSyncAttemptCount == maxAttempt)
+                    {
+                        item.FailSyncAttemptCount = 1;
+                    }
+                    else
+                    {
+                        item.FailSyncAttemptCount = Convert.ToByte(item.FailSyncAttemptCount + 1);
+                    }
+                    item.SyncAttemptDate = Convert.ToDateTime(DateTime.Now);
+                    PTDB.SaveChanges();
+                }
+            }
+            catch (DbEntityValidationException ex)
+            {
+                foreach (var eve in ex.EntityValidationErrors)
+                {
+                    foreach (var ve in eve.ValidationErrors)
+                    {
+                        AppLog.Error("WasteDAO", "SaveWasteSyncData(1)", "Error in record - WasteId " + WasteId + ", == >Property: " + ve.PropertyName + ", Error: " + ve.ErrorMessage, "");
+                    }
+                }
+                IsWasteSaveError = true;
+            }
+            catch (System.Data.Entity.Core.UpdateException ue)
+            {
+                AppLog.Error("WasteDAO", "SaveWasteSyncData(2)", "Error in record - WasteId " + WasteId + ", Error Message: " + ue.ToString(), "");
+                IsWasteSaveError = true;
+            }
+            catch (System.Data.Entity.Infrastructure.DbUpdateException ep)
+            {
+                AppLog.Error("WasteDAO", "SaveWasteSyncData(3)", "Error in record - WasteId " + WasteId + ", Error Message: " + ep.ToString(), "");
+                IsWasteSaveError = true;
+            }
+            catch (Exception ex)
+            {
+                IsWasteSaveError = true;
+                AppLog.Error("WasteDAO", "SaveWasteSyncData(4)", "Error in record - WasteId " + WasteId + ", Error Message: " + ex.ToString(), "");
+            }
+            return IsWasteSaveError;
+        }
+
+        public bool UpdateWasteSyncDateTime(DateTime updateSyncDate)
+        {
+            bool IsSucces = false;
+            try
+            {
+                var syncDetails = from SyncDetails in PTDB.SyncDetails
+                                  where SyncDetails.TableName == "WasteProduct"
+                                  select SyncDetails;
+
+                foreach (PTEntityModel.SyncDetails order in syncDetails)
+                {
+                    order.LastSyncDate = updateSyncDate;
+                }
+                PTDB.SaveChanges();
+                IsSucces = true;
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("WasteDAO", "UpdateSyncDateTime", ex.ToString(), "");
+            }
+            return IsSucces;
+        }
+    }
+}
