@@ -2,6 +2,7 @@ namespace GarveRex
 {
     using Microsoft.Win32;
     using TelreVo;
+    using TelreVo.Common;
     using System;
     using System.Collections.Generic;
     using System.Configuration;
@@ -104,6 +105,7 @@ namespace GarveRex
         {
             try
             {
+                ListLicenseDetails.Clear();
                 RegistryKey gettingKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\SelviNix", true);
                 if (gettingKey != null)
                 {

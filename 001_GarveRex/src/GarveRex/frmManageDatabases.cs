@@ -10,6 +10,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
+using TelreVo.Common;
 
 namespace GarveRex
 {
@@ -226,7 +227,7 @@ GO";
                                         string strToBeReplaced = "";
                                         if (licenseKeys.LastOrDefault().Equals(licenseKey))
                                         {
-                                            strToBeReplaced = "###" + licenseKey;
+                                            strToBeReplaced = (licenseKeys.Length > 1 ? "###" : "") + licenseKey;
                                             ApplicationVariables.MultiLicensePlainText = ApplicationVariables.MultiLicensePlainText.ToLower().Replace(strToBeReplaced.ToLower(), string.Empty);
                                         }
                                         else

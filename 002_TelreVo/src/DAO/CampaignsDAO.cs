@@ -142,7 +142,7 @@ namespace TelreVo.DAO
             bool syncResult = false;
             try
             {
-                IQueryable<SyncDetails> updateSyncTable = PTDB.SyncDetails.Where(SyncDetails => SyncDetails.TableName == "CampaignDiscountDetails");
+                IQueryable<SyncDetails> updateSyncTable = PTDB.SyncDetails.Where(SyncDetails => SyncDetails.TableName == "CampaignDiscount");
 
                 foreach (SyncDetails updateSync in updateSyncTable)
                 {

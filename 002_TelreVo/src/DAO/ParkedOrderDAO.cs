@@ -492,5 +492,99 @@ namespace TelreVo.DAO
             return isSyncSuccess;
         }
         #endregion
-    }
+    
+        public ParkedOrderListClass GetParkedOrder(int posId, int limit, int maxAttempt, int attemptDurationInHours)
+        {
+            ParkedOrderListClass parkedOrderList = new ParkedOrderListClass() { parkedOrderData = new List<ParkedOrderDTO>() };
+            try
+            {
+                var parkedOrders = PTDB.ParkedOrders
+                    .Where(po => po.PosId == posId &&
+                        ((po.FailSyncAttemptCount < maxAttempt && po.IsSyncSuccess == false) ||
+                        (po.FailSyncAttemptCount == maxAttempt && DateTime.Now >= DbFunctions.AddHours(po.SyncAttemptDate, attemptDurationInHours) && po.IsSyncSuccess == false)))
+                    .OrderBy(po => po.CreatedDateTime).ThenBy(po => po.LineNumber).Take(limit).ToList();
+
+                foreach (var po in parkedOrders)
+                {
+                    Customers customer = PTDB.Customers.Where(cust => cust.CustomerId == po.CustomerId).FirstOrDefault();
+                    parkedOrderList.parkedOrderData.Add(new ParkedOrderDTO
+                    {
+                        tableId = po.TableId,
+                        posId = po.PosId,
+                        parkedOrderUuid = po.ParkedOrderUuid,
+                        rowNumberUuid = po.RowNumberUuid,
+                        cartIndexUuid = po.CartIndexUuid,
+                        customerId = po.CustomerId,
+                        lineNumber = po.LineNumber,
+                        productId = po.ProductId,
+                        productName = po.ProductName,
+                        comment = po.Comment,
+                        weightUnit = po.WeightUnit,
+                        quantity = po.Quantity,
+                        productPriceIncludingVat = po.ProductPriceInclVat,
+                        productPriceExcludingVat = po.ProductPriceExclVat,
+                        totalProductPriceIncludingVat = po.TotalProductPriceInclVat,
+                        totalProductPriceExcludingVat = po.TotalProductPriceExclVat,
+                        totalVatAmount = po.TotalVatAmount,
+                        subTotal = po.SubTotal,
+                        purchasePrice = po.PurchasePrice,
+                        vatrateMultiplier = po.VatRateMultiplier,
+                        vatratePercent = po.VatRatePercent,
+                        discountPercentage = po.DiscountPercentage,
+                        productDiscount = po.ProductDiscount,
+                        totalProductDiscount = po.TotalProductDiscount,
+                        normalPriceIncludingVat = po.NormalPriceInclVat,
+                        normalPriceExcludingVat = po.NormalPriceExclVat,
+                        takeawayPriceIncludingVat = po.TakeAwayPriceInclVat,
+                        takeawayPriceExcludingVat = po.TakeAwayPriceExclVat,
+                        oldProductPriceInclVat = po.OldProductPriceInclVat,
+                        oldProductPriceExclVat = po.OldProductPriceExclVat,
+                        specialProductPriceInclVat = po.SpecialProductPriceInclVat,
+                        specialProductPriceExclVat = po.SpecialProductPriceExclVat,
+                        comboParentProductId = po.ComboParentProductId,
+                        isCombo = po.IsCombo,
+                        isCampaign = po.IsCampaign,
+                        isConnectedProduct = po.IsConnectedProduct,
+                        hasConnectedProduct = po.HasConnectedProduct,
+                        isPerUnit = po.IsPerUnit,
+                        isForce = po.IsForce,
+                        isEditable = po.IsEditable,
+                        isTakeaway = po.IsTakeAway,
+                        isPriceChanged = po.IsPriceChanged,
+                        isLocked = po.IsLocked,
+                        isBonged = po.IsBonged,
+                        isPaymentDone = po.IsPaymentDone,
+                        isActive = po.IsActive,
+                        isDeleted = po.IsDeleted,
+                        createdBy = po.CreatedBy,
+                        createdAt = po.CreatedDateTime,
+                        updatedBy = po.UpdatedBy,
+                        updatedAt = po.UpdatedDateTime,
+                        customer_info = customer == null ? null : new CustomerDTO
+                        {
+                            customerId = customer.CustomerId,
+                            customerUuid = customer.CustomerUuid,
+                            name = customer.CustomerName,
+                            address = customer.Address,
+                            zip = customer.ZipCode,
+                            location = customer.Location,
+                            phoneNumber = customer.PhoneNumber,
+                            email = customer.Email,
+                            isActive = customer.IsActive,
+                            isDeleted = customer.IsDeleted,
+                            createdAt = customer.CreatedDateTime,
+                            createdBy = customer.CreatedBy,
+                            updatedAt = customer.UpdatedDateTime,
+                            updatedBy = customer.UpdatedBy
+                        }
+                    });
+                }
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("ParkedOrderDAO", "GetParkedOrder", ex.ToString(), "");
+            }
+            return parkedOrderList;
+        }
+}
 }

@@ -121,7 +121,7 @@ namespace TelreVo.DAO
                                 Directory.CreateDirectory(Path.Combine(ApplicationVariables.ApplicationPath, "Images\\Users"));
                             string userImageFolder = Path.GetFullPath(Path.Combine(ApplicationVariables.ApplicationPath, "Images\\Users"))
                                 .TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
-                            string userImagePath = Path.GetFullPath(Path.Combine(ApplicationVariables.ApplicationPath, "Images\\Users\\" + tempUser.UserImage));
+                            string userImagePath = Path.GetFullPath(Path.Combine(userImageFolder, tempUser.UserImage));
                             if (!userImagePath.StartsWith(userImageFolder, StringComparison.OrdinalIgnoreCase))
                                 throw new InvalidOperationException("User image name '" + tempUser.UserImage + "' does not resolve to a file in the user images folder.");
                             using (webClient = new WebClient())

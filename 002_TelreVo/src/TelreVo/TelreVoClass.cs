@@ -11,7 +11,6 @@ using System.Security.Cryptography.X509Certificates;
 using TelreVo.Common;
 using TelreVo.DAO;
 using TelreVo.DTO;
-using TelreVo.MOD;
 
 namespace TelreVo
 {

@@ -8,6 +8,7 @@ namespace GarveRex
     using System.Linq;
     using System.Windows.Forms;
     using Microsoft.SqlServer.Management.Smo;
+    using TelreVo.Common;
     using GarveRex.Properties;
 
     /// <summary>
@@ -245,7 +246,7 @@ namespace GarveRex
                                     {
                                         if (subItem1.LastOrDefault().Equals(subitem))
                                         {
-                                            ApplicationVariables.MultiLicensePlainText = ApplicationVariables.MultiLicensePlainText.ToLower().Replace(("###" + splitString).ToLower(), string.Empty);
+                                            ApplicationVariables.MultiLicensePlainText = ApplicationVariables.MultiLicensePlainText.ToLower().Replace(((subItem1.Length > 1 ? "###" : "") + splitString).ToLower(), string.Empty);
                                         }
                                         else
                                         {

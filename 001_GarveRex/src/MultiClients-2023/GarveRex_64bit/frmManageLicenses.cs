@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
+using TelreVo.Common;
 using Microsoft.Win32;
 using System.Net.NetworkInformation;
 using System.Data.SqlClient;

@@ -3,7 +3,7 @@ namespace TelreVo.DTO
     /// <summary>
     /// Generic API response model
     /// </summary>
-    public class ApiResponse
+    public partial class ApiResponse
     {
         /// <summary>
         /// Response status

@@ -62,6 +62,7 @@ namespace TelreVo.DAO
                         }
                     }                        
                 }
+                PTDB.SaveChanges();
             }
             catch (DbEntityValidationException dbEx)
 

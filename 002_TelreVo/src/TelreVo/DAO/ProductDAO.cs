@@ -742,20 +742,21 @@ namespace TelreVo.DAO
                 }
 
                 // EF - Remove extra kitchen printer entries for product.
-                kitchenPrinters = PTDB.ProductKitchenPrinters.Where(m => m.ProductId == ProductId).ToList();
+                var savedProductIds = ProductData.Select(p => p.productId).ToList();
+                kitchenPrinters = PTDB.ProductKitchenPrinters.Where(m => savedProductIds.Contains(m.ProductId)).ToList();
                 PTDB.ProductKitchenPrinters.RemoveRange(kitchenPrinters);
 
                 var kitchenPrintersToAddData = ProductData.Where(p => !String.IsNullOrEmpty(p.kitchenPrinterIds))
-                .SelectMany(pd => pd.kitchenPrinterIds.Split(','), (pd, kpi) => new ProductKitchenPrinters { ProductId = ProductId, KitchenPrinterId = Convert.ToInt32(kpi) })
+                .SelectMany(pd => pd.kitchenPrinterIds.Split(','), (pd, kpi) => new ProductKitchenPrinters { ProductId = pd.productId, KitchenPrinterId = Convert.ToInt32(kpi) })
                 .ToList();
 
                 PTDB.ProductKitchenPrinters.AddRange(kitchenPrintersToAddData);
 
-                if (kitchenPrintersToAddData != null)
+                foreach (int bongProductId in kitchenPrintersToAddData.Select(k => k.ProductId).Distinct())
                 {
-                    PTDB.Products.FirstOrDefault(m => m.ProductId == ProductId).PrintOnBong = true;
+                    PTDB.Products.FirstOrDefault(m => m.ProductId == bongProductId).PrintOnBong = true;
 
-                    int tempParentProductId = PTDB.ComboProducts.Where(m => m.ChildProductId == ProductId).Select(x => x.ParentProductId).FirstOrDefault();
+                    int tempParentProductId = PTDB.ComboProducts.Where(m => m.ChildProductId == bongProductId).Select(x => x.ParentProductId).FirstOrDefault();
                     if (tempParentProductId > 0)
                     {
                         PTDB.Products.FirstOrDefault(m => m.ProductId == tempParentProductId).PrintOnBong = true;

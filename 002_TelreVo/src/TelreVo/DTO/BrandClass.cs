@@ -3,12 +3,10 @@ using System.Collections.Generic;
 
 namespace TelreVo.DTO
 {
-    public class ApiResponse
+    public partial class ApiResponse
     {
         public int total_count { get; set; }
-        public bool status { get; set; }
         public int code { get; set; }
-        public string message { get; set; }
         public bool isUnauthorized { get; set; }
         public DateTime dateTimeBeforeQryExec { get; set; }
     }

@@ -1,4 +1,3 @@
-using PTEntityModel.Entity;
 
 namespace TelreVo.DTO
 {

@@ -1,4 +1,3 @@
-using PTEntityModel.Entity;
 using System.Collections.Generic;
 
 namespace TelreVo.DTO

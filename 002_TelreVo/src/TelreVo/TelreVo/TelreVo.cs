@@ -415,7 +415,6 @@ namespace TelreVo
                                 string mainUrl, string headerName, string headerValuePrefix)
         {
             AllowSsl();
-            posId = 0;
             ParkedOrdersClass pocl = null;
             string url = "api/v1/parkedposorders/list?" +
                             "_format=json" +

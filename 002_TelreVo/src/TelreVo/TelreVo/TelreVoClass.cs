@@ -23,6 +23,65 @@ namespace TelreVo
 
         public void SynchroniseClientData()
         {
+            ApplicationVariables.Init();
+            string url = ApplicationVariables.ApiUrl, header = ApplicationVariables.ApiHeaderName, prefix = ApplicationVariables.ApiHeaderValuePrefix;
+            int posId = ApplicationVariables.PosId, limit = ApplicationVariables.Limit, max = ApplicationVariables.MaxAttempt, hours = ApplicationVariables.AttemptDurationInHours;
+
+            string token = ReceiveAccessToken(ApplicationVariables.ApiUsername, ApplicationVariables.ApiPassword, url);
+            if (String.IsNullOrEmpty(token) || token == "Unauthorized")
+            {
+                AppLog.Error("TelreVoClass", "SynchroniseClientData", "Access token not received: " + token, "");
+                return;
+            }
+
+            void Log(string job, MethodResponse response)
+            {
+                if (!response.Status && !response.IsEmptyDataFound)
+                    AppLog.Error("TelreVoClass", job, "Sync failed" + (response.IsUnauthorized ? " (unauthorized)" : "") + ": error code - " + response.Code + " || error - " + response.Message, "");
+            }
+
+            // receive, in the order their data depend on each other
+            Log("ReceiveClientInfo", ReceiveClientInfo(token, url, header, prefix));
+            Log("ReceiveDepartmentInfo", ReceiveDepartmentInfo(token, url, header, prefix));
+            Log("ReceiveDepartmentsList", ReceiveDepartmentsList(limit, token, url, header, prefix));
+            Log("ReceivePosList", ReceivePosList(limit, token, url, header, prefix));
+            Log("ReceivePosModulesList", ReceivePosModulesList(limit, token, url, header, prefix));
+            Log("ReceiveSASettingsList", ReceiveSASettingsList(posId, token, url, header, prefix));
+            Log("ReceivePaymentTypesList", ReceivePaymentTypesList(limit, token, url, header, prefix));
+            Log("ReceiveSupportContactDetailsList", ReceiveSupportContactDetailsList(limit, token, url, header, prefix));
+            Log("ReceiveZipCodeList", ReceiveZipCodeList(limit, token, url, header, prefix));
+            Log("ReceiveCustomersList", ReceiveCustomersList(limit, token, url, header, prefix));
+            Log("ReceivePermissionsList", ReceivePermissionsList(limit, token, url, header, prefix));
+            Log("ReceiveUserGroupsList", ReceiveUserGroupsList(limit, token, url, header, prefix));
+            Log("ReceiveUserGroupPermissionsList", ReceiveUserGroupPermissionsList(limit, token, url, header, prefix));
+            Log("ReceiveUsersList", ReceiveUsersList(limit, token, url, header, prefix));
+            Log("ReceiveCategoriesList", ReceiveCategoriesList(limit, token, url, header, prefix));
+            Log("ReceiveVariantGroupsList", ReceiveVariantGroupsList(limit, token, url, header, prefix));
+            Log("ReceiveVariantGroupValuesList", ReceiveVariantGroupValuesList(limit, token, url, header, prefix));
+            Log("ReceiveVatRateList", ReceiveVatRateList(limit, token, url, header, prefix));
+            Log("ReceiveSuppliersList", ReceiveSuppliersList(limit, token, url, header, prefix));
+            Log("ReceiveSupplierContactPersonsList", ReceiveSupplierContactPersonsList(limit, token, url, header, prefix));
+            Log("ReceiveBrandsList", ReceiveBrandsList(limit, token, url, header, prefix));
+            Log("ReceiveProductUnitList", ReceiveProductUnitList(limit, token, url, header, prefix));
+            Log("ReceiveProductsList", ReceiveProductsList(limit, token, url, header, prefix, posId));
+            Log("ReceiveAllProductStockList", ReceiveAllProductStockList(limit, token, url, header, prefix));
+            Log("ReceiveCampaignDiscountList", ReceiveCampaignDiscountList(limit, token, url, header, prefix));
+            Log("ReceiveTileGroupList", ReceiveTileGroupList(limit, token, url, header, prefix, false, true));
+            Log("ReceiveRoomList", ReceiveRoomList(limit, token, url, header, prefix, false, true));
+            Log("ReceiveParkedOrdersList", ReceiveParkedOrdersList(posId, limit, token, url, header, prefix));
+
+            // send the pending local records
+            Log("SendCustomer", SendCustomer(limit, max, hours, token, url, header, prefix));
+            Log("SendOrder", SendOrder(posId, limit, max, hours, token, url, header, prefix));
+            Log("SendReceiptCopyCount", SendReceiptCopyCount(posId, max, hours, token, url, header, prefix));
+            Log("SendParkedOrder", SendParkedOrder(posId, limit, max, hours, token, url, header, prefix));
+            Log("SendWaste", SendWaste(limit, max, hours, token, url, header, prefix));
+            Log("SendLoginHistory", SendLoginHistory(posId, max, hours, token, url, header, prefix));
+            Log("SendPosSettings", SendPosSettings(posId, max, hours, token, url, header, prefix));
+            Log("SendCashSettlement", SendCashSettlement(posId, limit, max, hours, token, url, header, prefix));
+            Log("SendClientAppLog", SendClientAppLog(posId, DateTime.Now, new PosClientDetailVM(), token, url, header, prefix));
+            foreach (var dayResponse in SendClientAppLogFile(posId, DateTime.Now, new PosClientDetailVM(), token, url, header, prefix))
+                Log("SendClientAppLogFile " + dayResponse.Key.ToString("yyyy-MM-dd"), dayResponse.Value);
         }
 
         #endregion

@@ -11,7 +11,6 @@ using System.Net;
 using System.Net.Security;
 using System.Text;
 using System.Data;
-using TelreVo.Models;
 using System.IO;
 using System.Globalization;
 
@@ -590,12 +589,7 @@ namespace TelreVo
                         }
                         else if (_ordersResponse != null)
                         {
-                            int customerId = 0;
-                            if (orders.orderData[0].customer_info != null)
-                            {
-                                customerId = orders.orderData[0].customer_info.customerId;
-                            }
-                            if (objOrderDAO.UpdateOrderSyncStatus(_ordersResponse, orders.orderData[0].orderId, _maxAttempt, customerId))
+                            if (orders.orderData.Select(o => objOrderDAO.UpdateOrderSyncStatus(_ordersResponse, o.orderId, _maxAttempt, o.customer_info != null ? o.customer_info.customerId : 0)).ToList().All(isUpdated => isUpdated))
                             {
                                 if (_ordersResponse.status)
                                     objMethodResponse.Status = true;
@@ -776,7 +770,7 @@ namespace TelreVo
                         }
                         else if (_customerResponse != null)
                         {
-                            if (objOrderDAO.UpdateCustomerSyncStatus(_customerResponse, orders.customerData[0].customerId, _maxAttempt))
+                            if (orders.customerData.Select(c => objOrderDAO.UpdateCustomerSyncStatus(_customerResponse, c.customerId, _maxAttempt)).ToList().All(isUpdated => isUpdated))
                             {
                                 if (_customerResponse.status)
                                     objMethodResponse.Status = true;

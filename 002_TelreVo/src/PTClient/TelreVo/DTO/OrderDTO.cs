@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using PosExchange.Entities;
 using System;
 using System.Collections.Generic;
 

@@ -532,7 +532,7 @@ namespace TelreVo
                     bool isSkipped = false;
                     do
                     {
-                        var fileName = Path.Combine(ApplicationVariables.ApplicationPath, @"AppLog\", "AppLog_" + _sendTime.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + ".log");
+                        var fileName = Path.Combine(ApplicationVariables.ApplicationPath, @"AppLog\", "AppLog_" + tempDate.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + ".log");
                         if (!File.Exists(fileName) && File.GetLastWriteTime(fileName) <= lastSyncDate)
                         {
                             isSkipped = true;

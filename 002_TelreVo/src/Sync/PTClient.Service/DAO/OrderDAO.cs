@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using TelreVo.Common;
 using TelreVo.DTO;
@@ -222,5 +223,115 @@ namespace TelreVo.DAO
         
         }
 
-    }
+    
+        public OrdersListClass GetOrder(int posId, int limit, int maxAttempt, int attemptDurationInHours)
+        {
+            OrdersListClass ordersList = new OrdersListClass() { orderData = new List<OrderDTO>() };
+            try
+            {
+                var orders = PTDB.Orders
+                    .Where(ord => ord.PosId == posId &&
+                        ((ord.FailSyncAttemptCount < maxAttempt && ord.IsSyncSuccess == false) ||
+                        (ord.FailSyncAttemptCount == maxAttempt && DateTime.Now >= DbFunctions.AddHours(ord.SyncAttemptDate, attemptDurationInHours) && ord.IsSyncSuccess == false)))
+                    .OrderBy(ord => ord.CreatedDateTime).Take(limit).ToList();
+
+                foreach (var ord in orders)
+                {
+                    Customers customer = PTDB.Customers.Where(cust => cust.CustomerId == ord.CustomerId).FirstOrDefault();
+                    ordersList.orderData.Add(new OrderDTO
+                    {
+                        orderId = ord.OrderId,
+                        posId = ord.PosId,
+                        posUserId = ord.PosUserId,
+                        orderUuid = ord.OrderUuid,
+                        receiptNumber = ord.ReceiptNumber,
+                        receiptType = ord.ReceiptType,
+                        receiptTypeValue = ord.ReceiptTypeValue,
+                        ReceiptCopyCount = ord.ReceiptCopyCount,
+                        totalPriceIncludingVat = ord.TotalPriceInclVat,
+                        totalPriceExcludingVat = ord.TotalPriceExclVat,
+                        totalDiscount = ord.TotalDiscount,
+                        averageDiscountPercentage = ord.AverageDiscountPercentage,
+                        roundOffAmount = ord.RoundOffAmount,
+                        totalPay = ord.TotalPay,
+                        totalVat = ord.TotalVat,
+                        comments = ord.Comments,
+                        orderReference = ord.OrderReference,
+                        reportingDate = ord.ReportingDate,
+                        isReturn = ord.IsReturn,
+                        returnOrderNumber = ord.ReturnOrderNumber,
+                        returnOrderUuid = ord.ReturnOrderUuid,
+                        returnPaymentDescription = ord.ReturnPaymentDescription,
+                        orderHandlingReceiptNumber = ord.OrderHandlingReceiptNumber,
+                        isTakeaway = ord.IsTakeaway,
+                        createdAt = ord.CreatedDateTime,
+                        updatedAt = ord.UpdatedDateTime,
+                        order_details = PTDB.OrderDetails.Where(od => od.OrderId == ord.OrderId).OrderBy(od => od.LineNumber).ToList().Select(od => new OrderDetailsDTO
+                        {
+                            orderId = od.OrderId,
+                            lineNumber = od.LineNumber,
+                            productId = od.ProductId,
+                            productName = od.ProductName,
+                            quantity = od.Quantity,
+                            productPriceIncludingVat = od.ProductPriceInclVat,
+                            productPriceExcludingVat = od.ProductPriceExclVat,
+                            totalProductPriceIncludingVat = od.TotalProductPriceInclVat,
+                            totalProductPriceExcludingVat = od.TotalProductPriceExclVat,
+                            totalVatAmount = od.TotalVatAmount,
+                            purchasePrice = od.PurchasePrice,
+                            vatrateMultiplier = od.VatRateMultiplier,
+                            vatratePercent = od.VatRatePercent,
+                            discountPercentage = od.DiscountPercentage,
+                            productDiscount = od.ProductDiscount,
+                            totalProductDiscount = od.TotalProductDiscount,
+                            subTotal = od.SubTotal,
+                            vatAmount = od.VatAmount,
+                            isCombo = od.IsCombo,
+                            comboParentProductId = od.ComboParentProductId,
+                            childProductsOnReceipt = od.ChildProductsOnReceipt,
+                            cartIndexUuid = od.CartIndexUuid,
+                            weightUnit = od.WeightUnit,
+                            comment = od.Comment,
+                            isProductDefective = od.IsProductDefective
+                        }).ToList(),
+                        payment_details = PTDB.OrderPayments.Where(op => op.OrderId == ord.OrderId).OrderBy(op => op.LineNumber).ToList().Select(op => new PaymentDTO
+                        {
+                            orderId = op.OrderId,
+                            lineNumber = op.LineNumber,
+                            paymentMethodId = op.PaymentMethodId,
+                            amount = op.Amount,
+                            paidAmount = op.PaidAmount,
+                            terminalOperator = op.TerminalOperator,
+                            terminalText = op.TerminalText,
+                            referenceNumber = op.ReferenceNumber,
+                            createdAt = op.CreatedDateTime,
+                            updatedAt = op.UpdatedDateTime
+                        }).ToList(),
+                        customer_info = customer == null ? null : new CustomerDTO
+                        {
+                            customerId = customer.CustomerId,
+                            customerUuid = customer.CustomerUuid,
+                            name = customer.CustomerName,
+                            address = customer.Address,
+                            zip = customer.ZipCode,
+                            location = customer.Location,
+                            phoneNumber = customer.PhoneNumber,
+                            email = customer.Email,
+                            isActive = customer.IsActive,
+                            isDeleted = customer.IsDeleted,
+                            createdAt = customer.CreatedDateTime,
+                            createdBy = customer.CreatedBy,
+                            updatedAt = customer.UpdatedDateTime,
+                            updatedBy = customer.UpdatedBy
+                        }
+                    });
+                }
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("OrderDAO", "GetOrder", ex.ToString(), "");
+            }
+            return ordersList;
+        }
+}
 }

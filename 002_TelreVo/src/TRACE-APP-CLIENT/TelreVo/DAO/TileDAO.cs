@@ -204,7 +204,7 @@ namespace TelreVo.DAO
         {
             string tilesFolder = Path.GetFullPath(Path.Combine(ApplicationVariables.ApplicationPath, ("Images\\Tiles")))
                 .TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
-            string fullPath = Path.GetFullPath(Path.Combine(ApplicationVariables.ApplicationPath, ("Images\\Tiles\\" + tileImage)));
+            string fullPath = Path.GetFullPath(Path.Combine(tilesFolder, tileImage));
 
             if (!fullPath.StartsWith(tilesFolder, StringComparison.OrdinalIgnoreCase))
                 throw new InvalidOperationException("Tile image name '" + tileImage + "' does not resolve to a file inside the tiles folder.");

@@ -1,6 +1,8 @@
 using TelreVo.Common;
 using TelreVo.DTO;
 using System;
+using System.Collections.Generic;
+using System.Data.Entity;
 using System.Linq;
 using System.Data.Entity.Validation;
 
@@ -93,5 +95,37 @@ namespace TelreVo.DAO
             }
             return IsSucces;
         }
-    }
+    
+        public WasteDTOClass GetWasteData(int limit, int maxAttempt, int attemptDurationInHours)
+        {
+            WasteDTOClass wasteData = new WasteDTOClass() { wasteProductsData = new List<WasteDTO>() };
+            try
+            {
+                wasteData.wasteProductsData = PTDB.Waste
+                    .Where(w => (w.FailSyncAttemptCount < maxAttempt && w.IsSyncSuccess == false) ||
+                        (w.FailSyncAttemptCount == maxAttempt && DateTime.Now >= DbFunctions.AddHours(w.SyncAttemptDate, attemptDurationInHours) && w.IsSyncSuccess == false))
+                    .OrderBy(w => w.CreatedDateTime).Take(limit)
+                    .Select(w => new WasteDTO
+                    {
+                        wasteProductId = w.WasteId,
+                        comment = w.Comment,
+                        quantity = w.Quantity,
+                        defectType = w.DefectType,
+                        productId = w.ProductId,
+                        productName = w.ProductName,
+                        purchasePrice = w.PurchasePrice,
+                        orderId = w.OrderId,
+                        orderUuid = w.OrderUuid,
+                        posId = w.PosId,
+                        createdBy = w.CreatedBy,
+                        createdAt = w.CreatedDateTime
+                    }).ToList();
+            }
+            catch (Exception ex)
+            {
+                AppLog.Error("WasteDAO", "GetWasteData", ex.ToString(), "");
+            }
+            return wasteData;
+        }
+}
 }

@@ -5,7 +5,6 @@ using System.Data.Entity.Validation;
 using System.Linq;
 using System.Collections.Generic;
 using TelreVo.Common;
-using TelreVo.MappingExtensions;
 using PTEntityModel;
 using System.Data.Entity.Infrastructure;
 

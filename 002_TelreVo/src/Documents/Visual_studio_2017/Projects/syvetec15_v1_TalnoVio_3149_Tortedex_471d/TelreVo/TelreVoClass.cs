@@ -9,6 +9,7 @@ namespace TelreVo
     using System.Collections.Generic;
     using System.Globalization;
     using System.IO;
+    using System.Linq;
     using System.Net;
     using System.Text;
 
@@ -260,7 +261,7 @@ namespace TelreVo
                         {
                             if (_syncAPIResponse != null)
                             {
-                                if (_cashSettlementDAO.UpdateCashSettlementSyncStatus(_syncAPIResponse, cashSettlementList.cashSettlementData[0].cashSettlementId, _maxAttempt))
+                                if (cashSettlementList.cashSettlementData.Select(c => _cashSettlementDAO.UpdateCashSettlementSyncStatus(_syncAPIResponse, c.cashSettlementId, _maxAttempt)).ToList().All(isUpdated => isUpdated))
                                 {
 
                                     if (_syncAPIResponse.status)
@@ -769,7 +770,7 @@ namespace TelreVo
                                 isDataDeleted = _posModuleDAO.RemoveOldModulesData();
                                 if (isDataDeleted)
                                 {
-                                    IsExceptionOccured = !_posModuleDAO.SavePosModules(posModulesToBeSaved);
+                                    IsExceptionOccured = _posModuleDAO.SavePosModules(posModulesToBeSaved);
                                     _offSet += _limit;
                                     if (posModulesToBeSaved.Count < _limit)
                                     {

@@ -1,0 +1,7 @@
+namespace TelreVo.DTO
+{
+    public class PosClientDetailVM
+    {
+        public string AppLogSize { get; set; }
+    }
+}
