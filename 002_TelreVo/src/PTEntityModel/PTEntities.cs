@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Data.Entity;
+using System.Data.Entity.Core.Objects.DataClasses;
 using System.Data.Entity.ModelConfiguration.Conventions;
 using System.Linq;
 
@@ -94,15 +95,29 @@ namespace PTEntityModel
             products.HasMany(p => p.ProductSuppliers).WithRequired().HasForeignKey(s => s.ProductId);
         }
 
-        // Saves the changes also when a DAO has switched AutoDetectChangesEnabled off, and writes the
-        // ProductStock lists of the tracked products into their one row per product.
+        // DAOs that switch AutoDetectChangesEnabled off still get their changes saved: the changes of the entities
+        // that are not change-tracking proxies (Products, new objects) are detected here, and those entities are
+        // detached once saved so that the detection stays cheap (query them again to change them again).
         public override int SaveChanges()
+        {
+            bool manual = !Configuration.AutoDetectChangesEnabled;
+            SaveProductStock();
+            if (manual)
+                ChangeTracker.DetectChanges();
+            int saved = base.SaveChanges();
+            if (manual)
+                foreach (var entry in ChangeTracker.Entries().Where(e => e.State == EntityState.Unchanged && !(e.Entity is IEntityWithChangeTracker)).ToList())
+                    entry.State = EntityState.Detached;
+            return saved;
+        }
+
+        // ProductStock has one row per product: the stock listed on a tracked product is inserted or copied into that row.
+        private void SaveProductStock()
         {
             foreach (var product in ChangeTracker.Entries<Products>().Where(e => e.State != EntityState.Deleted && e.Entity.ProductStock != null).Select(e => e.Entity).ToList())
             {
-                foreach (var stock in product.ProductStock.Where(s => s != null && !_savedStock.Contains(s)).ToList())
+                foreach (var stock in product.ProductStock.Where(s => s != null && _savedStock.Add(s)).ToList())
                 {
-                    _savedStock.Add(stock);
                     if (Entry(stock).State != EntityState.Detached)
                         continue;
                     var row = ProductStock.Find(product.ProductId);
@@ -118,9 +133,6 @@ namespace PTEntityModel
                     }
                 }
             }
-            if (!Configuration.AutoDetectChangesEnabled)
-                ChangeTracker.DetectChanges();
-            return base.SaveChanges();
         }
     }
 }

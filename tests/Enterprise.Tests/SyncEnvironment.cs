@@ -1,0 +1,63 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using Microsoft.SqlServer.Management.Common;
+using PTServer;
+using TelreVo;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Enterprise.Tests
+{
+    /// <summary>
+    /// What the sync client meets at a till: a fresh client database made from PTDatabase.sql through the
+    /// SQL Server stand-in, and the API stand-in on a free port, signed in to.
+    /// </summary>
+    public class SyncEnvironment : IDisposable
+    {
+        public const string Header = "Authorization";
+        public const string Prefix = "Bearer";
+        public const int PosId = 1;
+
+        public readonly ApiServer Server = new ApiServer();
+        public readonly TelreVoClass Sync = new TelreVoClass();
+        public readonly string Token;
+
+        public SyncEnvironment()
+        {
+            Server.Start(FreePort(), Path.Combine(Folder, "ptserver-data.json"));
+            Token = Sync.ReceiveAccessToken("apiuser", "apipass", Url);
+            NewDatabase();
+        }
+
+        public string Url { get { return Server.BaseUrl; } }
+
+        public static string Folder { get { return AppDomain.CurrentDomain.BaseDirectory; } }
+
+        /// <summary>
+        /// Drops the client database and makes it anew, as GarveRex's "Create Database(s)" does
+        /// </summary>
+        public static void NewDatabase()
+        {
+            var connection = new ServerConnection { ConnectionString = "Data Source=" + Folder + ";Initial Catalog=master;Integrated Security=true;" };
+            connection.ExecuteNonQuery("USE [master]\r\nGO\r\nIF EXISTS ( SELECT [name] FROM sys.databases WHERE [name] = 'SelviNix' )\r\nDROP DATABASE [SelviNix]\r\nGO");
+            connection.ExecuteNonQuery(File.ReadAllText(Path.Combine(Folder, "PTDatabase.sql")));
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        public void Dispose()
+        {
+            Server.Stop();
+        }
+    }
+}
