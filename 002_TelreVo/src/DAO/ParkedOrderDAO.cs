@@ -506,7 +506,7 @@ namespace TelreVo.DAO
 
                 foreach (var po in parkedOrders)
                 {
-                    Customers customer = PTDB.Customers.Where(cust => cust.CustomerId == po.CustomerId).FirstOrDefault();
+                    var customer = PTDB.Customers.Where(cust => cust.CustomerId == po.CustomerId).FirstOrDefault();
                     parkedOrderList.parkedOrderData.Add(new ParkedOrderDTO
                     {
                         tableId = po.TableId,
@@ -560,23 +560,7 @@ namespace TelreVo.DAO
                         createdAt = po.CreatedDateTime,
                         updatedBy = po.UpdatedBy,
                         updatedAt = po.UpdatedDateTime,
-                        customer_info = customer == null ? null : new CustomerDTO
-                        {
-                            customerId = customer.CustomerId,
-                            customerUuid = customer.CustomerUuid,
-                            name = customer.CustomerName,
-                            address = customer.Address,
-                            zip = customer.ZipCode,
-                            location = customer.Location,
-                            phoneNumber = customer.PhoneNumber,
-                            email = customer.Email,
-                            isActive = customer.IsActive,
-                            isDeleted = customer.IsDeleted,
-                            createdAt = customer.CreatedDateTime,
-                            createdBy = customer.CreatedBy,
-                            updatedAt = customer.UpdatedDateTime,
-                            updatedBy = customer.UpdatedBy
-                        }
+                        customer_info = CustomerDAO.GetCustomerDTO(customer)
                     });
                 }
             }

@@ -222,6 +222,32 @@ namespace TelreVo.DAO
         /// <param name="maxAttempt"></param>
         /// <returns>true/false</returns>
         /// <creationdate>05/04/2016</creationdate>
+        /// <summary>
+        /// The customer of an order or a parked order, as the server receives it
+        /// </summary>
+        public static CustomerDTO GetCustomerDTO(Customers customer)
+        {
+            if (customer == null)
+                return null;
+            return new CustomerDTO
+            {
+                customerId = customer.CustomerId,
+                customerUuid = customer.CustomerUuid,
+                name = customer.CustomerName,
+                address = customer.Address,
+                zip = customer.ZipCode,
+                location = customer.Location,
+                phoneNumber = customer.PhoneNumber,
+                email = customer.Email,
+                isActive = customer.IsActive,
+                isDeleted = customer.IsDeleted,
+                createdAt = customer.CreatedDateTime,
+                createdBy = customer.CreatedBy,
+                updatedAt = customer.UpdatedDateTime,
+                updatedBy = customer.UpdatedBy
+            };
+        }
+
         public bool UpdateCustomerSyncStatus(CustomersReponse syncCustomersReponse, int customerId, int maxAttempt)
         {
             bool retval = false;

@@ -237,7 +237,7 @@ namespace TelreVo.DAO
 
                 foreach (var ord in orders)
                 {
-                    Customers customer = PTDB.Customers.Where(cust => cust.CustomerId == ord.CustomerId).FirstOrDefault();
+                    var customer = PTDB.Customers.Where(cust => cust.CustomerId == ord.CustomerId).FirstOrDefault();
                     ordersList.orderData.Add(new OrderDTO
                     {
                         orderId = ord.OrderId,
@@ -307,23 +307,7 @@ namespace TelreVo.DAO
                             createdAt = op.CreatedDateTime,
                             updatedAt = op.UpdatedDateTime
                         }).ToList(),
-                        customer_info = customer == null ? null : new CustomerDTO
-                        {
-                            customerId = customer.CustomerId,
-                            customerUuid = customer.CustomerUuid,
-                            name = customer.CustomerName,
-                            address = customer.Address,
-                            zip = customer.ZipCode,
-                            location = customer.Location,
-                            phoneNumber = customer.PhoneNumber,
-                            email = customer.Email,
-                            isActive = customer.IsActive,
-                            isDeleted = customer.IsDeleted,
-                            createdAt = customer.CreatedDateTime,
-                            createdBy = customer.CreatedBy,
-                            updatedAt = customer.UpdatedDateTime,
-                            updatedBy = customer.UpdatedBy
-                        }
+                        customer_info = CustomerDAO.GetCustomerDTO(customer)
                     });
                 }
             }
