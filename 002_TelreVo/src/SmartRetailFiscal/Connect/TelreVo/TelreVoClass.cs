@@ -536,6 +536,7 @@ namespace TelreVo
                         if (!File.Exists(fileName) && File.GetLastWriteTime(fileName) <= lastSyncDate)
                         {
                             isSkipped = true;
+                            tempDate = tempDate.AddDays(1);
                             break;
                         }
 
