@@ -49,15 +49,15 @@ namespace Enterprise.Tests
         {
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
                 form.Dispose();
+            AppSettings["DBHost"].Value = savedSettings[0];
+            AppSettings["ApiUrl"].Value = savedSettings[1];
+            SQLiteConnection.ClearAllPools();
+            Directory.Delete(host, true);
             Registry.CurrentUser.DeleteSubKeyTree(KeyPath, false);
             if (savedKey != null)
                 using (var key = Registry.CurrentUser.CreateSubKey(KeyPath))
                     foreach (var value in savedKey)
                         key.SetValue(value.Key, value.Value);
-            AppSettings["DBHost"].Value = savedSettings[0];
-            AppSettings["ApiUrl"].Value = savedSettings[1];
-            SQLiteConnection.ClearAllPools();
-            Directory.Delete(host, true);
         }
 
         [Fact]
