@@ -33,6 +33,8 @@ namespace Enterprise.Tests
         public GarveRexTests(SyncEnvironment env)
         {
             Directory.CreateDirectory(host);
+            // Mono's file dialog keeps its last state in ~/.mono/mwf_config: start from none, as on a new machine
+            File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".mono", "mwf_config"));
             savedSettings = new[] { AppSettings["DBHost"].Value, AppSettings["ApiUrl"].Value };
             AppSettings["DBHost"].Value = host;
             AppSettings["ApiUrl"].Value = env.Url;
