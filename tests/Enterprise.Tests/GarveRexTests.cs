@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.Data.SqlClient;
 using System.Data.SQLite;
 using System.Drawing;
 using System.IO;
@@ -11,6 +12,7 @@ using System.Windows.Forms;
 using GarveRex;
 using Microsoft.SqlServer.Management.Common;
 using Microsoft.Win32;
+using SqlServer;
 using TelreVo.Common;
 using Xunit;
 using Settings = GarveRex.ApplicationVariables;
@@ -18,8 +20,9 @@ using Settings = GarveRex.ApplicationVariables;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// GarveRex's screens under Xvfb, driven through their own buttons. Its databases are the SQL Server stand-in's files
-    /// in a folder of the test's own (the DBHost setting), its licences the registry key HKCU\SOFTWARE\SelviNix.
+    /// GarveRex's screens under Xvfb, driven through their own buttons. Its databases are those of the SQL Server stand-in
+    /// that the test starts on a free port (the DBHost setting), their files in a folder of the test's own; its licences
+    /// the registry key HKCU\SOFTWARE\SelviNix.
     /// </summary>
     public class GarveRexTests : IClassFixture<SyncEnvironment>, IDisposable
     {
@@ -27,16 +30,17 @@ namespace Enterprise.Tests
         private static readonly string Script = Path.Combine(SyncEnvironment.Folder, "PTDatabase.sql");
 
         private readonly string host = Path.Combine(Path.GetTempPath(), "garverex-" + Guid.NewGuid().ToString("N"));
+        private readonly TdsServer sqlServer;
         private readonly string[] savedSettings;
         private readonly Dictionary<string, object> savedKey;
 
         public GarveRexTests(SyncEnvironment env)
         {
-            Directory.CreateDirectory(host);
+            sqlServer = SyncEnvironment.StartSqlServer(host);
             // Mono's file dialog keeps its last state in ~/.mono/mwf_config: start from none, as on a new machine
             File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".mono", "mwf_config"));
             savedSettings = new[] { AppSettings["DBHost"].Value, AppSettings["ApiUrl"].Value };
-            AppSettings["DBHost"].Value = host;
+            AppSettings["DBHost"].Value = "localhost," + sqlServer.Port;
             AppSettings["ApiUrl"].Value = env.Url;
 
             using (var key = Registry.CurrentUser.OpenSubKey(KeyPath))
@@ -53,6 +57,8 @@ namespace Enterprise.Tests
                 form.Dispose();
             AppSettings["DBHost"].Value = savedSettings[0];
             AppSettings["ApiUrl"].Value = savedSettings[1];
+            sqlServer.Stop();
+            SqlConnection.ClearAllPools();
             SQLiteConnection.ClearAllPools();
             Directory.Delete(host, true);
             Registry.CurrentUser.DeleteSubKeyTree(KeyPath, false);
@@ -181,8 +187,10 @@ namespace Enterprise.Tests
         [InlineData("ClientA|ClientA", "Enter unique names for database(s).")]
         [InlineData("ClientA|ClientL", "Following database(s) already exists in system registry settings, please choose different: \n\nClientL")]
         [InlineData("|", "Please enter at least one database details")]
+        [InlineData("ClientA|ClientS", "Following database(s) already exist in SQL Server express. Please enter proper database name(s): \n\nClientS")]
         public void CreateDatabasesRefusesNames(string names, string message)
         {
+            CreateDatabases("ClientS");
             StoreLicences(Licence(1, "ClientL"));
             var form = Show<frmManageDatabases>();
 
@@ -194,7 +202,23 @@ namespace Enterprise.Tests
                 Assert.Equal(new[] { message.Replace("\n", Environment.NewLine) }, dialogs.Messages);
             }
 
-            Assert.Empty(Directory.GetFiles(host));
+            Assert.Equal(new[] { DatabaseFile("ClientS") }, Directory.GetFiles(host));
+        }
+
+        [Fact]
+        public void CreateDatabasesTellsAFailedScript()
+        {
+            string script = Path.Combine(host, "broken.sql");
+            File.WriteAllText(script, File.ReadAllText(Script).Replace("CREATE TABLE", "CREATE TABEL"));
+            var form = Show<frmManageDatabases>();
+
+            using (var dialogs = new Dialogs(script, DialogResult.Yes, DialogResult.OK))
+            {
+                Click(form, "btnBrowse");
+                AddDatabaseRows(form, "ClientA");
+                Click(form, "btnCreateDatabases");
+                Assert.Equal(new[] { "Do you want to create database(s)?", "Error occurred while creating database(s)." }, dialogs.Messages);
+            }
         }
 
         [Fact]
@@ -236,7 +260,7 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void ValidateLicensesEndsAtTheMissingSqlServer()
+        public void ValidateLicensesEndsInTheLicenceServiceRefusal()
         {
             CreateDatabases("ClientA");
             var form = Show<frmManageLicenses>();
@@ -245,11 +269,26 @@ namespace Enterprise.Tests
             {
                 AddLicenceRows(form, "ABCD-1234|ClientA|apiuser|apipass");
                 Click(form, "btnValidateLicenses");
-                Assert.Equal(new[] { "Following database(s) doesn't exist in SQL Server express. Please enter proper database name(s): " + Environment.NewLine + Environment.NewLine + "ClientA" }, dialogs.Messages);
+                string message = dialogs.Messages.Single();
+                Assert.Contains("1: ABCD1234" + Environment.NewLine + "License Status: NOT VERIFIED" + Environment.NewLine + "This server does not validate licences.", message);
+                Assert.EndsWith("No license is verified." + Environment.NewLine + "Enter proper license details.", message);
             }
 
             Assert.Null(StoredLicences());
             Assert.True(Find<Button>(form, "btnValidateLicenses").Enabled);
+        }
+
+        [Fact]
+        public void ValidateLicensesNeedsTheDatabaseOnTheServer()
+        {
+            var form = Show<frmManageLicenses>();
+
+            using (var dialogs = new Dialogs(DialogResult.OK))
+            {
+                AddLicenceRows(form, "ABCD-1234|ClientA|apiuser|apipass");
+                Click(form, "btnValidateLicenses");
+                Assert.Equal(new[] { "Following database(s) doesn't exist in SQL Server express. Please enter proper database name(s): " + Environment.NewLine + Environment.NewLine + "ClientA" }, dialogs.Messages);
+            }
         }
 
         [Theory]
@@ -410,7 +449,7 @@ namespace Enterprise.Tests
 
         private void CreateDatabases(params string[] names)
         {
-            var connection = new ServerConnection { ConnectionString = "Data Source=" + host + ";Initial Catalog=master;Integrated Security=true;" };
+            var connection = new ServerConnection { ConnectionString = SyncEnvironment.ConnectionString(sqlServer) };
             foreach (string name in names)
                 connection.ExecuteNonQuery("CREATE DATABASE [" + name + "]");
         }

@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using Microsoft.SqlServer.Management.Common;
 using PTServer;
+using SqlServer;
 using TelreVo;
 using Xunit;
 
@@ -17,6 +18,11 @@ namespace Enterprise.Tests
     /// </summary>
     public class SyncEnvironment : IDisposable
     {
+        /// <summary>
+        /// The SQL Server stand-in on a free port, its databases in the test's folder (where PTEntities points)
+        /// </summary>
+        private static readonly TdsServer SqlServer = StartSqlServer(Folder);
+
         public const string Header = "Authorization";
         public const string Prefix = "Bearer";
         public const int PosId = 1;
@@ -41,9 +47,24 @@ namespace Enterprise.Tests
         /// </summary>
         public static void NewDatabase()
         {
-            var connection = new ServerConnection { ConnectionString = "Data Source=" + Folder + ";Initial Catalog=master;Integrated Security=true;" };
+            var connection = new ServerConnection { ConnectionString = ConnectionString(SqlServer) };
             connection.ExecuteNonQuery("USE [master]\r\nGO\r\nIF EXISTS ( SELECT [name] FROM sys.databases WHERE [name] = 'SelviNix' )\r\nDROP DATABASE [SelviNix]\r\nGO");
             connection.ExecuteNonQuery(File.ReadAllText(Path.Combine(Folder, "PTDatabase.sql")));
+        }
+
+        public static TdsServer StartSqlServer(string folder)
+        {
+            var server = new TdsServer(folder);
+            server.Start(0);
+            return server;
+        }
+
+        /// <summary>
+        /// A SQL login to the server's master database, as GarveRex's settings make it
+        /// </summary>
+        public static string ConnectionString(TdsServer server)
+        {
+            return "Data Source=localhost," + server.Port + ";Initial Catalog=master;User id=sa;Password=sa;";
         }
 
         private static int FreePort()
