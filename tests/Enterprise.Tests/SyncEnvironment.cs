@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using Microsoft.SqlServer.Management.Common;
+using Newtonsoft.Json.Linq;
 using PTServer;
 using SqlServer;
 using TelreVo;
@@ -41,6 +45,17 @@ namespace Enterprise.Tests
         public string Url { get { return Server.BaseUrl; } }
 
         public static string Folder { get { return AppDomain.CurrentDomain.BaseDirectory; } }
+
+        /// <summary>
+        /// The stand-in's own rows of a collection (Collection gives a copy), for a test to change the server's data;
+        /// a row stamped "_updatedAt" = Now counts as changed now
+        /// </summary>
+        public JArray Rows(string collection)
+        {
+            return ((Dictionary<string, JArray>)typeof(ApiServer).GetField("_collections", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Server))[collection];
+        }
+
+        public static string Now { get { return DateTime.Now.ToString(ApiServer.DateFormat, CultureInfo.InvariantCulture); } }
 
         /// <summary>
         /// Drops the client database and makes it anew, as GarveRex's "Create Database(s)" does

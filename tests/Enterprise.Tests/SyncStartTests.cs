@@ -4,8 +4,10 @@ using System.Configuration;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text;
 using TelreVo;
 using TelreVo.Common;
+using TelreVo.DTO;
 using Xunit;
 
 namespace Enterprise.Tests
@@ -14,7 +16,7 @@ namespace Enterprise.Tests
     {
         /// <summary>
         /// Stand-in collections and the client tables they end in, one or more from each group the start receives
-        /// (not UserGroupPermissions: that table keeps only the last page it was sent)
+        /// (UserGroupPermissions too: the start's page holds them all, as that table keeps only the last page it was sent)
         /// </summary>
         private static readonly Dictionary<string, string> Received = new Dictionary<string, string>
         {
@@ -29,6 +31,7 @@ namespace Enterprise.Tests
             { "customers", "Customers" },
             { "pos_permissions", "Permissions" },
             { "pos_user_groups", "UserGroups" },
+            { "pos_user_group_permission", "UserGroupPermissions" },
             { "pos_users", "Users" },
             { "categories", "Categories" },
             { "variant_group_values", "VariantGroupValues" },
@@ -71,7 +74,7 @@ namespace Enterprise.Tests
                 { "ApiUsername", (string)user["username"] },
                 { "ApiPassword", password },
                 { "PosId", SyncEnvironment.PosId.ToString(CultureInfo.InvariantCulture) },
-                { "Limit", "3" },
+                { "Limit", "10" },
                 { "MaxAttempt", "3" },
                 { "AttemptDurationInHours", "1" },
             };
@@ -120,13 +123,55 @@ namespace Enterprise.Tests
                 return db.PTDB.Database.SqlQuery<long>("SELECT COUNT(*) FROM [" + table + "]").Single();
         }
 
-        [Fact]
-        public void StartReceivesEveryCollectionAndLogsNothing()
+        private static List<T> Column<T>(string sql)
         {
-            string log = Start((string)env.Server.Collection("apiUsers").Single()["password"]);
+            using (var db = new BaseDA())
+                return db.PTDB.Database.SqlQuery<T>(sql).OrderBy(v => v).ToList();
+        }
+
+        [Fact]
+        public void StartReceivesEveryCollectionAndWhatChangedSinceTheLastSyncAndLogsNothing()
+        {
+            // a sync yesterday morning left the tile screens, the floor plan, the permissions and the log's sync date;
+            // since then a tile was renamed, a table renumbered, a table added and a permission changed, and the day was logged
+            // (one start a test run: Mono cannot run Entity Framework in a second application domain once one is unloaded)
+            const string H = SyncEnvironment.Header, P = SyncEnvironment.Prefix;
+            Assert.True(env.Sync.ReceiveTileGroupList(10, env.Token, env.Url, H, P, false, true).Status);
+            Assert.True(env.Sync.ReceiveRoomList(10, env.Token, env.Url, H, P, false, true).Status);
+            Assert.True(env.Sync.ReceiveUserGroupPermissionsList(10, env.Token, env.Url, H, P).Status);
+            var yesterday = DateTime.Today.AddDays(-1);
+            Assert.True(env.Sync.SendClientAppLog(SyncEnvironment.PosId, yesterday.AddHours(8), new PosClientDetailVM(), env.Token, env.Url, H, P).Status);
+            var tile = env.Rows("tiles")[0];
+            tile["tileName"] = "Tea";
+            var tables = env.Rows("table_list");
+            tables[0]["tableNumber"] = 7;
+            var table = tables[2].DeepClone();
+            table["tableId"] = 4;
+            tables.Add(table);
+            var permission = env.Rows("pos_user_group_permission")[3];
+            permission["permission_id"] = 2;
+            foreach (var row in new[] { tile, tables[0], table, permission })
+                row["_updatedAt"] = SyncEnvironment.Now;
+            string logFile = Path.Combine(ApplicationVariables.ApplicationPath, @"AppLog\", "AppLog_" + yesterday.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + ".log");
+            string logText = " :: Information : " + Guid.NewGuid();
+            Directory.CreateDirectory(Path.GetDirectoryName(logFile));
+            File.WriteAllText(logFile, logText);
+
+            string log;
+            try
+            {
+                log = Start((string)env.Server.Collection("apiUsers").Single()["password"]);
+            }
+            finally
+            {
+                File.Delete(logFile);
+            }
 
             Assert.Equal("", log);
             Assert.All(Received, r => Assert.True(env.Server.Collection(r.Key).Count == Count(r.Value), r.Value));
+            Assert.Equal(env.Server.Collection("tiles").Select(t => (string)t["tileName"]).OrderBy(n => n), Column<string>("SELECT [TileName] FROM [Tiles]"));
+            Assert.Equal(env.Server.Collection("table_list").Select(t => (int)t["tableNumber"]).OrderBy(n => n), Column<int>("SELECT [TableNumber] FROM [Tables]"));
+            Assert.Contains(env.Server.Collection("error_logs"), l => Encoding.UTF8.GetString(Convert.FromBase64String((string)l["posErrorLogData"])) == logText);
         }
 
         [Fact]

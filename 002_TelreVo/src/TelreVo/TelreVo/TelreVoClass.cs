@@ -53,7 +53,7 @@ namespace TelreVo
             Log("ReceiveCustomersList", ReceiveCustomersList(limit, token, url, header, prefix));
             Log("ReceivePermissionsList", ReceivePermissionsList(limit, token, url, header, prefix));
             Log("ReceiveUserGroupsList", ReceiveUserGroupsList(limit, token, url, header, prefix));
-            Log("ReceiveUserGroupPermissionsList", ReceiveUserGroupPermissionsList(limit, token, url, header, prefix));
+            Log("ReceiveUserGroupPermissionsList", ReceiveUserGroupPermissionsList(limit, token, url, header, prefix, _isFullSync: true));
             Log("ReceiveUsersList", ReceiveUsersList(limit, token, url, header, prefix));
             Log("ReceiveCategoriesList", ReceiveCategoriesList(limit, token, url, header, prefix));
             Log("ReceiveVariantGroupsList", ReceiveVariantGroupsList(limit, token, url, header, prefix));
@@ -68,6 +68,10 @@ namespace TelreVo
             Log("ReceiveCampaignDiscountList", ReceiveCampaignDiscountList(limit, token, url, header, prefix));
             Log("ReceiveTileGroupList", ReceiveTileGroupList(limit, token, url, header, prefix, false, true));
             Log("ReceiveRoomList", ReceiveRoomList(limit, token, url, header, prefix, false, true));
+            Log("ReceiveFoldersList", ReceiveFoldersList(limit, token, url, header, prefix, false, true));
+            Log("ReceiveTilesList", ReceiveTilesList(limit, token, url, header, prefix, false, true));
+            Log("ReceiveTileProductsList", ReceiveTileProductsList(limit, token, url, header, prefix, false, true));
+            Log("ReceiveTablesList", ReceiveTablesList(limit, token, url, header, prefix, false, true));
             Log("ReceiveParkedOrdersList", ReceiveParkedOrdersList(posId, limit, token, url, header, prefix));
 
             // send the pending local records
@@ -79,9 +83,9 @@ namespace TelreVo
             Log("SendLoginHistory", SendLoginHistory(posId, max, hours, token, url, header, prefix));
             Log("SendPosSettings", SendPosSettings(posId, max, hours, token, url, header, prefix));
             Log("SendCashSettlement", SendCashSettlement(posId, limit, max, hours, token, url, header, prefix));
-            Log("SendClientAppLog", SendClientAppLog(posId, DateTime.Now, new PosClientDetailVM(), token, url, header, prefix));
             foreach (var dayResponse in SendClientAppLogFile(posId, DateTime.Now, new PosClientDetailVM(), token, url, header, prefix))
                 Log("SendClientAppLogFile " + dayResponse.Key.ToString("yyyy-MM-dd"), dayResponse.Value);
+            Log("SendClientAppLog", SendClientAppLog(posId, DateTime.Now, new PosClientDetailVM(), token, url, header, prefix));
         }
 
         #endregion
