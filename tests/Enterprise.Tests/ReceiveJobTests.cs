@@ -336,6 +336,23 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void TileGroupsOfSeveralPagesAreAllKept()
+        {
+            // a stand-in of its own with a third group: a full page of two, then a short page
+            using (var own = new SyncEnvironment())
+            {
+                var groups = own.Rows("tile_group");
+                var group = groups[1].DeepClone();
+                group["tileGroupId"] = 3;
+                groups.Add(group);
+
+                Assert.True(Jobs["TileGroups"](own.Sync, 2, own.Token, own.Url).Status);
+
+                Assert.Equal(Sorted(groups.Select(g => g["tileGroupId"])), Column("SELECT [GroupId] FROM [Groups]"));
+            }
+        }
+
+        [Fact]
         public void FoldersAreSavedInTheirTempTable()
         {
             Assert.True(Receive("Folders").Status);

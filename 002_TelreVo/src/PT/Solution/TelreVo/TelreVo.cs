@@ -618,6 +618,8 @@ namespace TelreVo
                             if (!isAlreadyProceed)
                                 isAlreadyRemove = tileGroupDAO.RemoveOldFolderAndTileData();
                         }
+                        if (isAlreadyRemove)
+                            isAlreadyProceed = true;
 
                         isAnyError = tileGroupDAO.SaveTileGroup(tileGroups);
                         offset = offset + _limit;
@@ -629,7 +631,6 @@ namespace TelreVo
                                 {
                                     if (isAlreadyRemove)
                                     {
-                                        isAlreadyProceed = true;
                                         MethodResponse meth = new MethodResponse();
 
                                         meth = ReceiveFoldersList(_limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix, true);
