@@ -328,6 +328,21 @@ namespace Enterprise.Tests
         }
 
         [Theory]
+        [InlineData("SendLoginHistory", "LoginHistory")]
+        [InlineData("SendReceiptCopyCount", "Orders")]
+        [InlineData("SendCashSettlement", "CashSettlement")]
+        public void RowOfAnotherPosIsNotSentAfterItsHours(string job, string table)
+        {
+            var marks = Pending(job, MaxAttempt, DateTime.Now.AddHours(-Hours - 1));
+            using (var db = new BaseDA())
+                db.PTDB.Database.ExecuteSqlCommand("UPDATE [" + table + "] SET [PosId] = " + (PosId + 1));
+
+            Run(job, env.Url);
+
+            Assert.False(marks().sent);
+        }
+
+        [Theory]
         [InlineData("SendOrder", "orders", true)]
         [InlineData("SendCustomer", "customers", true)]
         [InlineData("SendWaste", "waste_products", true)]

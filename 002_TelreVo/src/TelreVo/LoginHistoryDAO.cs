@@ -24,8 +24,8 @@ namespace TelreVo.DAO
                 using (var baseDA = new BaseDA())
                 {
                     var loginHistorySmtpQuery = from lh in baseDA.PTDB.LoginHistory
-                                                where (lh.PosId == posId && (lh.FailSyncAttemptCount < maximumFailSyncAttemptCount && lh.IsSyncSuccess == false))
-                                                          || (lh.FailSyncAttemptCount == maximumFailSyncAttemptCount && DateTime.Now >= DbFunctions.AddHours(lh.SyncAttemptDate, syncAttemptInHours) && lh.IsSyncSuccess == false)
+                                                where lh.PosId == posId && ((lh.FailSyncAttemptCount < maximumFailSyncAttemptCount && lh.IsSyncSuccess == false)
+                                                          || (lh.FailSyncAttemptCount == maximumFailSyncAttemptCount && DateTime.Now >= DbFunctions.AddHours(lh.SyncAttemptDate, syncAttemptInHours) && lh.IsSyncSuccess == false))
                                                 orderby lh.LoginDateTime
                                                 select lh;
 

@@ -24,8 +24,8 @@ namespace TelreVo.DAO
                 {
                     
                     var CashSettlementList = _context.PTDB.CashSettlement.Where
-                    (cs => cs.PosId == posId && (cs.FailSyncAttemptCount < maximumFailSyncAttemptCount && cs.IsSyncSuccess == false) ||   
-                    (cs.FailSyncAttemptCount == maximumFailSyncAttemptCount && System.DateTime.Now >= DbFunctions.AddHours(cs.SyncAttemptDate,syncAttemptInHours) &&  cs.IsSyncSuccess == false)).OrderBy(cs => cs.CashSettlementDate)
+                    (cs => cs.PosId == posId && ((cs.FailSyncAttemptCount < maximumFailSyncAttemptCount && cs.IsSyncSuccess == false) ||   
+                    (cs.FailSyncAttemptCount == maximumFailSyncAttemptCount && System.DateTime.Now >= DbFunctions.AddHours(cs.SyncAttemptDate,syncAttemptInHours) &&  cs.IsSyncSuccess == false))).OrderBy(cs => cs.CashSettlementDate)
                     .AsEnumerable().Select(cs => new CashSettlementDTO()
                     {
                         cashSettlementId = cs.CashSettlementId,

@@ -120,7 +120,7 @@ namespace TelreVo.DAO
                 {
 
                     returnOrder = baseDA.PTDB.Orders
-                       .Where(ord => (ord.PosId == posId &&
+                       .Where(ord => ord.PosId == posId && ((
                        ord.FailSyncAttemptCount < maximumFailSyncAttemptCount &&
                         ord.IsSyncSuccess == true &&
                       ord.ReceiptCopyCountSyncStatus == 1)
@@ -128,7 +128,7 @@ namespace TelreVo.DAO
                        (ord.FailSyncAttemptCount == maximumFailSyncAttemptCount &&
                        (DateTime.Now >= DbFunctions.AddHours(ord.SyncAttemptDate, syncAttemptInHours)) &&
                         ord.IsSyncSuccess == true &&
-                        ord.ReceiptCopyCountSyncStatus == 1))
+                        ord.ReceiptCopyCountSyncStatus == 1)))
                         .Select(ord => new OrderDTO
                         {
                             orderId = ord.OrderId,
