@@ -431,6 +431,26 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void ParkedOrderIsSavedWithItsCustomer()
+        {
+            // a stand-in of its own: the customer below stays out of the shared one
+            using (var own = new SyncEnvironment())
+            {
+                var line = own.Rows("parked_order_info")[0];
+                line["customer_info"] = own.Server.Collection("customers")[0];
+
+                Assert.True(Jobs["ParkedOrders"](own.Sync, 1, own.Token, own.Url).Status);
+
+                using (var db = new BaseDA())
+                {
+                    var saved = db.PTDB.ServerParkedOrders.ToList().Single(o => o.RowNumberUuid.ToString() == (string)line["rowNumberUuid"]);
+                    var customer = db.PTDB.Customers.SingleOrDefault(c => c.CustomerId == saved.CustomerId);
+                    Assert.Equal((string)line["customer_info"]["customerUuid"], customer?.CustomerUuid.ToString());
+                }
+            }
+        }
+
+        [Fact]
         public void DepartmentsAreSaved()
         {
             Assert.True(Receive("Departments").Status);
