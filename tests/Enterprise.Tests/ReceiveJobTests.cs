@@ -581,6 +581,119 @@ namespace Enterprise.Tests
             }
         }
 
+        /// <summary>
+        /// The tile and room lists as the program's start calls them: the Temp tables emptied first, copied at the end
+        /// </summary>
+        private static readonly Dictionary<string, Job> RemovingOldDataJobs = new Dictionary<string, Job>
+        {
+            { "TileGroups", (s, l, t, u) => s.ReceiveTileGroupList(l, t, u, H, P, false, true) },
+            { "Folders", (s, l, t, u) => s.ReceiveFoldersList(l, t, u, H, P, false, true) },
+            { "Tiles", (s, l, t, u) => s.ReceiveTilesList(l, t, u, H, P, false, true) },
+            { "TileProducts", (s, l, t, u) => s.ReceiveTileProductsList(l, t, u, H, P, false, true) },
+            { "Rooms", (s, l, t, u) => s.ReceiveRoomList(l, t, u, H, P, false, true) },
+            { "Tables", (s, l, t, u) => s.ReceiveTablesList(l, t, u, H, P, false, true) },
+        };
+
+        [Theory]
+        [InlineData("TileGroups", "tile_group", "tile_products", "tileProductId", "SELECT [TileProductsId] FROM [TileProducts]")]
+        [InlineData("Folders", "tile_folder", "tile_products", "tileProductId", "SELECT [TileProductsId] FROM [TileProducts]")]
+        [InlineData("Tiles", "tiles", "tile_products", "tileProductId", "SELECT [TileProductsId] FROM [TileProducts]")]
+        [InlineData("TileProducts", "tile_products", "tile_products", "tileProductId", "SELECT [TileProductsId] FROM [TileProducts]")]
+        [InlineData("Rooms", "room_list", "table_list", "tableId", "SELECT [TableId] FROM [Tables]")]
+        [InlineData("Tables", "table_list", "table_list", "tableId", "SELECT [TableId] FROM [Tables]")]
+        public void ListEndingOnAFullPageIsStillCopied(string job, string list, string copied, string field, string sql)
+        {
+            // a limit of the list's own row count: a full page, then an empty one
+            Assert.True(RemovingOldDataJobs[job](env.Sync, env.Server.Collection(list).Count, env.Token, env.Url).Status);
+
+            Assert.Equal(Expected(copied, field), Column(sql));
+        }
+
+        [Fact]
+        public void TileGroupsFailWhenTheirTilesFail()
+        {
+            // a stand-in of its own: one tile's image link is broken, so the tiles are not all saved
+            using (var own = new SyncEnvironment())
+            {
+                var tile = own.Rows("tiles")[0];
+                tile["tileImage"] = Guid.NewGuid() + ".png";
+                tile["tileImageUrl"] = own.Url + "missing/" + tile["tileImage"];
+
+                Assert.False(Jobs["TileGroups"](own.Sync, 10, own.Token, own.Url).Status);
+            }
+        }
+
+        [Theory]
+        [InlineData("Tiles", "tiles", "tileId", "tileGroupId", "SELECT [GroupId] FROM [TempTiles] WHERE [TileId] = ")]
+        [InlineData("VariantGroupValues", "variant_group_values", "variantValueId", "variantGroupId", "SELECT [VariantGroupId] FROM [VariantGroupValues] WHERE [VariantValueId] = ")]
+        public void RowMovedToAnotherGroupOnTheServerMovesHereToo(string job, string collection, string idField, string groupField, string sql)
+        {
+            using (var own = new SyncEnvironment())
+            {
+                Assert.True(Jobs[job](own.Sync, 10, own.Token, own.Url).Status);
+                var rows = own.Rows(collection);
+                var row = rows[0];
+                var otherGroup = rows.First(r => (int)r[groupField] != (int)row[groupField])[groupField];
+                row[groupField] = otherGroup;
+                row["_updatedAt"] = SyncEnvironment.Now;
+
+                Assert.True(Jobs[job](own.Sync, 10, own.Token, own.Url).Status);
+
+                Assert.Equal(new List<string> { otherGroup.ToString() }, Column(sql + row[idField]));
+            }
+        }
+
+        [Fact]
+        public void UserGroupPermissionsStayWhenTheNewSetCannotBeSaved()
+        {
+            // a stand-in of its own that sends one permission twice; the start asks for the whole set
+            using (var own = new SyncEnvironment())
+            {
+                var permissions = own.Rows("pos_user_group_permission");
+                var expected = Sorted(permissions.Select(r => r["posug_id"] + ":" + r["permission_id"]));
+                Assert.True(own.Sync.ReceiveUserGroupPermissionsList(10, own.Token, own.Url, H, P, true).Status);
+                permissions.Insert(1, permissions[0].DeepClone());
+
+                Assert.False(own.Sync.ReceiveUserGroupPermissionsList(10, own.Token, own.Url, H, P, true).Status);
+
+                using (var db = new BaseDA())
+                    Assert.Equal(expected, Sorted(db.PTDB.UserGroupPermissions.ToList().Select(p => p.UserGroupId + ":" + p.PermissionId)));
+            }
+        }
+
+        [Fact]
+        public void ParkedOrdersTheDatabaseRefusesAreFetchedAgain()
+        {
+            using (var db = new BaseDA())
+                db.PTDB.Database.ExecuteSqlCommand("CREATE TRIGGER [RefuseParkedOrders] BEFORE INSERT ON [ServerParkedOrders] BEGIN SELECT RAISE(ABORT, 'disk full'); END");
+
+            Assert.False(Receive("ParkedOrders", 10).Status);
+
+            Assert.Null(LastSyncDate("ParkedOrder"));
+        }
+
+        [Fact]
+        public void ProductThatCannotBeSavedLeavesTheRestOfThePageSaved()
+        {
+            // a stand-in of its own with a new product first that takes the combo lines of another one
+            using (var own = new SyncEnvironment())
+            {
+                var products = own.Rows("products");
+                var taken = products.Single(p => p["combo_product_details"].Any());
+                var copy = taken.DeepClone();
+                copy["productId"] = 99;
+                products.Insert(0, copy);
+
+                Assert.False(Jobs["Products"](own.Sync, 10, own.Token, own.Url).Status);
+
+                using (var db = new BaseDA())
+                {
+                    Assert.Equal(Sorted(products.Select(p => (int)p["productId"]).Where(id => id != (int)taken["productId"])), Sorted(db.PTDB.Products.Select(p => p.ProductId)));
+                    Assert.Equal(ExpectedPairs("products", "productId", "kitchenPrinterIds"), Sorted(db.PTDB.ProductKitchenPrinters.ToList().Select(k => k.ProductId + ":" + k.KitchenPrinterId)));
+                }
+            }
+        }
+
         public static IEnumerable<object[]> AllJobs()
         {
             return Jobs.Keys.Select(job => new object[] { job });

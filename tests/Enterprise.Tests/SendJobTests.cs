@@ -342,6 +342,17 @@ namespace Enterprise.Tests
             Assert.False(marks().sent);
         }
 
+        [Fact]
+        public void WasteLeftOutOfTheBatchCountsNoAttempt()
+        {
+            var wastes = new[] { Pending("SendWaste"), Pending("SendWaste") };
+
+            Assert.True(env.Sync.SendWaste(1, MaxAttempt, Hours, env.Token, env.Url, H, P).Status);
+
+            Assert.Single(wastes, w => w().sent);
+            Assert.Single(wastes, w => w().Equals((false, (byte)0, (DateTime?)null)));
+        }
+
         [Theory]
         [InlineData("SendOrder", "orders", true)]
         [InlineData("SendCustomer", "customers", true)]

@@ -42,7 +42,7 @@ namespace TelreVo.DAO
         /// Add New Servver Parked Orders
         /// </summary>
         /// <param name="IList<ParkedOrderDTO> parkedOrdersData"></param>
-        /// <returns>bool</returns>
+        /// <returns>true if an error occurred</returns>
         public bool SaveParkedOrders(IList<ParkedOrderDTO> parkedOrdersData)
         {
             List<Guid> listTempOrderPaid = parkedOrdersData.Where(x=>x.isPaymentDone==true).Select(x => x.rowNumberUuid).Distinct().ToList();
@@ -189,19 +189,19 @@ namespace TelreVo.DAO
                             }
                         }
                         dbTransaction.Rollback();
-                        return false;
+                        return true;
                     }
                     catch (System.Data.Entity.Core.UpdateException dbUE)
                     {
                         AppLog.Error("ParkedOrderDAO", "SaveParkedOrders(2)", dbUE.ToString(), "");
                         dbTransaction.Rollback();
-                        return false;
+                        return true;
                     }
                     catch (System.Data.Entity.Infrastructure.DbUpdateException dbUE)
                     {
                         AppLog.Error("ParkedOrderDAO", "SaveParkedOrders(3)", dbUE.ToString(), "");
                         dbTransaction.Rollback();
-                        return false;
+                        return true;
                     }   
                     catch (Exception ex)
                     {

@@ -707,7 +707,7 @@ namespace TelreVo
                         previousSyncdateTime = roomClass.dateTimeBeforeQryExec;
                     }
 
-                    if (roomList != null && roomList.Count > 0)
+                    if (roomList != null && (roomList.Count > 0 || offset > 0))
                     /**************     RECEIVED DATA IS NOT EMPTY     *********************/
                     {
                         if (_isFullSync && _isRemoveAllOldData == true && isDateTimeMapped)
@@ -947,7 +947,7 @@ namespace TelreVo
                         previousSyncdateTime = tableClass.dateTimeBeforeQryExec;
                     }
 
-                    if (tableList != null && tableList.Count > 0)
+                    if (tableList != null && (tableList.Count > 0 || offset > 0))
                     /**************     RECEIVED DATA IS NOT EMPTY     *********************/
                     {
                         RoomDAO RoomDAO = new RoomDAO();

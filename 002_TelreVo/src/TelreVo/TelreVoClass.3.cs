@@ -133,7 +133,7 @@ namespace TelreVo
                         else if (wasteReponse != null)
                         {
                             //Update the attempt counts for document received for sync
-                            if (!objWaste.SaveWasteSyncData(wasteReponse, wasteReponse.saved_waste_product_ids, _maxAttempt))
+                            if (!objWaste.SaveWasteSyncData(wasteReponse, wasteReponse.saved_waste_product_ids, _maxAttempt, dataToSend.wasteProductsData))
                             {
                                 if (wasteReponse.status)
                                     response.Status = true;

@@ -694,10 +694,11 @@ namespace TelreVo.DAO
                         // insert journal                        
                         InsertJournalEvent(ApplicationVariables.EnumJournalEventCodes.Other.ToString(), "Produkt oppdatert. Produkt-ID: " + Product.ProductId + ", Varenavn: " + Product.ProductName, posId, serverDateTime);
                     }
-                    PTDB.SaveChanges();
 
                     try
                     {
+                        PTDB.SaveChanges();
+
                         if (!string.IsNullOrEmpty(Product.ProductImage) && !string.IsNullOrEmpty(tempImageUrl))
                         {
                              if (!Directory.Exists(Path.Combine(ApplicationVariables.ApplicationPath, @"Images\Products")))
@@ -739,6 +740,10 @@ namespace TelreVo.DAO
                         isException = true;
                         AppLog.Error("ProductDAO", "SaveProducts(4)", "Error in record - Product Id: " + ProductId + ", Error Message: " + err.ToString(), "");
                     }
+
+                    // EF - A product that failed to save is not saved again with the next one.
+                    foreach (var entry in PTDB.ChangeTracker.Entries().Where(m => m.State != System.Data.Entity.EntityState.Unchanged).ToList())
+                        entry.State = System.Data.Entity.EntityState.Detached;
                 }
 
                 // EF - Remove extra kitchen printer entries for product.

@@ -71,6 +71,7 @@ namespace TelreVo.DAO
                         {
                             variant.VariantValueId = variant1.VariantValueId;
                             variant.VariantValue = variant1.VariantValue;
+                            variant.VariantGroupId = variant1.VariantGroupId;
                             variant.IsActive = variant1.IsActive;
                             variant.IsDeleted = variant1.IsDeleted;
 

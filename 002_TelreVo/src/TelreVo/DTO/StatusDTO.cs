@@ -2,7 +2,7 @@ namespace TelreVo.DTO
 {
     public class StatusDTO
     {
-        private bool id;
+        private int id;
         private string name;
 
         public StatusDTO()
@@ -10,7 +10,7 @@ namespace TelreVo.DTO
 
         }
 
-        public bool statusId
+        public int statusId
         {
             get
             {

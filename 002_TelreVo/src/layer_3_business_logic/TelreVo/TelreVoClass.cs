@@ -69,7 +69,7 @@ namespace TelreVo
                         dateTimeBeforeQryExec = products_class.dateTimeBeforeQryExec;
                         isFirstSync = false;
                     }
-                    if (products != null && products.Count > 0)
+                    if (products != null && (products.Count > 0 || _offset > 0))
                     {
                         if (!_isFullSync && _isRemoveAllOldData)
                         {
@@ -79,7 +79,7 @@ namespace TelreVo
                                 //Shiny database - remove all Tile Folders and all Tile data/configurations.
                                 isRemoveOldDataByShinySystemFailed = objTileGroupDAO.RemoveOldFolderAndTileData();
                             }
-                            if (isRemoveOldDataByShinySystemFailed)
+                            if (isRemoveOldDataByShinySystemFailed && !isAttemptToRemoveOldData)
                             {
                                 isAttemptToRemoveOldData = true;
 

@@ -443,7 +443,7 @@ namespace TelreVo
                         isFirstTime = false;
                     }
 
-                    if (folders != null && folders.Count > 0)
+                    if (folders != null && (folders.Count > 0 || offset > 0))
                     {
                         TileGroupDAO _tileGroupDAO = new TileGroupDAO();
                         if (!_isFullSync && _isRemoveAllOldData)
@@ -451,7 +451,7 @@ namespace TelreVo
                             if (!isAlreadyProceed)
                                 isAlreadyRemove = _tileGroupDAO.RemoveOldFolderAndTileData();
 
-                            if (isAlreadyRemove)
+                            if (isAlreadyRemove && !isAlreadyProceed)
                             {
                                 isAlreadyProceed = true;
 
@@ -606,7 +606,7 @@ namespace TelreVo
                         isFirstTime = false;
                     }
 
-                    if (tileGroups != null && tileGroups.Count > 0)
+                    if (tileGroups != null && (tileGroups.Count > 0 || offset > 0))
                     {
                         if (_isFullSync && _isRemoveAllOldData)
                         {
@@ -651,6 +651,16 @@ namespace TelreVo
                                                     }
 
                                                 }
+                                                else if (!meth.Status)
+                                                {
+                                                    methodResponse.Status = false;
+                                                    return methodResponse;
+                                                }
+                                            }
+                                            else if (!meth.Status)
+                                            {
+                                                methodResponse.Status = false;
+                                                return methodResponse;
                                             }
                                         }
                                         else if (!meth.Status)
@@ -760,14 +770,14 @@ namespace TelreVo
                         isFirstTime = false;
                     }
 
-                    if (tiles != null && tiles.Count > 0)
+                    if (tiles != null && (tiles.Count > 0 || offset > 0))
                     {
                         if (!_isFullSync && _isRemoveAllOldData)
                         {
                             if (!isAlreadyProceed)
                                 isAlreadyRemove = tileGroupDAO.RemoveOldFolderAndTileData();
 
-                            if (isAlreadyRemove)
+                            if (isAlreadyRemove && !isAlreadyProceed)
                             {
                                 isAlreadyProceed = true;
 

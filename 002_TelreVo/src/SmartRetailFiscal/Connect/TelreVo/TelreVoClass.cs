@@ -105,7 +105,7 @@ namespace TelreVo
                 CheckInOutClass checkInOut = StartReceiveCheckOutStatus(userID, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
 
                 {
-                    CheckInOutRecivedList = checkInOut.check_in_out_info;
+                    CheckInOutRecivedList = checkInOut?.check_in_out_info;
 
                     if (checkInOut == null)
                     {
@@ -533,7 +533,7 @@ namespace TelreVo
                     do
                     {
                         var fileName = Path.Combine(ApplicationVariables.ApplicationPath, @"AppLog\", "AppLog_" + tempDate.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + ".log");
-                        if (!File.Exists(fileName) && File.GetLastWriteTime(fileName) <= lastSyncDate)
+                        if (!File.Exists(fileName) || File.GetLastWriteTime(fileName) <= lastSyncDate)
                         {
                             isSkipped = true;
                             tempDate = tempDate.AddDays(1);
@@ -649,6 +649,7 @@ namespace TelreVo
                     }
                     catch (Exception ex)
                     {
+                        AppLog.WriteLock = false;
                         counter++;
                         if (counter < 101)
                             continue;

@@ -91,6 +91,7 @@ namespace TelreVo.DAO
                             updatingTile.TileName = tile.TileName;
                             updatingTile.TileX = tile.TileX;
                             updatingTile.TileY = tile.TileY;
+                            updatingTile.GroupId = tile.GroupId;
                             updatingTile.TileImage = tile.TileImage;                            
                             updatingTile.TileColor = tile.TileColor; 
                         }

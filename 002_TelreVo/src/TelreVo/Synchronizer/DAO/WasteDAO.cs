@@ -17,12 +17,13 @@ namespace TelreVo.DAO
             return myDate;
         }
 
-        public bool SaveWasteSyncData(WasteReponse reponse, int[] saveIdList, int maxAttempt)
+        public bool SaveWasteSyncData(WasteReponse reponse, int[] saveIdList, int maxAttempt, IList<WasteDTO> sentWaste)
         {
             int WasteId = 0;
             bool IsWasteSaveError = false;
             if (saveIdList == null || saveIdList.Count() == 0) return IsWasteSaveError;
-            var WasteList = PTDB.Waste.Where(m => m.IsSyncSuccess == false).ToList();
+            var sentIds = sentWaste.Select(m => m.wasteProductId).ToList();
+            var WasteList = PTDB.Waste.Where(m => m.IsSyncSuccess == false && sentIds.Contains(m.WasteId)).ToList();
             try
             {
                 foreach (var item in WasteList)

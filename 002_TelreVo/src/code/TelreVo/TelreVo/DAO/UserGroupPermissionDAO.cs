@@ -57,8 +57,8 @@ namespace TelreVo.DAO
                 foreach (var userGroupPermission in userGroupPermissions)
                 {
                     PTDB.UserGroupPermissions.Add(userGroupPermission);
-                    PTDB.SaveChanges();
                 }
+                PTDB.SaveChanges();
             }
             catch (DbEntityValidationException dbEx)
             {

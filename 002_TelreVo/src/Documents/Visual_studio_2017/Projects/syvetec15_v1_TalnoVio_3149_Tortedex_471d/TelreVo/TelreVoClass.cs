@@ -787,6 +787,8 @@ namespace TelreVo
                                         }
                                     }
                                 }
+                                else
+                                    IsExceptionOccured = true;
                             }
                             else
                             {
