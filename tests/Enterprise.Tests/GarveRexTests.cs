@@ -39,7 +39,7 @@ namespace Enterprise.Tests
             sqlServer = SyncEnvironment.StartSqlServer(host);
             // Mono's file dialog keeps its last state in ~/.mono/mwf_config: start from none, as on a new machine
             File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".mono", "mwf_config"));
-            savedSettings = new[] { AppSettings["DBHost"].Value, AppSettings["ApiUrl"].Value };
+            savedSettings = new[] { AppSettings["DBHost"].Value, AppSettings["ApiUrl"].Value, AppSettings["DBPassword"].Value };
             AppSettings["DBHost"].Value = "localhost," + sqlServer.Port;
             AppSettings["ApiUrl"].Value = env.Url;
 
@@ -57,6 +57,7 @@ namespace Enterprise.Tests
                 form.Dispose();
             AppSettings["DBHost"].Value = savedSettings[0];
             AppSettings["ApiUrl"].Value = savedSettings[1];
+            AppSettings["DBPassword"].Value = savedSettings[2];
             sqlServer.Stop();
             SqlConnection.ClearAllPools();
             SQLiteConnection.ClearAllPools();
@@ -205,11 +206,15 @@ namespace Enterprise.Tests
             Assert.Equal(new[] { DatabaseFile("ClientS") }, Directory.GetFiles(host));
         }
 
-        [Fact]
-        public void CreateDatabasesTellsAFailedScript()
+        [Theory]
+        [InlineData("CREATE TABEL", "sa")]
+        // a password that breaks the connection string: the failure comes before the server's, and is no SqlException
+        [InlineData("CREATE TABLE", "Selvi;Nix")]
+        public void CreateDatabasesTellsAFailure(string createTable, string password)
         {
-            string script = Path.Combine(host, "broken.sql");
-            File.WriteAllText(script, File.ReadAllText(Script).Replace("CREATE TABLE", "CREATE TABEL"));
+            string script = Path.Combine(host, "script.sql");
+            File.WriteAllText(script, File.ReadAllText(Script).Replace("CREATE TABLE", createTable));
+            AppSettings["DBPassword"].Value = password;
             var form = Show<frmManageDatabases>();
 
             using (var dialogs = new Dialogs(script, DialogResult.Yes, DialogResult.OK))

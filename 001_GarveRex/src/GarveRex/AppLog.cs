@@ -53,6 +53,8 @@ namespace GarveRex
                     sw.WriteLine(" :: Error Message : {0}", message.Trim());
                 else if (messageType.Trim().ToLower() == "i")
                     sw.WriteLine(" :: Information : {0}", message.Trim());
+                else if (messageType.Trim().ToLower() == "f")
+                    sw.WriteLine(" :: Fatal Error : {0}", message.Trim());
                 if (!String.IsNullOrEmpty(stacktrace))
                     sw.WriteLine(" :: Stack Trace : {0}", stacktrace.Trim());
                 sw.WriteLine(" -----------------------------------------------------------------\r\n");

@@ -62,7 +62,7 @@ namespace GarveRex
 
 
                 // SQLEXPRESS Connection details
-                if (string.IsNullOrWhiteSpace(ConfigurationManager.AppSettings["DBHost"].ToString()) || string.IsNullOrWhiteSpace(ConfigurationManager.AppSettings["IntegratedSecurity"].ToString()))
+                if (string.IsNullOrWhiteSpace(ConfigurationManager.AppSettings["DBHost"]) || string.IsNullOrWhiteSpace(ConfigurationManager.AppSettings["IntegratedSecurity"]))
                 {
                     MessageBox.Show("Please enter SQL express connection details in app.config.");
                     Environment.Exit(1);
@@ -71,7 +71,7 @@ namespace GarveRex
                 IntegratedSecurity = Convert.ToBoolean(ConfigurationManager.AppSettings["IntegratedSecurity"].ToString());
                 if (!IntegratedSecurity)
                 {
-                    if (string.IsNullOrWhiteSpace(ConfigurationManager.AppSettings["DBUser"].ToString()) || string.IsNullOrWhiteSpace(ConfigurationManager.AppSettings["DBPassword"].ToString()))
+                    if (string.IsNullOrWhiteSpace(ConfigurationManager.AppSettings["DBUser"]) || string.IsNullOrWhiteSpace(ConfigurationManager.AppSettings["DBPassword"]))
                     {
                         MessageBox.Show("Please enter following SQL express connection details in app.config:" + Environment.NewLine + "Username and Password (as Integrated Security is False.)");
                         Environment.Exit(1);
@@ -85,7 +85,7 @@ namespace GarveRex
                     ConnectionString = "Data Source=" + DBHost + ";Initial Catalog=master;User id=" + DBUser + ";Password=" + DBPassword + ";";
 
                 // Get API Url
-                if (string.IsNullOrWhiteSpace(ConfigurationManager.AppSettings["ApiUrl"].ToString()))
+                if (string.IsNullOrWhiteSpace(ConfigurationManager.AppSettings["ApiUrl"]))
                 {
                     MessageBox.Show("Please enter API Url in app.config." + Environment.NewLine + "For Live Server: https://ws.service.example/" + Environment.NewLine + "For Test Server: https://ws.testserver.example/");
                     Environment.Exit(1);
@@ -98,6 +98,8 @@ namespace GarveRex
             catch (Exception ex)
             {
                 AppLog.Error("ApplicationVariables", "Init", ex.ToString(), "");
+                MessageBox.Show("Please check the SQL express connection details and API Url in app.config." + Environment.NewLine + ex.Message);
+                Environment.Exit(1);
             }
         }
 

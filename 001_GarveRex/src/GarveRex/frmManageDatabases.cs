@@ -96,7 +96,7 @@ namespace GarveRex
                 string[] defaultDatabases = new string[] { "master", "tempdb", "model", "msdb", "Resource", "distribution", "reportserver", "reportservertempdb" };
                 foreach (Database dbName in sqlServer.Databases)
                 {
-                    if (!defaultDatabases.Contains(dbName.Name))
+                    if (!defaultDatabases.Contains(dbName.Name, StringComparer.OrdinalIgnoreCase))
                     {
                         Panel pnlDB = new Panel();
                         pnlDB.Location = new Point(30, (40 * tempSerialNumberView) + 2);
@@ -372,6 +372,7 @@ GO";
             catch (Exception ex)
             {
                 AppLog.Error("frmManageDatabases", "CreateDatabases", ex.ToString(), "");
+                return false;
             }
             return true;
         }
@@ -506,7 +507,7 @@ GO";
                     if (objListDatabaseNames != null && objListDatabaseNames.Count > 0)
                     {
                         bool duplicateExists = false;
-                        duplicateExists = objListDatabaseNames.GroupBy(n => n).Any(g => g.Count() > 1);
+                        duplicateExists = objListDatabaseNames.GroupBy(n => n, StringComparer.OrdinalIgnoreCase).Any(g => g.Count() > 1);
                         if (duplicateExists)
                         {
                             MessageBox.Show("Enter unique names for database(s).", ApplicationVariables.ApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -519,7 +520,7 @@ GO";
                             ApplicationVariables.LicenseInit();
                             if (ApplicationVariables.IsMultiLicenseExist)
                             {
-                                HashSet<string> sameDatabases = new HashSet<string>(objListDatabaseNames.Select(s => s));
+                                HashSet<string> sameDatabases = new HashSet<string>(objListDatabaseNames.Select(s => s), StringComparer.OrdinalIgnoreCase);
                                 List<ApplicationVariables.LicenseDetails> sameDatabaseInKey = ApplicationVariables.ListLicenseDetails.Where(m => sameDatabases.Contains(m.DatabaseName)).ToList();
                                 if (sameDatabaseInKey != null && sameDatabaseInKey.Count > 0)
                                 {
@@ -648,6 +649,7 @@ GO";
                             IsMultiClient = true;
                         }
                     }
+                    rkSelviNix.Close();
                 }
                 else
                 {
@@ -689,6 +691,7 @@ GO";
                         btnSetMultiClientMode.Text = strMultiClientMode + ": OFF";
                         IsMultiClient = false;
                     }
+                    rkSelviNix.Close();
                 }
                 else
                 {
