@@ -207,8 +207,8 @@ namespace Enterprise.Tests
         [Fact]
         public void UserGroupPermissionsAreSaved()
         {
-            // one page: the DAO replaces the whole table with each page it saves
-            Assert.True(Receive("UserGroupPermissions", 10).Status);
+            // one a page: the first page replaces the old permissions, the later ones add to them
+            Assert.True(Receive("UserGroupPermissions").Status);
             var expected = Sorted(env.Server.Collection("pos_user_group_permission").Select(r => r["posug_id"] + ":" + r["permission_id"]));
             using (var db = new BaseDA())
                 Assert.Equal(expected, Sorted(db.PTDB.UserGroupPermissions.ToList().Select(p => p.UserGroupId + ":" + p.PermissionId)));
@@ -481,8 +481,8 @@ namespace Enterprise.Tests
         [Fact]
         public void PosModulesAreSaved()
         {
-            // two a page: the DAO empties the table before each page it saves
-            var response = Receive("PosModules", 2);
+            // one a page: the old modules are removed before the first page only
+            var response = Receive("PosModules");
 
             Assert.True(response.Status);
             using (var db = new BaseDA())

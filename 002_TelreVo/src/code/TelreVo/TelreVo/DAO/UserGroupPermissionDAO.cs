@@ -15,6 +15,9 @@ namespace TelreVo.DAO
     /// </summary>
     public class UserGroupPermissionDAO : BaseDA
     {
+        // the old permissions are removed with the first page of a receive; the later pages add to the new set
+        private bool isOldDataRemoved = false;
+
         #region *** Constructor ***
         /// <summary>
         /// UserGroupPermission Constructor. 
@@ -53,12 +56,14 @@ namespace TelreVo.DAO
                     PermissionId = userGroupPermission.permission_id
                 }).ToList();
 
-                PTDB.UserGroupPermissions.RemoveRange(PTDB.UserGroupPermissions);
+                if (!isOldDataRemoved)
+                    PTDB.UserGroupPermissions.RemoveRange(PTDB.UserGroupPermissions);
                 foreach (var userGroupPermission in userGroupPermissions)
                 {
                     PTDB.UserGroupPermissions.Add(userGroupPermission);
                 }
                 PTDB.SaveChanges();
+                isOldDataRemoved = true;
             }
             catch (DbEntityValidationException dbEx)
             {

@@ -767,7 +767,8 @@ namespace TelreVo
                             }
                             if (posModulesToBeSaved != null && posModulesToBeSaved.Count > 0)
                             {
-                                isDataDeleted = _posModuleDAO.RemoveOldModulesData();
+                                if (_offSet == 0)
+                                    isDataDeleted = _posModuleDAO.RemoveOldModulesData();
                                 if (isDataDeleted)
                                 {
                                     IsExceptionOccured = _posModuleDAO.SavePosModules(posModulesToBeSaved);
