@@ -1,1324 +1,1089 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Net;
-using System.Linq;
-using System.Collections.Generic;
-using Newtonsoft.Json;
-using System.Net.Security;
-using System.Security.Cryptography.X509Certificates;
-
 using TelreVo.Common;
 using TelreVo.DAO;
 using TelreVo.DTO;
+using Newtonsoft.Json;
+using System.Linq;
 
 namespace TelreVo
 {
     public partial class TelreVoClass
     {
-        /* BEGIN => ZIPCODE SYNC */
-        #region Receive Zip code list
-        public MethodResponse ReceiveZipCodeList(int _limit
-                                                    , string _accessToken
-                                                    , string _mainUrl
-                                                    , string _headerName
-                                                    , string _headerValuePrefix
-                                                    , bool _isFullSync = false)
+        #region Private Variables
+        private const String mainUrl = "http://ws.sync-service.example:8054/";
+        #endregion
+
+        #region Private Methods
+
+        #region Synchronise Client Data
+
+        public void SynchroniseClientData()
         {
-            MethodResponse methodResponse = new MethodResponse();
-            int offset;
-            bool isExceptionAppear = false;
-            string errMsg = string.Empty;
-            bool isFirstTime = true;
+            ApplicationVariables.Init();
+            string url = ApplicationVariables.ApiUrl, header = ApplicationVariables.ApiHeaderName, prefix = ApplicationVariables.ApiHeaderValuePrefix;
+            int posId = ApplicationVariables.PosId, limit = ApplicationVariables.Limit, max = ApplicationVariables.MaxAttempt, hours = ApplicationVariables.AttemptDurationInHours;
 
-            DateTime dateTimeBeforeQryExec = CoreHelper.DefaultDateTime;
-
-            try
+            string token = ReceiveAccessToken(ApplicationVariables.ApiUsername, ApplicationVariables.ApiPassword, url);
+            if (String.IsNullOrEmpty(token) || token == "Unauthorized")
             {
-
-                ZipCodeDAO daoZipCode = new ZipCodeDAO();
-                #region Fetch rows from PT DB
-                offset = 0;
-
-                while (true)
-                {
-
-                    ZipCodeClass dto = StartReceiveZipCodeList(offset, _limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
-                    if (dto == null)
-                    {
-                        methodResponse.Status = false;
-                        return methodResponse;
-                    }
-                    else if (dto.isUnauthorized)
-                    {
-                        methodResponse.IsUnauthorized = true;
-                        return methodResponse;
-                    }
-                    else
-                    {
-                        if (!dto.status)
-                        {
-                            AppLog.Error("TelreVoClass"
-                                    , "ReceiveZipCodeList"
-                                    , "Error in getting Zip codes : " +
-                                        "\terror code - " + dto.code + " || error - " + dto.message
-                                    , "");
-
-                            methodResponse.Status = false;
-                            methodResponse.Code = dto.code;
-                            methodResponse.Message = dto.message;
-                            return methodResponse;
-                        }
-                        else
-                        {
-
-                            IList<ZipCodeDTO> lstZipCode = dto.zipcodes;
-
-
-
-                            if (isFirstTime)
-                            {
-                                dateTimeBeforeQryExec = dto.dateTimeBeforeQryExec;
-                                isFirstTime = false;
-                            }
-
-                            if (lstZipCode != null && lstZipCode.Count > 0)
-                            {
-                                isExceptionAppear = daoZipCode.SaveZipCode(lstZipCode);
-                                offset += _limit;
-
-                                if (lstZipCode.Count < _limit)
-                                {
-                                    if (!isExceptionAppear)
-                                    {
-                                        daoZipCode.UpdateSyncDateTime(dateTimeBeforeQryExec);
-                                    }
-                                    break;
-                                }
-
-                                else
-                                {
-                                    if (isExceptionAppear)
-                                    {
-                                        break;
-                                    }
-                                }
-
-                            }
-                            else
-                            {
-                                daoZipCode.UpdateSyncDateTime(dateTimeBeforeQryExec);
-
-                                if (dto.total_count == 0)
-                                {
-                                    methodResponse.Status = false;
-                                    methodResponse.IsEmptyDataFound = true;
-                                    return methodResponse;
-                                }
-                                break;
-                            }
-
-                        }
-                    }
-                }
-                #endregion Fetch rows from PT DB
-            }
-            catch (Exception ex)
-            {
-                isExceptionAppear = true;
-                AppLog.Error("TelreVoClass"
-                    , "ReceiveZipCodeList"
-                    , ex.ToString(), "");
+                AppLog.Error("TelreVoClass", "SynchroniseClientData", "Access token not received: " + token, "");
+                return;
             }
 
-            if (!isExceptionAppear)
-                methodResponse.Status = true;
-            else
-                methodResponse.Status = false;
-
-            return methodResponse;
-        }
-        #endregion Receive Zip code list
-        #region StartReceiveZipCodeList
-
-        private ZipCodeClass StartReceiveZipCodeList(int offset, int limit
-                                                , string accessToken
-                                                , string mainUrl
-                                                , string headerName
-                                                , string headerValuePrefix)
-        {
-            AllowSsl();
-
-            ZipCodeClass dto = null;
-
-            string url = "api/v1/zipcode/list?_format=json&offset=" + offset.ToString().Trim()
-                        + "&limit=" + limit.ToString().Trim();
-
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(mainUrl + url);
-            request.Method = "GET";
-
-            HttpWebResponse response;
-            StreamReader reader;
-            string result;
-            try
+            void Log(string job, MethodResponse response)
             {
-                request.Headers.Add(headerName, headerValuePrefix + " " + accessToken.Trim());
-
-                response = (HttpWebResponse)request.GetResponse();
-                using (reader = new StreamReader(response.GetResponseStream()))
-                {
-                    result = reader.ReadToEnd();
-                    dto = JsonConvert.DeserializeObject<ZipCodeClass>(result);
-                }
-
-                return dto;
+                if (!response.Status && !response.IsEmptyDataFound)
+                    AppLog.Error("TelreVoClass", job, "Sync failed" + (response.IsUnauthorized ? " (unauthorized)" : "") + ": error code - " + response.Code + " || error - " + response.Message, "");
             }
-            catch (WebException webEx)
-            {
-                using (WebResponse errResponse = webEx.Response)
-                {
-                    response = (HttpWebResponse)errResponse;
-                    if (response != null)
-                    {
-                        if (response.StatusCode == HttpStatusCode.Unauthorized)
-                        {
-                            dto = new ZipCodeClass();
-                            dto.isUnauthorized = true;
-                        }
-                        else
-                        {
-                            using (reader = new StreamReader(response.GetResponseStream()))
-                            {
-                                result = reader.ReadToEnd();
-                                dto = JsonConvert.DeserializeObject<ZipCodeClass>(result);
-                            }
-                            AppLog.Error("TelreVoClass"
-                                    , "StartReceiveZipCodeList"
-                                    , webEx.ToString(), "");
 
-                        }
-                    }
-                }
-                if (dto == null)
-                    dto = new ZipCodeClass();
+            // receive, in the order their data depend on each other
+            Log("ReceiveClientInfo", ReceiveClientInfo(token, url, header, prefix));
+            Log("ReceiveDepartmentInfo", ReceiveDepartmentInfo(token, url, header, prefix));
+            Log("ReceiveDepartmentsList", ReceiveDepartmentsList(limit, token, url, header, prefix));
+            Log("ReceivePosList", ReceivePosList(limit, token, url, header, prefix));
+            Log("ReceivePosModulesList", ReceivePosModulesList(limit, token, url, header, prefix));
+            Log("ReceiveSASettingsList", ReceiveSASettingsList(posId, token, url, header, prefix));
+            Log("ReceivePaymentTypesList", ReceivePaymentTypesList(limit, token, url, header, prefix));
+            Log("ReceiveSupportContactDetailsList", ReceiveSupportContactDetailsList(limit, token, url, header, prefix));
+            Log("ReceiveZipCodeList", ReceiveZipCodeList(limit, token, url, header, prefix));
+            Log("ReceiveCustomersList", ReceiveCustomersList(limit, token, url, header, prefix));
+            Log("ReceivePermissionsList", ReceivePermissionsList(limit, token, url, header, prefix));
+            Log("ReceiveUserGroupsList", ReceiveUserGroupsList(limit, token, url, header, prefix));
+            Log("ReceiveUserGroupPermissionsList", ReceiveUserGroupPermissionsList(limit, token, url, header, prefix, _isFullSync: true));
+            Log("ReceiveUsersList", ReceiveUsersList(limit, token, url, header, prefix));
+            Log("ReceiveCategoriesList", ReceiveCategoriesList(limit, token, url, header, prefix));
+            Log("ReceiveVariantGroupsList", ReceiveVariantGroupsList(limit, token, url, header, prefix));
+            Log("ReceiveVariantGroupValuesList", ReceiveVariantGroupValuesList(limit, token, url, header, prefix));
+            Log("ReceiveVatRateList", ReceiveVatRateList(limit, token, url, header, prefix));
+            Log("ReceiveSuppliersList", ReceiveSuppliersList(limit, token, url, header, prefix));
+            Log("ReceiveSupplierContactPersonsList", ReceiveSupplierContactPersonsList(limit, token, url, header, prefix));
+            Log("ReceiveBrandsList", ReceiveBrandsList(limit, token, url, header, prefix));
+            Log("ReceiveProductUnitList", ReceiveProductUnitList(limit, token, url, header, prefix));
+            Log("ReceiveProductsList", ReceiveProductsList(limit, token, url, header, prefix, posId));
+            Log("ReceiveAllProductStockList", ReceiveAllProductStockList(limit, token, url, header, prefix));
+            Log("ReceiveCampaignDiscountList", ReceiveCampaignDiscountList(limit, token, url, header, prefix));
+            Log("ReceiveTileGroupList", ReceiveTileGroupList(limit, token, url, header, prefix, false, true));
+            Log("ReceiveRoomList", ReceiveRoomList(limit, token, url, header, prefix, false, true));
+            Log("ReceiveFoldersList", ReceiveFoldersList(limit, token, url, header, prefix, false, true));
+            Log("ReceiveTilesList", ReceiveTilesList(limit, token, url, header, prefix, false, true));
+            Log("ReceiveTileProductsList", ReceiveTileProductsList(limit, token, url, header, prefix, false, true));
+            Log("ReceiveTablesList", ReceiveTablesList(limit, token, url, header, prefix, false, true));
+            Log("ReceiveParkedOrdersList", ReceiveParkedOrdersList(posId, limit, token, url, header, prefix));
 
-                return dto;
-            }
+            // send the pending local records
+            Log("SendCustomer", SendCustomer(limit, max, hours, token, url, header, prefix));
+            Log("SendOrder", SendOrder(posId, limit, max, hours, token, url, header, prefix));
+            Log("SendReceiptCopyCount", SendReceiptCopyCount(posId, max, hours, token, url, header, prefix));
+            Log("SendParkedOrder", SendParkedOrder(posId, limit, max, hours, token, url, header, prefix));
+            Log("SendWaste", SendWaste(limit, max, hours, token, url, header, prefix));
+            Log("SendLoginHistory", SendLoginHistory(posId, max, hours, token, url, header, prefix));
+            Log("SendPosSettings", SendPosSettings(posId, max, hours, token, url, header, prefix));
+            Log("SendCashSettlement", SendCashSettlement(posId, limit, max, hours, token, url, header, prefix));
+            foreach (var dayResponse in SendClientAppLogFile(posId, DateTime.Now, new PosClientDetailVM(), token, url, header, prefix))
+                Log("SendClientAppLogFile " + dayResponse.Key.ToString("yyyy-MM-dd"), dayResponse.Value);
+            Log("SendClientAppLog", SendClientAppLog(posId, DateTime.Now, new PosClientDetailVM(), token, url, header, prefix));
         }
 
-        #endregion StartReceiveZipCodeList
-        /* END => ZIPCODE SYNC */
+        #endregion
 
-        /* BEGIN => PERMISSIONS SYNC */
-        #region Receive Permissions list
-        public MethodResponse ReceivePermissionsList(int _limit
-                                                    , string _accessToken
-                                                    , string _mainUrl
-                                                    , string _headerName
-                                                    , string _headerValuePrefix
-                                                    , bool _isFullSync = false)
+        #region Receive Client Info
+
+        public MethodResponse ReceiveClientInfo(string _accessToken, string _mainUrl, string _headerName, string _headerValuePrefix, Boolean _isFullSync = false)
         {
-            MethodResponse methodResponse = new MethodResponse();
-            int offset;
-            bool isExceptionAppear = false;
-            string errMsg = string.Empty;
-            bool isFirstTime = true;
+            MethodResponse response = new MethodResponse();
 
-            DateTime lastSyncDate, dateTimeBeforeQryExec = CoreHelper.DefaultDateTime;
+            Int32 offset;
+            Boolean isError = false;
+            String errorMessage = String.Empty;
 
             try
             {
+                ClientDetailDAO dao = new ClientDetailDAO();
 
-                PermissionsDAO daoPermission = new PermissionsDAO();
-                #region Fetch rows from PT DB
                 offset = 0;
+
+                DateTime lastSyncDate;
                 if (_isFullSync)
                     lastSyncDate = CoreHelper.DefaultDateTime;
                 else
-                    lastSyncDate = daoPermission.GetPermissionsLastSyncDate();
+                    lastSyncDate = dao.GetClientInfoLastSyncDate();
 
-                while (true)
+                ClientDetailClass mainResponse = StartReceiveClientInfo(lastSyncDate, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
+
+                if (mainResponse == null)
                 {
+                    response.Status = false;
+                    return response;
+                }
+                else if (mainResponse.isUnauthorized)
+                {
+                    response.IsUnauthorized = true;
+                    return response;
+                }
+                else if (!mainResponse.status)
+                {
+                    AppLog.Error(CoreHelper.ExceptionAtClass, CoreHelper.ExceptionAtMethodReceiveClientInfo, "Error in getting Client details : " +
+                                  "\terror code - " + mainResponse.code + " || error - " + mainResponse.message, "");
 
-                    PermissionClass dto = StartReceivePermissionsList(lastSyncDate, offset, _limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
-                    if (dto == null)
+                    response.Status = false;
+                    response.Code = mainResponse.code;
+                    response.Message = mainResponse.message;
+                    return response;
+                }
+                else
+                {
+                    ClientDetailDTO entity = mainResponse.client_info;
+
+                    if (entity != null)
                     {
-                        methodResponse.Status = false;
-                        return methodResponse;
-                    }
-                    else if (dto.isUnauthorized)
-                    {
-                        methodResponse.IsUnauthorized = true;
-                        return methodResponse;
+                        if (entity.updatedStatus)
+                            response.updatedStatus = true;
+
+                        isError = dao.SaveClientInfo(entity);
+
+                        offset = offset + _limit;
+
+                        if (!isError)
+                        {
+                            dao.UpdateSyncDateTime(Convert.ToDateTime(DateTime.Now));
+                        }
                     }
                     else
                     {
-                        if (!dto.status)
-                        {
-                            AppLog.Error("TelreVoClass"
-                                    , "ReceivePermissionsList"
-                                    , "Error in getting Permissions : " +
-                                        "\terror code - " + dto.code + " || error - " + dto.message
-                                    , "");
+                        dao.UpdateSyncDateTime(Convert.ToDateTime(DateTime.Now));
 
-                            methodResponse.Status = false;
-                            methodResponse.Code = dto.code;
-                            methodResponse.Message = dto.message;
-                            return methodResponse;
-                        }
-                        else
-                        {
-
-                            IList<PermissionsDTO> lstPermission = dto.pos_permissions;
-
-                            // get date_time_before_qry_exec only for first request. Skip from next request
-                            if (isFirstTime)
-                            {
-                                dateTimeBeforeQryExec = dto.dateTimeBeforeQryExec;
-                                isFirstTime = false;
-                            }
-
-                            if (lstPermission != null && lstPermission.Count > 0)
-                            {
-                                isExceptionAppear = daoPermission.SavePermissions(lstPermission);
-                                offset += _limit;
-
-                                if (lstPermission.Count < _limit)
-                                {
-                                    if (!isExceptionAppear)
-                                    {
-                                        daoPermission.UpdateSyncDateTime(dateTimeBeforeQryExec);
-                                    }
-                                    break;
-                                }
-
-                                else
-                                {
-                                    if (isExceptionAppear)
-                                    {
-                                        break;
-                                    }
-                                }
-
-                            }
-                            else
-                            {
-                                daoPermission.UpdateSyncDateTime(dateTimeBeforeQryExec);
-
-                                if (dto.total_count == 0)
-                                {
-                                    methodResponse.Status = false;
-                                    methodResponse.IsEmptyDataFound = true;
-                                    return methodResponse;
-                                }
-                                break;
-                            }
-
-                        }
+                        response.Status = false;
+                        response.IsEmptyDataFound = true;
+                        return response;
                     }
                 }
-                #endregion Fetch rows from PT DB
             }
-            catch (Exception ex)
+            catch (Exception exception)
             {
-                isExceptionAppear = true;
-                AppLog.Error("TelreVoClass"
-                    , "ReceivePermissionsList"
-                    , ex.ToString(), "");
+                isError = true;
+
+                AppLog.Error(CoreHelper.ExceptionAtClass, CoreHelper.ExceptionAtMethodReceiveClientInfo, exception.ToString(), "");
             }
 
-            if (!isExceptionAppear)
-                methodResponse.Status = true;
+            if (!isError)
+                response.Status = true;
             else
-                methodResponse.Status = false;
+                response.Status = false;
 
-            return methodResponse;
+            return response;
         }
-        #endregion Receive Permissions list
-        #region StartReceivePermissionsList
 
-        private PermissionClass StartReceivePermissionsList(DateTime lastSyncDate, int offset, int limit
-                                                , string accessToken
-                                                , string mainUrl
-                                                , string headerName
-                                                , string headerValuePrefix)
+        private ClientDetailClass StartReceiveClientInfo(DateTime lastSyncDate, string accessToken, String mainUrl, String headerName, String headerValuePrefix)
         {
             AllowSsl();
 
-            PermissionClass dto = null;
+            String output = "api/v1/client/info?_format=json&fromDate=" +
+                         lastSyncDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture).Trim();
 
-            string url = "api/v1/pospermission/list?_format=json&fromDate=" + lastSyncDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture).Trim()
-                        + "&offset=" + offset.ToString().Trim()
-                        + "&limit=" + limit.ToString().Trim();
+            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(mainUrl + output);
 
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(mainUrl + url);
-            request.Method = "GET";
+            webRequest.Method = "GET";
 
-            HttpWebResponse response;
-            StreamReader reader;
-            string result;
+            ClientDetailClass myDeserializedClass = null;
+
             try
             {
-                request.Headers.Add(headerName, headerValuePrefix + " " + accessToken.Trim());
+                webRequest.Headers.Add(headerName, headerValuePrefix + " " + accessToken.Trim());
 
-                response = (HttpWebResponse)request.GetResponse();
-                using (reader = new StreamReader(response.GetResponseStream()))
+                HttpWebResponse webResponse = (HttpWebResponse)webRequest.GetResponse();
+                using (StreamReader responseStream = new StreamReader(webResponse.GetResponseStream()))
                 {
-                    result = reader.ReadToEnd();
-                    dto = JsonConvert.DeserializeObject<PermissionClass>(result);
+                    String responseString = responseStream.ReadToEnd();
+                    myDeserializedClass = JsonConvert.DeserializeObject<ClientDetailClass>(responseString);
                 }
 
-                return dto;
+                return myDeserializedClass;
             }
-            catch (WebException webEx)
+            catch (WebException webException)
             {
-                using (WebResponse errResponse = webEx.Response)
+                using (WebResponse errorResponse = webException.Response)
                 {
-                    response = (HttpWebResponse)errResponse;
-                    if (response != null)
+                    HttpWebResponse httpResponse = (HttpWebResponse)errorResponse;
+
+                    if (httpResponse != null)
                     {
-                        if (response.StatusCode == HttpStatusCode.Unauthorized)
+                        if (httpResponse.StatusCode == HttpStatusCode.Unauthorized)
                         {
-                            dto = new PermissionClass();
-                            dto.isUnauthorized = true;
+                            myDeserializedClass = new ClientDetailClass()
+                            {
+                                isUnauthorized = true
+                            };
                         }
                         else
                         {
-                            using (reader = new StreamReader(response.GetResponseStream()))
+                            using (StreamReader errorResponseStream = new StreamReader(httpResponse.GetResponseStream()))
                             {
-                                result = reader.ReadToEnd();
-                                dto = JsonConvert.DeserializeObject<PermissionClass>(result);
+                                String responseString = errorResponseStream.ReadToEnd();
+                                myDeserializedClass = JsonConvert.DeserializeObject<ClientDetailClass>(responseString);
                             }
-                            AppLog.Error("TelreVoClass"
-                                    , "StartReceivePermissionsList"
-                                    , webEx.ToString(), "");
 
+                            AppLog.Error(CoreHelper.ExceptionAtClass, CoreHelper.ExceptionAtMethodStartReceiveClientInfo, webException.ToString(), "");
                         }
                     }
                 }
-                if (dto == null)
-                    dto = new PermissionClass();
 
-                return dto;
+                if (myDeserializedClass == null)
+                    myDeserializedClass = new ClientDetailClass();
+
+                return myDeserializedClass;
             }
         }
 
-        #endregion StartReceivePermissionsList
-        /* END => PERMISSIONS SYNC */
+        #endregion
 
-        /* BEGIN => USER GROUP SYNC */
-        #region Receive User Groups list
-        public MethodResponse ReceiveUserGroupsList(int _limit
-                                                    , string _accessToken
-                                                    , string _mainUrl
-                                                    , string _headerName
-                                                    , string _headerValuePrefix
-                                                    , bool _isFullSync = false)
+        #region Receive Department Info
+
+        public MethodResponse ReceiveDepartmentInfo(string _accessToken, string _mainUrl, string _headerName, string _headerValuePrefix, Boolean _isFullSync = false)
         {
-            MethodResponse methodResponse = new MethodResponse();
-            int offset;
-            bool isExceptionAppear = false;
-            string errMsg = string.Empty;
-            bool isFirstTime = true;
+            MethodResponse response = new MethodResponse();
 
-            DateTime lastSyncDate, dateTimeBeforeQryExec = CoreHelper.DefaultDateTime;
+            Int32 offset;
+            Boolean isError = false;
+            String errorMessage = String.Empty;
 
             try
             {
+                DepartmentDAO dao = new DepartmentDAO();
 
-                UserGroupDAO daoUserGroup = new UserGroupDAO();
-                #region Fetch rows from PT DB
                 offset = 0;
+
+                DateTime lastSyncDate;
                 if (_isFullSync)
                     lastSyncDate = CoreHelper.DefaultDateTime;
                 else
-                    lastSyncDate = daoUserGroup.GetUserGroupLastSyncDate();
+                    lastSyncDate = dao.GetDepartmentLastSyncDate();
 
-                while (true)
+                DepartmentClass mainResponse = StartReceiveDepartmentInfo(lastSyncDate, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
+
+                if (mainResponse == null)
                 {
+                    response.Status = false;
+                    return response;
+                }
+                else if (mainResponse.isUnauthorized)
+                {
+                    response.IsUnauthorized = true;
+                    return response;
+                }
+                else if (!mainResponse.status)
+                {
+                    AppLog.Error(CoreHelper.ExceptionAtClass, CoreHelper.ExceptionAtMethodReceiveDepartmentInfo, "Error in getting Department details : " +
+                                  "\terror code - " + mainResponse.code + " || error - " + mainResponse.message, "");
 
-                    UserGroupClass dto = StartReceiveUserGroupsList(lastSyncDate, offset, _limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
-                    if (dto == null)
+                    response.Status = false;
+                    response.Code = mainResponse.code;
+                    response.Message = mainResponse.message;
+                    return response;
+                }
+                else
+                {
+                    DepartmentDTO entity = mainResponse.department_info;
+
+                    if (entity != null)
                     {
-                        methodResponse.Status = false;
-                        return methodResponse;
-                    }
-                    else if (dto.isUnauthorized)
-                    {
-                        methodResponse.IsUnauthorized = true;
-                        return methodResponse;
+                        if (entity.updatedStatus)
+                            response.updatedStatus = true;
+
+                        isError = dao.SaveDepartmentInfo(entity);
+
+                        offset = offset + _limit;
                     }
                     else
                     {
-                        if (!dto.status)
+                        if (mainResponse.total_count == 0)
                         {
-                            AppLog.Error("TelreVoClass"
-                                    , "ReceiveUserGroupsList"
-                                    , "Error in getting User groups : " +
-                                        "\terror code - " + dto.code + " || error - " + dto.message
-                                    , "");
-
-                            methodResponse.Status = false;
-                            methodResponse.Code = dto.code;
-                            methodResponse.Message = dto.message;
-                            return methodResponse;
-                        }
-                        else
-                        {
-
-                            IList<UserGroupDTO> lstUserGroupDTO = dto.pos_user_groups;
-
-                            // get date_time_before_qry_exec only for first request. Skip from next request
-                            if (isFirstTime)
-                            {
-                                dateTimeBeforeQryExec = dto.dateTimeBeforeQryExec;
-                                isFirstTime = false;
-                            }
-
-                            if (lstUserGroupDTO != null && lstUserGroupDTO.Count > 0)
-                            {
-                                daoUserGroup.SaveUserGroups(lstUserGroupDTO);
-                                offset += _limit;
-
-                                if (lstUserGroupDTO.Count < _limit)
-                                {
-                                    if (!isExceptionAppear)
-                                    {
-                                        daoUserGroup.UpdateSyncDateTime(dateTimeBeforeQryExec);
-                                    }
-                                    break;
-                                }
-
-                                else
-                                {
-                                    if (isExceptionAppear)
-                                    {
-                                        break;
-                                    }
-                                }
-
-                            }
-                            else
-                            {
-                                daoUserGroup.UpdateSyncDateTime(dateTimeBeforeQryExec);
-
-                                if (dto.total_count == 0)
-                                {
-                                    methodResponse.Status = false;
-                                    methodResponse.IsEmptyDataFound = true;
-                                    return methodResponse;
-                                }
-                                break;
-                            }
-
+                            response.Status = false;
+                            response.IsEmptyDataFound = true;
+                            return response;
                         }
                     }
                 }
-                #endregion Fetch rows from PT DB
             }
-            catch (Exception ex)
+            catch (Exception exception)
             {
-                isExceptionAppear = true;
-                AppLog.Error("TelreVoClass"
-                    , "ReceiveUserGroupsList"
-                    , ex.ToString(), "");
+                isError = true;
+
+                AppLog.Error(CoreHelper.ExceptionAtClass, CoreHelper.ExceptionAtMethodReceiveDepartmentInfo, exception.ToString(), "");
             }
 
-            if (!isExceptionAppear)
-                methodResponse.Status = true;
+            if (!isError)
+                response.Status = true;
             else
-                methodResponse.Status = false;
+                response.Status = false;
 
-            return methodResponse;
+            return response;
         }
-        #endregion Receive User Groups list
-        #region StartReceiveUserGroupsList
 
-        private UserGroupClass StartReceiveUserGroupsList(DateTime lastSyncDate, int offset, int limit
-                                                , string accessToken
-                                                , string mainUrl
-                                                , string headerName
-                                                , string headerValuePrefix)
+        private DepartmentClass StartReceiveDepartmentInfo(DateTime lastSyncDate, string accessToken, String mainUrl, String headerName, String headerValuePrefix)
         {
             AllowSsl();
 
-            UserGroupClass dto = null;
+            String output = "api/v1/department/info?_format=json&fromDate=" +
+                         lastSyncDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture).Trim();
 
-            string url = "api/v1/posusergroup/list?_format=json&fromDate=" + lastSyncDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture).Trim()
-                        + "&offset=" + offset.ToString().Trim()
-                        + "&limit=" + limit.ToString().Trim();
+            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(mainUrl + output);
 
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(mainUrl + url);
-            request.Method = "GET";
+            webRequest.Method = "GET";
 
-            HttpWebResponse response;
-            StreamReader reader;
-            string result;
+            DepartmentClass myDeserializedClass = null;
+
             try
             {
-                request.Headers.Add(headerName, headerValuePrefix + " " + accessToken.Trim());
+                webRequest.Headers.Add(headerName, headerValuePrefix + " " + accessToken.Trim());
 
-                response = (HttpWebResponse)request.GetResponse();
-                using (reader = new StreamReader(response.GetResponseStream()))
+                HttpWebResponse webResponse = (HttpWebResponse)webRequest.GetResponse();
+                using (StreamReader responseStream = new StreamReader(webResponse.GetResponseStream()))
                 {
-                    result = reader.ReadToEnd();
-                    dto = JsonConvert.DeserializeObject<UserGroupClass>(result);
+                    String responseString = responseStream.ReadToEnd();
+                    myDeserializedClass = JsonConvert.DeserializeObject<DepartmentClass>(responseString);
                 }
 
-                return dto;
+                return myDeserializedClass;
             }
-            catch (WebException webEx)
+            catch (WebException webException)
             {
-                using (WebResponse errResponse = webEx.Response)
+                using (WebResponse errorResponse = webException.Response)
                 {
-                    response = (HttpWebResponse)errResponse;
-                    if (response != null)
+                    HttpWebResponse httpResponse = (HttpWebResponse)errorResponse;
+
+                    if (httpResponse != null)
                     {
-                        if (response.StatusCode == HttpStatusCode.Unauthorized)
+                        if (httpResponse.StatusCode == HttpStatusCode.Unauthorized)
                         {
-                            dto = new UserGroupClass();
-                            dto.isUnauthorized = true;
+                            myDeserializedClass = new DepartmentClass()
+                            {
+                                isUnauthorized = true
+                            };
                         }
                         else
                         {
-                            using (reader = new StreamReader(response.GetResponseStream()))
+                            using (StreamReader errorResponseStream = new StreamReader(httpResponse.GetResponseStream()))
                             {
-                                result = reader.ReadToEnd();
-                                dto = JsonConvert.DeserializeObject<UserGroupClass>(result);
+                                String responseString = errorResponseStream.ReadToEnd();
+                                myDeserializedClass = JsonConvert.DeserializeObject<DepartmentClass>(responseString);
                             }
-                            AppLog.Error("TelreVoClass"
-                                    , "StartReceiveUserGroupsList"
-                                    , webEx.ToString(), "");
 
+                            AppLog.Error(CoreHelper.ExceptionAtClass, CoreHelper.ExceptionAtMethodStartReceiveDepartmentInfo, webException.ToString(), "");
                         }
                     }
                 }
-                if (dto == null)
-                    dto = new UserGroupClass();
 
-                return dto;
+                if (myDeserializedClass == null)
+                    myDeserializedClass = new DepartmentClass();
+
+                return myDeserializedClass;
             }
         }
 
-        #endregion StartReceiveUserGroupsList
-        /* END => USER GROUP SYNC */
+        #endregion
 
-        /* BEGIN => USER GROUP PERMISSION SYNC */
-        #region Receive User Group Permissions list
-        public MethodResponse ReceiveUserGroupPermissionsList(int _limit
-                                                    , string _accessToken
-                                                    , string _mainUrl
-                                                    , string _headerName
-                                                    , string _headerValuePrefix
-                                                    , bool _isFullSync = false)
+        #region Receive Pos List
+
+        public MethodResponse ReceivePosList(int _limit, string _accessToken, string _mainUrl, string _headerName, string _headerValuePrefix, Boolean _isFullSync = false)
         {
-            MethodResponse methodResponse = new MethodResponse();
-            int offset;
-            bool isExceptionAppear = false;
-            string errMsg = string.Empty;
-            bool isFirstTime = true;
+            MethodResponse response = new MethodResponse();
 
-            DateTime lastSyncDate, dateTimeBeforeQryExec = CoreHelper.DefaultDateTime;
+            Int32 offset;
+            Boolean isError = false;
+            String errorMessage = String.Empty;
+
+            Boolean isSyncTimeRead = true;
+            DateTime lastSyncDate;
+            DateTime currentSyncTime = CoreHelper.DefaultDateTime;
 
             try
             {
+                PosDetailDAO dao = new PosDetailDAO();
 
-                UserGroupPermissionDAO daoUserGroupPermission = new UserGroupPermissionDAO();
-                #region Fetch rows from PT DB
                 offset = 0;
+
                 if (_isFullSync)
                     lastSyncDate = CoreHelper.DefaultDateTime;
                 else
-                    lastSyncDate = daoUserGroupPermission.GetUserGroupPermissionLastSyncDate();
+                    lastSyncDate = dao.GetPosDetailLastSyncDate();
 
                 while (true)
                 {
+                    PosDetailClass mainResponse = StartReceivePosList(lastSyncDate, offset, _limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
 
-                    UserGroupPermissionClass dto = StartReceiveUserGroupPermissionsList(lastSyncDate, offset, _limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
-                    if (dto == null)
+                    if (mainResponse == null)
                     {
-                        methodResponse.Status = false;
-                        return methodResponse;
+                        response.Status = false;
+                        return response;
                     }
-                    else if (dto.isUnauthorized)
+                    else if (mainResponse.isUnauthorized)
                     {
-                        methodResponse.IsUnauthorized = true;
-                        return methodResponse;
+                        response.IsUnauthorized = true;
+                        return response;
+                    }
+                    else if (!mainResponse.status)
+                    {
+                        AppLog.Error(CoreHelper.ExceptionAtClass, CoreHelper.ExceptionAtMethodReceivePosList, "Error in getting POS details : " +
+                                      "\terror code - " + mainResponse.code + " || error - " + mainResponse.message, "");
+
+                        response.Status = false;
+                        response.Code = mainResponse.code;
+                        response.Message = mainResponse.message;
+                        return response;
                     }
                     else
                     {
-                        if (!dto.status)
-                        {
-                            AppLog.Error("TelreVoClass"
-                                    , "ReceiveUserGroupPermissionsList"
-                                    , "Error in getting User groups : " +
-                                        "\terror code - " + dto.code + " || error - " + dto.message
-                                    , "");
+                        IList<PosDetailDTO> entities = mainResponse.pos_details;
 
-                            methodResponse.Status = false;
-                            methodResponse.Code = dto.code;
-                            methodResponse.Message = dto.message;
-                            return methodResponse;
+                        if (isSyncTimeRead)
+                        {
+                            currentSyncTime = mainResponse.dateTimeBeforeQryExec;
+                            isSyncTimeRead = false;
                         }
-                        else
+
+                        if (entities != null && entities.Count > 0)
                         {
+                            isError = dao.SavePosDetails(entities);
 
-                            IList<UserGroupPermissionDTO> lstUserGrpPermission = dto.pos_user_group_permission;
+                            offset = offset + _limit;
 
-                            // get date_time_before_qry_exec only for first request. Skip from next request
-                            if (isFirstTime)
+                            if (entities.Count < _limit)
                             {
-                                dateTimeBeforeQryExec = dto.dateTimeBeforeQryExec;
-                                isFirstTime = false;
-                            }
-
-                            if (lstUserGrpPermission != null && lstUserGrpPermission.Count > 0)
-                            {
-                                isExceptionAppear = daoUserGroupPermission.SaveUserGroupPermissions(lstUserGrpPermission);
-                                offset += _limit;
-
-                                if (lstUserGrpPermission.Count < _limit)
+                                if (!isError)
                                 {
-                                    if (!isExceptionAppear)
-                                    {
-                                        daoUserGroupPermission.UpdateSyncDateTime(dateTimeBeforeQryExec);
-                                    }
-                                    break;
-                                }
-
-                                else
-                                {
-                                    if (isExceptionAppear)
-                                    {
-                                        break;
-                                    }
-                                }
-
-                            }
-                            else
-                            {
-                                daoUserGroupPermission.UpdateSyncDateTime(dateTimeBeforeQryExec);
-
-                                if (dto.total_count == 0)
-                                {
-                                    methodResponse.Status = false;
-                                    methodResponse.IsEmptyDataFound = true;
-                                    return methodResponse;
+                                    dao.UpdateSyncDateTime(currentSyncTime);
                                 }
                                 break;
                             }
-
+                            else
+                            {
+                                if (isError)
+                                    break;
+                            }
+                        }
+                        else
+                        {
+                            dao.UpdateSyncDateTime(currentSyncTime);
+                            if (mainResponse.total_count == 0)
+                            {
+                                response.Status = false;
+                                response.IsEmptyDataFound = true;
+                                return response;
+                            }
+                            break;
                         }
                     }
                 }
-                #endregion Fetch rows from PT DB
             }
-            catch (Exception ex)
+            catch (Exception exception)
             {
-                isExceptionAppear = true;
-                AppLog.Error("TelreVoClass"
-                    , "ReceiveUserGroupPermissionsList"
-                    , ex.ToString(), "");
+                isError = true;
+
+                AppLog.Error(CoreHelper.ExceptionAtClass, CoreHelper.ExceptionAtMethodReceivePosList, exception.ToString(), "");
             }
 
-            if (!isExceptionAppear)
-                methodResponse.Status = true;
+            if (!isError)
+                response.Status = true;
             else
-                methodResponse.Status = false;
+                response.Status = false;
 
-            return methodResponse;
+            return response;
         }
-        #endregion Receive User Group Permissions list
-        #region StartReceiveUserGroupPermissionsList
 
-        private UserGroupPermissionClass StartReceiveUserGroupPermissionsList(DateTime lastSyncDate, int offset, int limit
-                                                , string accessToken
-                                                , string mainUrl
-                                                , string headerName
-                                                , string headerValuePrefix)
+        private PosDetailClass StartReceivePosList(DateTime lastSyncDate, int offset, int limit, string accessToken, String mainUrl, String headerName, String headerValuePrefix)
         {
             AllowSsl();
 
-            UserGroupPermissionClass dto = null;
+            String output = "api/v1/pos/list?_format=json&fromDate=" +
+                         lastSyncDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture).Trim() +
+                         "&offset=" + offset.ToString().Trim() + "&limit=" + limit.ToString().Trim();
 
-            string url = "api/v1/posusergrouppermission/list?_format=json&fromDate=" + lastSyncDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture).Trim()
-                        + "&offset=" + offset.ToString().Trim()
-                        + "&limit=" + limit.ToString().Trim();
+            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(mainUrl + output);
 
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(mainUrl + url);
-            request.Method = "GET";
+            webRequest.Method = "GET";
 
-            HttpWebResponse response;
-            StreamReader reader;
-            string result;
+            PosDetailClass myDeserializedClass = null;
+
             try
             {
-                request.Headers.Add(headerName, headerValuePrefix + " " + accessToken.Trim());
+                webRequest.Headers.Add(headerName, headerValuePrefix + " " + accessToken.Trim());
 
-                response = (HttpWebResponse)request.GetResponse();
-                using (reader = new StreamReader(response.GetResponseStream()))
+                HttpWebResponse webResponse = (HttpWebResponse)webRequest.GetResponse();
+                using (StreamReader responseStream = new StreamReader(webResponse.GetResponseStream()))
                 {
-                    result = reader.ReadToEnd();
-                    dto = JsonConvert.DeserializeObject<UserGroupPermissionClass>(result);
+                    String responseString = responseStream.ReadToEnd();
+                    myDeserializedClass = JsonConvert.DeserializeObject<PosDetailClass>(responseString);
                 }
 
-                return dto;
+                return myDeserializedClass;
             }
-            catch (WebException webEx)
+            catch (WebException webException)
             {
-                using (WebResponse errResponse = webEx.Response)
+                using (WebResponse errorResponse = webException.Response)
                 {
-                    response = (HttpWebResponse)errResponse;
-                    if (response != null)
+                    HttpWebResponse httpResponse = (HttpWebResponse)errorResponse;
+
+                    if (httpResponse != null)
                     {
-                        if (response.StatusCode == HttpStatusCode.Unauthorized)
+                        if (httpResponse.StatusCode == HttpStatusCode.Unauthorized)
                         {
-                            dto = new UserGroupPermissionClass();
-                            dto.isUnauthorized = true;
+                            myDeserializedClass = new PosDetailClass()
+                            {
+                                isUnauthorized = true
+                            };
                         }
                         else
                         {
-                            using (reader = new StreamReader(response.GetResponseStream()))
+                            using (StreamReader errorResponseStream = new StreamReader(httpResponse.GetResponseStream()))
                             {
-                                result = reader.ReadToEnd();
-                                dto = JsonConvert.DeserializeObject<UserGroupPermissionClass>(result);
+                                String responseString = errorResponseStream.ReadToEnd();
+                                myDeserializedClass = JsonConvert.DeserializeObject<PosDetailClass>(responseString);
                             }
-                            AppLog.Error("TelreVoClass"
-                                    , "StartReceiveUserGroupPermissionsList"
-                                    , webEx.ToString(), "");
 
+                            AppLog.Error(CoreHelper.ExceptionAtClass, CoreHelper.ExceptionAtMethodStartReceivePosList, webException.ToString(), "");
                         }
                     }
                 }
-                if (dto == null)
-                    dto = new UserGroupPermissionClass();
 
-                return dto;
+                if (myDeserializedClass == null)
+                    myDeserializedClass = new PosDetailClass();
+
+                return myDeserializedClass;
             }
         }
 
-        #endregion StartReceiveUserGroupPermissionsList
-        /* END => USER GROUP PERMISSION SYNC */
+        #endregion
 
-        /* BEGIN => USER SYNC */
-        #region Receive Users list
-        public MethodResponse ReceiveUsersList(int _limit
-                                                    , string _accessToken
-                                                    , string _mainUrl
-                                                    , string _headerName
-                                                    , string _headerValuePrefix
-                                                    , bool _isFullSync = false)
+        #region Receive Payment Types List
+
+        public MethodResponse ReceivePaymentTypesList(int _limit, string _accessToken, string _mainUrl, string _headerName, string _headerValuePrefix, Boolean _isFullSync = false)
         {
-            MethodResponse methodResponse = new MethodResponse();
-            int offset;
-            bool isExceptionAppear = false;
-            string errMsg = string.Empty;
-            bool isFirstTime = true;
+            MethodResponse response = new MethodResponse();
 
-            DateTime lastSyncDate, dateTimeBeforeQryExec = CoreHelper.DefaultDateTime;
+            Int32 offset;
+            Boolean isError = false;
+            String errorMessage = String.Empty;
+
+            Boolean isSyncTimeRead = true;
+            DateTime lastSyncDate;
+            DateTime currentSyncTime = CoreHelper.DefaultDateTime;
 
             try
             {
+                PaymentTypeDAO dao = new PaymentTypeDAO();
 
-                UserDAO daoUser = new UserDAO();
-                #region Fetch rows from PT DB
                 offset = 0;
+
                 if (_isFullSync)
                     lastSyncDate = CoreHelper.DefaultDateTime;
                 else
-                    lastSyncDate = daoUser.GetUserLastSyncDate();
+                    lastSyncDate = dao.GetPaymentTypeLastSyncDate();
 
                 while (true)
                 {
+                    PaymentTypeClass mainResponse = StartReceivePaymentTypesList(lastSyncDate, offset, _limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
 
-                    UserClass dto = StartReceiveUsersList(lastSyncDate, offset, _limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
-                    if (dto == null)
+                    if (mainResponse == null)
                     {
-                        methodResponse.Status = false;
-                        return methodResponse;
+                        response.Status = false;
+                        return response;
                     }
-                    else if (dto.isUnauthorized)
+                    else if (mainResponse.isUnauthorized)
                     {
-                        methodResponse.IsUnauthorized = true;
-                        return methodResponse;
+                        response.IsUnauthorized = true;
+                        return response;
+                    }
+                    else if (!mainResponse.status)
+                    {
+                        AppLog.Error(CoreHelper.ExceptionAtClass, CoreHelper.ExceptionAtMethodReceivePaymentTypesList, "Error in getting Payment types : " +
+                                      "\terror code - " + mainResponse.code + " || error - " + mainResponse.message, "");
+
+                        response.Status = false;
+                        response.Code = mainResponse.code;
+                        response.Message = mainResponse.message;
+                        return response;
                     }
                     else
                     {
-                        if (!dto.status)
-                        {
-                            AppLog.Error("TelreVoClass"
-                                    , "ReceiveUsersList"
-                                    , "Error in getting Users : " +
-                                        "\terror code - " + dto.code + " || error - " + dto.message
-                                    , "");
+                        IList<PaymentTypeDTO> entities = mainResponse.payment_types;
 
-                            methodResponse.Status = false;
-                            methodResponse.Code = dto.code;
-                            methodResponse.Message = dto.message;
-                            return methodResponse;
+                        if (isSyncTimeRead)
+                        {
+                            currentSyncTime = mainResponse.dateTimeBeforeQryExec;
+                            isSyncTimeRead = false;
                         }
-                        else
+
+                        if (entities != null && entities.Count > 0)
                         {
+                            //save entities to the database
+                            isError = dao.SavePaymentTypes(entities);
 
-                            IList<UserDTO> lstUser = dto.pos_users;
+                            offset = offset + _limit;
 
-                            // get date_time_before_qry_exec only for first request. Skip from next request
-                            if (isFirstTime)
+                            if (entities.Count < _limit)
                             {
-                                dateTimeBeforeQryExec = dto.dateTimeBeforeQryExec;
-                                isFirstTime = false;
-                            }
-
-                            if (lstUser != null && lstUser.Count > 0)
-                            {
-                                isExceptionAppear = daoUser.SaveUsers(lstUser);
-                                offset += _limit;
-
-                                if (lstUser.Count < _limit)
+                                //update last sync date of entity
+                                if (!isError)
                                 {
-                                    if (!isExceptionAppear)
-                                    {
-                                        daoUser.UpdateSyncDateTime(dateTimeBeforeQryExec);
-                                    }
-                                    break;
-                                }
-
-                                else
-                                {
-                                    if (isExceptionAppear)
-                                    {
-                                        break;
-                                    }
-                                }
-
-                            }
-                            else
-                            {
-                                daoUser.UpdateSyncDateTime(dateTimeBeforeQryExec);
-
-                                if (dto.total_count == 0)
-                                {
-                                    methodResponse.Status = false;
-                                    methodResponse.IsEmptyDataFound = true;
-                                    return methodResponse;
+                                    dao.UpdateSyncDateTime(currentSyncTime);
                                 }
                                 break;
                             }
+                            else
+                            {
+                                if (isError)
+                                    break;
+                            }
+                        }
+                        else
+                        {
+                            dao.UpdateSyncDateTime(currentSyncTime);
 
+                            if (mainResponse.total_count == 0)
+                            {
+                                response.Status = false;
+                                response.IsEmptyDataFound = true;
+                                return response;
+                            }
+                            break;
                         }
                     }
                 }
-                #endregion Fetch rows from PT DB
             }
-            catch (Exception ex)
+            catch (Exception exception)
             {
-                isExceptionAppear = true;
-                AppLog.Error("TelreVoClass"
-                    , "ReceiveUsersList"
-                    , ex.ToString(), "");
+                isError = true;
+
+                AppLog.Error(CoreHelper.ExceptionAtClass, CoreHelper.ExceptionAtMethodReceivePaymentTypesList, exception.ToString(), "");
             }
 
-            if (!isExceptionAppear)
-                methodResponse.Status = true;
+            if (!isError)
+                response.Status = true;
             else
-                methodResponse.Status = false;
+                response.Status = false;
 
-            return methodResponse;
+            return response;
         }
-        #endregion Receive Users list
-        #region StartReceiveUsersList
 
-        private UserClass StartReceiveUsersList(DateTime lastSyncDate, int offset, int limit
-                                                , string accessToken
-                                                , string mainUrl
-                                                , string headerName
-                                                , string headerValuePrefix)
+        private PaymentTypeClass StartReceivePaymentTypesList(DateTime lastSyncDate, int offset, int limit, string accessToken, String mainUrl, String headerName, String headerValuePrefix)
         {
             AllowSsl();
 
-            UserClass dto = null;
+            String output = "api/v1/paymenttypes/list?_format=json&fromDate=" +
+                         lastSyncDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture).Trim() +
+                         "&offset=" + offset.ToString().Trim() + "&limit=" + limit.ToString().Trim();
 
-            string url = "api/v1/posuser/list?_format=json&fromDate=" + lastSyncDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture).Trim()
-                        + "&offset=" + offset.ToString().Trim()
-                        + "&limit=" + limit.ToString().Trim();
+            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(mainUrl + output);
 
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(mainUrl + url);
-            request.Method = "GET";
+            webRequest.Method = "GET";
 
-            HttpWebResponse response;
-            StreamReader reader;
-            string result;
+            PaymentTypeClass myDeserializedClass = null;
+
             try
             {
-                request.Headers.Add(headerName, headerValuePrefix + " " + accessToken.Trim());
+                webRequest.Headers.Add(headerName, headerValuePrefix + " " + accessToken.Trim());
 
-                response = (HttpWebResponse)request.GetResponse();
-                using (reader = new StreamReader(response.GetResponseStream()))
+                
+                HttpWebResponse webResponse = (HttpWebResponse)webRequest.GetResponse();
+                using (StreamReader responseStream = new StreamReader(webResponse.GetResponseStream()))
                 {
-                    result = reader.ReadToEnd();
-                    dto = JsonConvert.DeserializeObject<UserClass>(result);
+                    String responseString = responseStream.ReadToEnd();
+                    myDeserializedClass = JsonConvert.DeserializeObject<PaymentTypeClass>(responseString);
                 }
+                
 
-                return dto;
+                return myDeserializedClass;
             }
-            catch (WebException webEx)
+            catch (WebException webException)
             {
-                using (WebResponse errResponse = webEx.Response)
+                using (WebResponse errorResponse = webException.Response)
                 {
-                    response = (HttpWebResponse)errResponse;
-                    if (response != null)
+                    HttpWebResponse httpResponse = (HttpWebResponse)errorResponse;
+
+                    if (httpResponse != null)
                     {
-                        if (response.StatusCode == HttpStatusCode.Unauthorized)
+                        if (httpResponse.StatusCode == HttpStatusCode.Unauthorized)
                         {
-                            dto = new UserClass();
-                            dto.isUnauthorized = true;
+                            myDeserializedClass = new PaymentTypeClass()
+                            {
+                                isUnauthorized = true
+                            };
                         }
                         else
                         {
-                            using (reader = new StreamReader(response.GetResponseStream()))
+                            using (StreamReader errorResponseStream = new StreamReader(httpResponse.GetResponseStream()))
                             {
-                                result = reader.ReadToEnd();
-                                dto = JsonConvert.DeserializeObject<UserClass>(result);
+                                String responseString = errorResponseStream.ReadToEnd();
+                                myDeserializedClass = JsonConvert.DeserializeObject<PaymentTypeClass>(responseString);
                             }
-                            AppLog.Error("TelreVoClass"
-                                    , "StartReceiveUsersList"
-                                    , webEx.ToString(), "");
 
+                            AppLog.Error(CoreHelper.ExceptionAtClass, CoreHelper.ExceptionAtMethodStartReceivePaymentTypesList, webException.ToString(), "");
                         }
                     }
                 }
-                if (dto == null)
-                    dto = new UserClass();
 
-                return dto;
+                if (myDeserializedClass == null)
+                    myDeserializedClass = new PaymentTypeClass();
+
+                return myDeserializedClass;
             }
         }
 
-        #endregion StartReceiveUsersList
-        /* END => USER SYNC */
+        #endregion
 
-        /* BEGIN => CATEGORIES SYNC */
-        #region Receive Categories list
-        public MethodResponse ReceiveCategoriesList(int _limit
-                                                    , string _accessToken
-                                                    , string _mainUrl
-                                                    , string _headerName
-                                                    , string _headerValuePrefix
-                                                    , bool _isFullSync = false)
+        #region Receive Support Contact Details List
+
+        public MethodResponse ReceiveSupportContactDetailsList(int _limit, string _accessToken, string _mainUrl, string _headerName, string _headerValuePrefix, Boolean _isFullSync = false)
         {
-            MethodResponse methodResponse = new MethodResponse();
-            int offset;
-            bool isExceptionAppear = false;
-            string errMsg = string.Empty;
-            bool isFirstTime = true;
+            MethodResponse response = new MethodResponse();
 
-            DateTime lastSyncDate, dateTimeBeforeQryExec = CoreHelper.DefaultDateTime;
+            Int32 offset;
+            Boolean isError = false;
+            String errorMessage = String.Empty;
+
+            Boolean isSyncTimeRead = true;
+            DateTime lastSyncDate;
+            DateTime currentSyncTime = CoreHelper.DefaultDateTime;
 
             try
             {
+                SupportContactDetailDAO dao = new SupportContactDetailDAO();
 
-                CategoryDAO daoCategory = new CategoryDAO();
-                #region Fetch rows from PT DB
                 offset = 0;
+
                 if (_isFullSync)
                     lastSyncDate = CoreHelper.DefaultDateTime;
                 else
-                    lastSyncDate = daoCategory.GetCategoryLastSyncDate();
+                    lastSyncDate = dao.GetSupportContactDetailLastSyncDate();
 
                 while (true)
                 {
+                    SupportContactDetailClass mainResponse = StartReceiveSupportContactDetailsList(lastSyncDate, offset, _limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
 
-                    CategoryClass dto = StartReceiveCategoriesList(lastSyncDate, offset, _limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
-                    if (dto == null)
+                    if (mainResponse == null)
                     {
-                        methodResponse.Status = false;
-                        return methodResponse;
+                        response.Status = false;
+                        return response;
                     }
-                    else if (dto.isUnauthorized)
+                    else if (mainResponse.isUnauthorized)
                     {
-                        methodResponse.IsUnauthorized = true;
-                        return methodResponse;
+                        response.IsUnauthorized = true;
+                        return response;
+                    }
+                    else if (!mainResponse.status)
+                    {
+                        AppLog.Error(CoreHelper.ExceptionAtClass, CoreHelper.ExceptionAtMethodReceiveSupportContactDetailsList, "Error in getting Support conatct details : " +
+                                      "\terror code - " + mainResponse.code + " || error - " + mainResponse.message, "");
+
+                        response.Status = false;
+                        response.Code = mainResponse.code;
+                        response.Message = mainResponse.message;
+                        return response;
                     }
                     else
                     {
-                        if (!dto.status)
-                        {
-                            AppLog.Error("TelreVoClass"
-                                    , "ReceiveCategoriesList"
-                                    , "Error in getting Categories : " +
-                                        "\terror code - " + dto.code + " || error - " + dto.message
-                                    , "");
+                        IList<SupportContactDetailDTO> entities = mainResponse.support_contact_details;
 
-                            methodResponse.Status = false;
-                            methodResponse.Code = dto.code;
-                            methodResponse.Message = dto.message;
-                            return methodResponse;
+                        if (isSyncTimeRead)
+                        {
+                            currentSyncTime = mainResponse.dateTimeBeforeQryExec;
+                            isSyncTimeRead = false;
                         }
-                        else
+
+                        if (entities != null && entities.Count > 0)
                         {
+                            //save entities to the database
+                            isError = dao.SaveSupportContactDetails(entities);
 
-                            IList<CategoryDTO> lstCategory = dto.categories;
+                            offset = offset + _limit;
 
-                            // get date_time_before_qry_exec only for first request. Skip from next request
-                            if (isFirstTime)
+                            if (entities.Count < _limit)
                             {
-                                dateTimeBeforeQryExec = dto.dateTimeBeforeQryExec;
-                                isFirstTime = false;
-                            }
-
-                            if (lstCategory != null && lstCategory.Count > 0)
-                            {
-                                isExceptionAppear = daoCategory.SaveCategories(lstCategory);
-                                offset += _limit;
-
-                                if (lstCategory.Count < _limit)
+                                //update last sync date of entity
+                                if (!isError)
                                 {
-                                    if (!isExceptionAppear)
-                                    {
-                                        daoCategory.UpdateSyncDateTime(dateTimeBeforeQryExec);
-                                    }
-                                    break;
-                                }
-
-                                else
-                                {
-                                    if (isExceptionAppear)
-                                    {
-                                        break;
-                                    }
-                                }
-
-                            }
-                            else
-                            {
-                                daoCategory.UpdateSyncDateTime(dateTimeBeforeQryExec);
-
-                                if (dto.total_count == 0)
-                                {
-                                    methodResponse.Status = false;
-                                    methodResponse.IsEmptyDataFound = true;
-                                    return methodResponse;
+                                    dao.UpdateSyncDateTime(currentSyncTime);
                                 }
                                 break;
                             }
-
+                            else
+                            {
+                                if (isError)
+                                    break;
+                            }
+                        }
+                        else
+                        {
+                            dao.UpdateSyncDateTime(currentSyncTime);
+                            if (mainResponse.total_count == 0)
+                            {
+                                response.Status = false;
+                                response.IsEmptyDataFound = true;
+                                return response;
+                            }
+                            break;
                         }
                     }
                 }
-                #endregion Fetch rows from PT DB
             }
-            catch (Exception ex)
+            catch (Exception exception)
             {
-                isExceptionAppear = true;
-                AppLog.Error("TelreVoClass"
-                    , "ReceiveCategoriesList"
-                    , ex.ToString(), "");
+                isError = true;
+
+                AppLog.Error(CoreHelper.ExceptionAtClass, CoreHelper.ExceptionAtMethodReceiveSupportContactDetailsList, exception.ToString(), "");
             }
 
-            if (!isExceptionAppear)
-                methodResponse.Status = true;
+            if (!isError)
+                response.Status = true;
             else
-                methodResponse.Status = false;
+                response.Status = false;
 
-            return methodResponse;
+            return response;
         }
-        #endregion Receive Categories list
-        #region StartReceiveCategoriesList
 
-        private CategoryClass StartReceiveCategoriesList(DateTime lastSyncDate, int offset, int limit
-                                                , string accessToken
-                                                , string mainUrl
-                                                , string headerName
-                                                , string headerValuePrefix)
+        private SupportContactDetailClass StartReceiveSupportContactDetailsList(DateTime lastSyncDate, int offset, int limit, string accessToken, String mainUrl, String headerName, String headerValuePrefix)
         {
             AllowSsl();
 
-            CategoryClass dto = null;
+            String output = "api/v1/supportcontactdetails/list?_format=json&fromDate=" +
+                         lastSyncDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture).Trim() +
+                         "&offset=" + offset.ToString().Trim() + "&limit=" + limit.ToString().Trim();
 
-            string url = "api/v1/category/list?_format=json&fromDate=" + lastSyncDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture).Trim()
-                        + "&offset=" + offset.ToString().Trim()
-                        + "&limit=" + limit.ToString().Trim();
+            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(mainUrl + output);
 
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(mainUrl + url);
-            request.Method = "GET";
+            webRequest.Method = "GET";
 
-            HttpWebResponse response;
-            StreamReader reader;
-            string result;
+            SupportContactDetailClass myDeserializedClass = null;
+
             try
             {
-                request.Headers.Add(headerName, headerValuePrefix + " " + accessToken.Trim());
+                webRequest.Headers.Add(headerName, headerValuePrefix + " " + accessToken.Trim());
 
-                response = (HttpWebResponse)request.GetResponse();
-                using (reader = new StreamReader(response.GetResponseStream()))
+                HttpWebResponse webResponse = (HttpWebResponse)webRequest.GetResponse();
+                using (StreamReader responseStream = new StreamReader(webResponse.GetResponseStream()))
                 {
-                    result = reader.ReadToEnd();
-                    dto = JsonConvert.DeserializeObject<CategoryClass>(result);
+                    String responseString = responseStream.ReadToEnd();
+                    myDeserializedClass = JsonConvert.DeserializeObject<SupportContactDetailClass>(responseString);
                 }
 
-                return dto;
+                return myDeserializedClass;
             }
-            catch (WebException webEx)
+            catch (WebException webException)
             {
-                using (WebResponse errResponse = webEx.Response)
+                using (WebResponse errorResponse = webException.Response)
                 {
-                    response = (HttpWebResponse)errResponse;
-                    if (response != null)
+                    HttpWebResponse httpResponse = (HttpWebResponse)errorResponse;
+
+                    if (httpResponse != null)
                     {
-                        if (response.StatusCode == HttpStatusCode.Unauthorized)
+                        if (httpResponse.StatusCode == HttpStatusCode.Unauthorized)
                         {
-                            dto = new CategoryClass();
-                            dto.isUnauthorized = true;
+                            myDeserializedClass = new SupportContactDetailClass()
+                            {
+                                isUnauthorized = true
+                            };
                         }
                         else
                         {
-                            using (reader = new StreamReader(response.GetResponseStream()))
+                            using (StreamReader errorResponseStream = new StreamReader(httpResponse.GetResponseStream()))
                             {
-                                result = reader.ReadToEnd();
-                                dto = JsonConvert.DeserializeObject<CategoryClass>(result);
+                                String responseString = errorResponseStream.ReadToEnd();
+                                myDeserializedClass = JsonConvert.DeserializeObject<SupportContactDetailClass>(responseString);
                             }
-                            AppLog.Error("TelreVoClass"
-                                    , "StartReceiveCategoriesList"
-                                    , webEx.ToString(), "");
 
+                            AppLog.Error(CoreHelper.ExceptionAtClass, CoreHelper.ExceptionAtMethodStartReceiveSupportContactDetailsList, webException.ToString(), "");
                         }
                     }
                 }
-                if (dto == null)
-                    dto = new CategoryClass();
 
-                return dto;
+                if (myDeserializedClass == null)
+                    myDeserializedClass = new SupportContactDetailClass();
+
+                return myDeserializedClass;
             }
         }
 
-        #endregion StartReceiveCategoriesList
-        /* END => CATEGORIES SYNC */
+        #endregion
 
-        /* BEGIN => VARIANT GROUP SYNC */
-        #region Receive Variant Groups list
-        public MethodResponse ReceiveVariantGroupsList(int _limit
-                                                    , string _accessToken
-                                                    , string _mainUrl
-                                                    , string _headerName
-                                                    , string _headerValuePrefix
-                                                    , bool _isFullSync = false)
+        #region Receive Customers List
+
+        public MethodResponse ReceiveCustomersList(int _limit, string _accessToken, string _mainUrl, string _headerName, string _headerValuePrefix, Boolean _isFullSync = false)
         {
-            MethodResponse methodResponse = new MethodResponse();
-            int offset;
-            bool isExceptionAppear = false;
-            string errMsg = string.Empty;
-            bool isFirstTime = true;
+            MethodResponse response = new MethodResponse();
 
-            DateTime lastSyncDate, dateTimeBeforeQryExec = CoreHelper.DefaultDateTime;
+            Int32 offset;
+            Boolean isError = false;
+            String errorMessage = String.Empty;
+
+            Boolean isSyncTimeRead = true;
+            DateTime lastSyncDate;
+            DateTime currentSyncTime = CoreHelper.DefaultDateTime;
 
             try
             {
+                CustomerDAO dao = new CustomerDAO();
 
-                VariantGroupDAO daoVariantGroup = new VariantGroupDAO();
-                #region Fetch rows from PT DB
                 offset = 0;
+
                 if (_isFullSync)
                     lastSyncDate = CoreHelper.DefaultDateTime;
                 else
-                    lastSyncDate = daoVariantGroup.GetVariantGroupLastSyncDate();
+                    lastSyncDate = dao.GetCustomerLastSyncDate();
 
                 while (true)
                 {
+                    ReceiveCustomersListClass mainResponse = StartReceiveCustomersList(lastSyncDate, offset, _limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
 
-                    VariantGroupClass dto = StartReceiveVariantGroupsList(lastSyncDate, offset, _limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
-                    if (dto == null)
+                    if (mainResponse == null)
                     {
-                        methodResponse.Status = false;
-                        return methodResponse;
+                        response.Status = false;
+                        return response;
                     }
-                    else if (dto.isUnauthorized)
+                    else if (mainResponse.isUnauthorized)
                     {
-                        methodResponse.IsUnauthorized = true;
-                        return methodResponse;
+                        response.IsUnauthorized = true;
+                        return response;
+                    }
+                    else if (!mainResponse.status)
+                    {
+                        AppLog.Error(CoreHelper.ExceptionAtClass, CoreHelper.ExceptionAtMethodReceiveCustomersList, "Error in getting Customers : " +
+                                      "\terror code - " + mainResponse.code + " || error - " + mainResponse.message, "");
+
+                        response.Status = false;
+                        response.Code = mainResponse.code;
+                        response.Message = mainResponse.message;
+                        return response;
                     }
                     else
                     {
-                        if (!dto.status)
-                        {
-                            AppLog.Error("TelreVoClass"
-                                    , "ReceiveVariantGroupsList"
-                                    , "Error in getting Variant groups : " +
-                                        "\terror code - " + dto.code + " || error - " + dto.message
-                                    , "");
+                        IList<CustomerDTO> entities = mainResponse.customers;
 
-                            methodResponse.Status = false;
-                            methodResponse.Code = dto.code;
-                            methodResponse.Message = dto.message;
-                            return methodResponse;
+                        if (isSyncTimeRead)
+                        {
+                            currentSyncTime = mainResponse.dateTimeBeforeQryExec;
+                            isSyncTimeRead = false;
                         }
-                        else
+
+                        if (entities != null && entities.Count > 0)
                         {
+                            //save entities to the database
+                            isError = dao.SaveCustomers(entities);
 
-                            IList<VariantGroupDTO> lstVariantGroup = dto.variant_groups;
+                            offset = offset + _limit;
 
-                            // get date_time_before_qry_exec only for first request. Skip from next request
-                            if (isFirstTime)
+                            if (entities.Count < _limit)
                             {
-                                dateTimeBeforeQryExec = dto.dateTimeBeforeQryExec;
-                                isFirstTime = false;
-                            }
-
-                            if (lstVariantGroup != null && lstVariantGroup.Count > 0)
-                            {
-                                isExceptionAppear = daoVariantGroup.SaveVariantGroups(lstVariantGroup);
-                                offset += _limit;
-
-                                if (lstVariantGroup.Count < _limit)
+                                //update last sync date of entity
+                                if (!isError)
                                 {
-                                    if (!isExceptionAppear)
-                                    {
-                                        daoVariantGroup.UpdateSyncDateTime(dateTimeBeforeQryExec);
-                                    }
-                                    break;
-                                }
-
-                                else
-                                {
-                                    if (isExceptionAppear)
-                                    {
-                                        break;
-                                    }
-                                }
-
-                            }
-                            else
-                            {
-                                daoVariantGroup.UpdateSyncDateTime(dateTimeBeforeQryExec);
-
-                                if (dto.total_count == 0)
-                                {
-                                    methodResponse.Status = false;
-                                    methodResponse.IsEmptyDataFound = true;
-                                    return methodResponse;
+                                    dao.UpdateSyncDateTime(currentSyncTime);
                                 }
                                 break;
                             }
+                            else
+                            {
+                                if (isError)
+                                    break;
+                            }
+                        }
+                        else
+                        {
+                            dao.UpdateSyncDateTime(currentSyncTime);
 
+                            if (mainResponse.total_count == 0)
+                            {
+                                response.Status = false;
+                                response.IsEmptyDataFound = true;
+                                return response;
+                            }
+                            break;
                         }
                     }
                 }
-                #endregion Fetch rows from PT DB
             }
-            catch (Exception ex)
+            catch (Exception exception)
             {
-                isExceptionAppear = true;
-                AppLog.Error("TelreVoClass"
-                    , "ReceiveVariantGroupsList"
-                    , ex.ToString(), "");
+                isError = true;
+
+                AppLog.Error(CoreHelper.ExceptionAtClass, CoreHelper.ExceptionAtMethodReceiveCustomersList, exception.ToString(), "");
             }
 
-            if (!isExceptionAppear)
-                methodResponse.Status = true;
+            if (!isError)
+                response.Status = true;
             else
-                methodResponse.Status = false;
+                response.Status = false;
 
-            return methodResponse;
+            return response;
         }
-        #endregion Receive Variant Groups list
+
+        private ReceiveCustomersListClass StartReceiveCustomersList(DateTime lastSyncDate, int offset, int limit, string accessToken, String mainUrl, String headerName, String headerValuePrefix)
+        {
+            AllowSsl();
+
+            String output = "api/v1/customer/list?_format=json&fromDate=" +
+                         lastSyncDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture).Trim() + "&offset=" +
+                         offset.ToString().Trim() + "&limit=" + limit.ToString().Trim();
+
+            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(mainUrl + output);
+
+            webRequest.Method = "GET";
+
+            ReceiveCustomersListClass myDeserializedClass = null;
+
+            try
+            {
+                webRequest.Headers.Add(headerName, headerValuePrefix + " " + accessToken.Trim());
+
+                HttpWebResponse webResponse = (HttpWebResponse)webRequest.GetResponse();
+                using (StreamReader responseStream = new StreamReader(webResponse.GetResponseStream()))
+                {
+                    String responseString = responseStream.ReadToEnd();
+                    myDeserializedClass = JsonConvert.DeserializeObject<ReceiveCustomersListClass>(responseString);
+                }
+
+                return myDeserializedClass;
+            }
+            catch (WebException webException)
+            {
+                using (WebResponse errorResponse = webException.Response)
+                {
+                    HttpWebResponse httpResponse = (HttpWebResponse)errorResponse;
+
+                    if (httpResponse != null)
+                    {
+                        if (httpResponse.StatusCode == HttpStatusCode.Unauthorized)
+                        {
+                            myDeserializedClass = new ReceiveCustomersListClass()
+                            {
+                                isUnauthorized = true
+                            };
+                        }
+                        else
+                        {
+                            using (StreamReader errorResponseStream = new StreamReader(httpResponse.GetResponseStream()))
+                            {
+                                String responseString = errorResponseStream.ReadToEnd();
+                                myDeserializedClass = JsonConvert.DeserializeObject<ReceiveCustomersListClass>(responseString);
+                            }
+
+                            AppLog.Error(CoreHelper.ExceptionAtClass, CoreHelper.ExceptionAtMethodStartReceiveCustomersList, webException.ToString(), "");
+                        }
+                    }
+                }
+
+                if (myDeserializedClass == null)
+                    myDeserializedClass = new ReceiveCustomersListClass();
+
+                return myDeserializedClass;
+            }
+        }
+
+        #endregion
+
+        #endregion
     }
 }

@@ -5,10 +5,11 @@ using System.Data.Entity.Validation;
 using System.Linq;
 using System.Collections.Generic;
 using TelreVo.Common;
+using TelreVo.DTO;
 using PTEntityModel;
 using System.Data.Entity.Infrastructure;
 
-namespace TelreVo.DTO
+namespace TelreVo.DAO
 {
     public class TileProductDAO : BaseDA
     {
