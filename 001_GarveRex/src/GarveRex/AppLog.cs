@@ -63,7 +63,7 @@ namespace GarveRex
             {
                 if (sw != null)
                 {
-                    ((IDisposable)sw).Dispose();
+                    sw.Dispose();
                 }
             }
         }
@@ -94,7 +94,7 @@ namespace GarveRex
             {
                 if (sw != null)
                 {
-                    ((IDisposable)sw).Dispose();
+                    sw.Dispose();
                 }
             }
         }

@@ -67,8 +67,8 @@ namespace GarveRex
                     MessageBox.Show("Please enter SQL express connection details in app.config.");
                     Environment.Exit(1);
                 }
-                DBHost = ConfigurationManager.AppSettings["DBHost"].ToString();
-                IntegratedSecurity = Convert.ToBoolean(ConfigurationManager.AppSettings["IntegratedSecurity"].ToString());
+                DBHost = ConfigurationManager.AppSettings["DBHost"];
+                IntegratedSecurity = Convert.ToBoolean(ConfigurationManager.AppSettings["IntegratedSecurity"]);
                 if (!IntegratedSecurity)
                 {
                     if (string.IsNullOrWhiteSpace(ConfigurationManager.AppSettings["DBUser"]) || string.IsNullOrWhiteSpace(ConfigurationManager.AppSettings["DBPassword"]))
@@ -76,8 +76,8 @@ namespace GarveRex
                         MessageBox.Show("Please enter following SQL express connection details in app.config:" + Environment.NewLine + "Username and Password (as Integrated Security is False.)");
                         Environment.Exit(1);
                     }
-                    DBUser = ConfigurationManager.AppSettings["DBUser"].ToString();
-                    DBPassword = ConfigurationManager.AppSettings["DBPassword"].ToString();
+                    DBUser = ConfigurationManager.AppSettings["DBUser"];
+                    DBPassword = ConfigurationManager.AppSettings["DBPassword"];
                 }
                 if (IntegratedSecurity)
                     ConnectionString = "Data Source=" + DBHost + ";Initial Catalog=master;Integrated Security=true;";
@@ -90,7 +90,7 @@ namespace GarveRex
                     MessageBox.Show("Please enter API Url in app.config." + Environment.NewLine + "For Live Server: https://ws.service.example/" + Environment.NewLine + "For Test Server: https://ws.testserver.example/");
                     Environment.Exit(1);
                 }
-                ApiUrl = ConfigurationManager.AppSettings["ApiUrl"].ToString();
+                ApiUrl = ConfigurationManager.AppSettings["ApiUrl"];
 
                 // Initialize License detals list
                 LicenseInit();

@@ -94,9 +94,9 @@ namespace GarveRex
                 Font font = new Font("Microsoft Sans Serif", 10);
                 Font boldFont = new Font("Microsoft Sans Serif", 12);
                 string[] defaultDatabases = new string[] { "master", "tempdb", "model", "msdb", "Resource", "distribution", "reportserver", "reportservertempdb" };
-                foreach (Database dbName in sqlServer.Databases)
+                foreach (Database database in sqlServer.Databases)
                 {
-                    if (!defaultDatabases.Contains(dbName.Name, StringComparer.OrdinalIgnoreCase))
+                    if (!defaultDatabases.Contains(database.Name, StringComparer.OrdinalIgnoreCase))
                     {
                         Panel pnlDB = new Panel();
                         pnlDB.Location = new Point(30, (40 * tempSerialNumberView) + 2);
@@ -107,8 +107,8 @@ namespace GarveRex
 
                         //database label
                         Label lblDBName = new Label();
-                        int panelLevelDBTB = pnlDB.Controls.OfType<Label>().ToList().Count;
-                        lblDBName.Location = new Point(10, (25 * panelLevelDBTB) + 5);
+                        int panelLevel = pnlDB.Controls.OfType<Label>().ToList().Count;
+                        lblDBName.Location = new Point(10, (25 * panelLevel) + 5);
                         lblDBName.Size = new Size(120, 20);
                         lblDBName.Name = "lblDatabaseName_" + tempSerialNumberView;
                         lblDBName.Text = "Database Name:";
@@ -117,24 +117,24 @@ namespace GarveRex
 
                         //database name
                         Label lblDBValue = new Label();
-                        lblDBValue.Location = new Point(130, (25 * panelLevelDBTB) + 5);
+                        lblDBValue.Location = new Point(130, (25 * panelLevel) + 5);
                         lblDBValue.Size = new Size(200, 20);
                         lblDBValue.Font = boldFont;
-                        lblDBValue.Text = dbName.Name;
+                        lblDBValue.Text = database.Name;
                         pnlDB.Controls.Add(lblDBValue);
 
-                        bool tempIsLicenseAtatched = false;
-                        if (listLicenseDatabases.Contains(dbName.Name.ToLower()))
+                        bool isLicenseAttached = false;
+                        if (listLicenseDatabases.Contains(database.Name.ToLower()))
                         {
-                            tempIsLicenseAtatched = true;
+                            isLicenseAttached = true;
                         }
 
-                        if (tempIsLicenseAtatched)
+                        if (isLicenseAttached)
                         {
                             //info button
                             Button btnInfo = new Button();
                             btnInfo.Name = "Button_" + tempSerialNumberView;
-                            btnInfo.Location = new Point(330, (25 * panelLevelDBTB));
+                            btnInfo.Location = new Point(330, (25 * panelLevel));
                             btnInfo.Width = 32;
                             btnInfo.Height = 32;
                             btnInfo.Image = GarveRex.Properties.Resources.key_icon;
@@ -144,14 +144,14 @@ namespace GarveRex
                         //remove button
                         Button btnRemove = new Button();
                         btnRemove.Name = "Button_" + tempSerialNumberView;
-                        btnRemove.Location = new Point(360, (25 * panelLevelDBTB));
+                        btnRemove.Location = new Point(360, (25 * panelLevel));
                         btnRemove.Width = 32;
                         btnRemove.Height = 32;
                         btnRemove.Image = GarveRex.Properties.Resources.remove_icon;
-                        btnRemove.Tag = dbName.Name;
+                        btnRemove.Tag = database.Name;
                         btnRemove.Click += (sender2, e2) =>
                         {
-                            RemoveDatabaseHandler(sender2, e2, tempIsLicenseAtatched);
+                            RemoveDatabaseHandler(sender2, e2, isLicenseAttached);
                         };
                         pnlDB.Controls.Add(btnRemove);
 
@@ -196,16 +196,16 @@ namespace GarveRex
                         }
                     }
 
-                    string strBlankDB = @"USE [master]
+                    string strDropDBScript = @"USE [master]
 GO
 IF EXISTS ( SELECT [name] FROM sys.databases WHERE [name] = 'SelviNix' )
 DROP DATABASE [SelviNix]
 GO";
-                    strBlankDB = strBlankDB.Replace("'SelviNix'", "'" + databaseName.Replace("'", "''") + "'").Replace("[SelviNix]", "[" + databaseName.Replace("]", "]]") + "]");
+                    strDropDBScript = strDropDBScript.Replace("'SelviNix'", "'" + databaseName.Replace("'", "''") + "'").Replace("[SelviNix]", "[" + databaseName.Replace("]", "]]") + "]");
 
                     ServerConnection serverConnection = new ServerConnection();
                     serverConnection.ConnectionString = ApplicationVariables.ConnectionString;
-                    serverConnection.ExecuteNonQuery(strBlankDB);
+                    serverConnection.ExecuteNonQuery(strDropDBScript);
 
                     RefreshLicenseDetails();
                     InitializeServer();
@@ -434,14 +434,14 @@ GO";
 
                 //label
                 Font font = new Font("Microsoft Sans Serif", 10);
-                Font boldFont = new Font("Microsoft Sans Serif", 10);
+                Font lblFont = new Font("Microsoft Sans Serif", 10);
                 Label lblDBName = new Label();
                 int panelLevel = pnlDB.Controls.OfType<Label>().ToList().Count;
                 lblDBName.Location = new Point(10, (25 * panelLevel) + 5);
                 lblDBName.Size = new Size(120, 20);
                 lblDBName.Name = "lblDatabaseName_" + tempSerialNumber;
                 lblDBName.Text = "Database Name:";
-                lblDBName.Font = boldFont;
+                lblDBName.Font = lblFont;
                 pnlDB.Controls.Add(lblDBName);
 
                 //textbox
@@ -471,8 +471,7 @@ GO";
                 btnCreateDatabases.Enabled = true;
 
                 //set focus
-                Control[] tempControls;
-                tempControls = this.Controls.Find("txtDatabaseName_" + tempSerialNumber, true);
+                Control[] tempControls = this.Controls.Find("txtDatabaseName_" + tempSerialNumber, true);
                 tempControls[0].Focus();
             }
             catch (Exception ex)
@@ -506,8 +505,7 @@ GO";
 
                     if (objListDatabaseNames != null && objListDatabaseNames.Count > 0)
                     {
-                        bool duplicateExists = false;
-                        duplicateExists = objListDatabaseNames.GroupBy(n => n, StringComparer.OrdinalIgnoreCase).Any(g => g.Count() > 1);
+                        bool duplicateExists = objListDatabaseNames.GroupBy(n => n, StringComparer.OrdinalIgnoreCase).Any(g => g.Count() > 1);
                         if (duplicateExists)
                         {
                             MessageBox.Show("Enter unique names for database(s).", ApplicationVariables.ApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -520,7 +518,7 @@ GO";
                             ApplicationVariables.LicenseInit();
                             if (ApplicationVariables.IsMultiLicenseExist)
                             {
-                                HashSet<string> sameDatabases = new HashSet<string>(objListDatabaseNames.Select(s => s), StringComparer.OrdinalIgnoreCase);
+                                HashSet<string> sameDatabases = new HashSet<string>(objListDatabaseNames, StringComparer.OrdinalIgnoreCase);
                                 List<ApplicationVariables.LicenseDetails> sameDatabaseInKey = ApplicationVariables.ListLicenseDetails.Where(m => sameDatabases.Contains(m.DatabaseName)).ToList();
                                 if (sameDatabaseInKey != null && sameDatabaseInKey.Count > 0)
                                 {
@@ -536,20 +534,20 @@ GO";
                             }
                         }
 
-                        StringBuilder sb2 = new StringBuilder();
+                        StringBuilder sbExists = new StringBuilder();
                         bool hasDuplicates = false;
                         for (int i = 0; i < objListDatabaseNames.Count; i++)
                         {
                             if (CheckDatabaseExists(objListDatabaseNames[i]))
                             {
-                                sb2.AppendLine().Append(objListDatabaseNames[i]);
+                                sbExists.AppendLine().Append(objListDatabaseNames[i]);
                                 hasDuplicates = true;
                             }
                         }
 
                         if (hasDuplicates)
                         {
-                            MessageBox.Show("Following database(s) already exist in SQL Server express. Please enter proper database name(s): " + Environment.NewLine + sb2.ToString(), ApplicationVariables.ApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            MessageBox.Show("Following database(s) already exist in SQL Server express. Please enter proper database name(s): " + Environment.NewLine + sbExists.ToString(), ApplicationVariables.ApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                             EnableButtons();
                             return;
                         }

@@ -456,13 +456,13 @@ namespace GarveRex
                                 {
                                     _command.Parameters.AddWithValue("@ApiUsername", SecurityHandler.Encrypt(objListLicenseDetails[i].ApiUsername));
                                     _command.Parameters.AddWithValue("@ApiPassword", SecurityHandler.Encrypt(objListLicenseDetails[i].ApiPassword));
-                                    int _result = _command.ExecuteNonQuery();
+                                    _command.ExecuteNonQuery();
                                 }
                             }
                         }
-                        catch (SqlException expp)
+                        catch (SqlException sqlEx)
                         {
-                            AppLog.Error("frmManageLicenses", "SaveAPICredentialsInDatabase(1)", expp.ToString(), "");
+                            AppLog.Error("frmManageLicenses", "SaveAPICredentialsInDatabase(1)", sqlEx.ToString(), "");
                         }
                     }
                 }
@@ -588,13 +588,13 @@ namespace GarveRex
                 tempApiPasswordText.MaxLength = 50;
                 tempPanel.Controls.Add(tempApiPasswordText);
 
-                Label lblLicneseNo = new Label();
-                lblLicneseNo.Location = new Point(0, (70 * (tempSerialNumber - 1)) + 20);
-                lblLicneseNo.Size = new Size(30, 30);
-                lblLicneseNo.Name = "lblSrNo_" + tempSerialNumber;
-                lblLicneseNo.Text = tempSerialNumber.ToString();
-                lblLicneseNo.Font = new Font(lblLicneseNo.Font.FontFamily.Name, 14f);
-                pnlLicenses.Controls.Add(lblLicneseNo);
+                Label lblSrNo = new Label();
+                lblSrNo.Location = new Point(0, (70 * (tempSerialNumber - 1)) + 20);
+                lblSrNo.Size = new Size(30, 30);
+                lblSrNo.Name = "lblSrNo_" + tempSerialNumber;
+                lblSrNo.Text = tempSerialNumber.ToString();
+                lblSrNo.Font = new Font(lblSrNo.Font.FontFamily.Name, 14f);
+                pnlLicenses.Controls.Add(lblSrNo);
 
                 pnlLicenses.Controls.Add(tempPanel);
 

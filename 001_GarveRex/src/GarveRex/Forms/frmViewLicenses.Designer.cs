@@ -87,7 +87,7 @@ namespace GarveRex
             this.Name = "frmViewLicenses";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Multi Clients - View License(s)";
-            this.Load += new System.EventHandler(this.frmManageLicenses_Load);
+            this.Load += new System.EventHandler(this.frmViewLicenses_Load);
             this.ResumeLayout(false);
             this.PerformLayout();
         }

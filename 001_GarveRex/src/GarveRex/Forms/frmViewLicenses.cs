@@ -23,7 +23,7 @@ namespace GarveRex
             InitializeComponent();
         }
 
-        private void frmManageLicenses_Load(object sender, EventArgs e)
+        private void frmViewLicenses_Load(object sender, EventArgs e)
         {
             try
             {
@@ -31,7 +31,7 @@ namespace GarveRex
             }
             catch (Exception ex)
             {
-                AppLog.Error(this.Name, "frmManageLicenses_Load", ex.ToString(), string.Empty);
+                AppLog.Error(this.Name, "frmViewLicenses_Load", ex.ToString(), string.Empty);
             }
         }
 
@@ -44,9 +44,9 @@ namespace GarveRex
         {
             try
             {
-                string str = "USE [master]\r\nGO\r\nIF EXISTS ( SELECT [name] FROM sys.databases WHERE [name] = 'SelviNix' )\r\nDROP DATABASE [SelviNix]\r\nGO";
+                string dropScript = "USE [master]\r\nGO\r\nIF EXISTS ( SELECT [name] FROM sys.databases WHERE [name] = 'SelviNix' )\r\nDROP DATABASE [SelviNix]\r\nGO";
                 string safeName = databaseName ?? string.Empty;
-                string query = str.Replace("'SelviNix'", "'" + safeName.Replace("'", "''") + "'")
+                string query = dropScript.Replace("'SelviNix'", "'" + safeName.Replace("'", "''") + "'")
                                   .Replace("[SelviNix]", "[" + safeName.Replace("]", "]]") + "]");
                 Microsoft.SqlServer.Management.Common.ServerConnection serverConnection = new Microsoft.SqlServer.Management.Common.ServerConnection();
                 serverConnection.ConnectionString = ApplicationVariables.ConnectionString;
@@ -81,7 +81,7 @@ namespace GarveRex
                     {
                         #region bind controls
                         var font10Regular = new Font("Microsoft Sans Serif", 10F);
-                        var font12Bold = new Font("Microsoft Sans Serif", 12);
+                        var font12Regular = new Font("Microsoft Sans Serif", 12);
 
                         var splitString = ApplicationVariables.MultiLicensePlainText;
 
@@ -110,7 +110,7 @@ namespace GarveRex
                             var txtLicenseKey = new Label();
                             txtLicenseKey.Location = new Point(120, 25 * counterAccordingToLocation + 5);
                             txtLicenseKey.Size = new Size(250, 20);
-                            txtLicenseKey.Font = font12Bold;
+                            txtLicenseKey.Font = font12Regular;
                             txtLicenseKey.Text = license[2].Trim();
                             pnlTable.Controls.Add(txtLicenseKey);
 
@@ -125,7 +125,7 @@ namespace GarveRex
                             var txtDatabaseName = new Label();
                             txtDatabaseName.Location = new Point(490, 25 * counterAccordingToLocation + 5);
                             txtDatabaseName.Size = new Size(220, 20);
-                            txtDatabaseName.Font = font12Bold;
+                            txtDatabaseName.Font = font12Regular;
                             txtDatabaseName.Text = license[3].Trim();
                             pnlTable.Controls.Add(txtDatabaseName);
 
@@ -142,7 +142,7 @@ namespace GarveRex
                             var txtClientName = new Label();
                             txtClientName.Location = new Point(120, (25 * counterAccordingToLocation) + 8);
                             txtClientName.Size = new Size(250, 20);
-                            txtClientName.Font = font12Bold;
+                            txtClientName.Font = font12Regular;
                             txtClientName.Text = license[0].Trim();
                             pnlTable.Controls.Add(txtClientName);
 
@@ -157,7 +157,7 @@ namespace GarveRex
                             var txtDepartmentName = new Label();
                             txtDepartmentName.Location = new Point(490, (25 * counterAccordingToLocation) + 8);
                             txtDepartmentName.Size = new Size(220, 20);
-                            txtDepartmentName.Font = font12Bold;
+                            txtDepartmentName.Font = font12Regular;
                             txtDepartmentName.Text = license[1].Trim();
                             pnlTable.Controls.Add(txtDepartmentName);
 
