@@ -28,7 +28,7 @@ namespace TelreVo.DAO
                                                    {
                                                        ProductId = objStock.productId,
                                                        InStock = Convert.ToDecimal(objStock.stockQuantity),
-                                                       UpdatedDateTime = Convert.ToDateTime(DateTime.Now)
+                                                       UpdatedDateTime = DateTime.Now
                                                    }).ToList();
                 foreach (var objProductStock in productStock)
                 {

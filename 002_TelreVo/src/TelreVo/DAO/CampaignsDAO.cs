@@ -19,11 +19,11 @@ namespace TelreVo.DAO
 
         public DateTime GetCampaignsLastSyncDate()
         {
-            DateTime? brands = PTDB.SyncDetails.Where(p => p.TableName == "CampaignDiscount").Select(p => p.LastSyncDate).SingleOrDefault();
-            return brands != null ? Convert.ToDateTime(brands).AddMinutes(-2) : CoreHelper.DefaultDateTime;
+            DateTime? syncDate = PTDB.SyncDetails.Where(p => p.TableName == "CampaignDiscount").Select(p => p.LastSyncDate).SingleOrDefault();
+            return syncDate != null ? Convert.ToDateTime(syncDate).AddMinutes(-2) : CoreHelper.DefaultDateTime;
         }
 
-        public bool SaveCampaigns(IList<CampaignsDTO> departmentData)
+        public bool SaveCampaigns(IList<CampaignsDTO> campaignsData)
         {
             int id = -1;
 
@@ -31,54 +31,54 @@ namespace TelreVo.DAO
             {
                 bool saveError = false;
                 var campaignData = new List<CampaignDiscount>();
-                var compaignDetailsData = new List<CampaignDiscountDetails>();
+                var campaignDetailsData = new List<CampaignDiscountDetails>();
                 
                 try
                 {
                     PTDB.Configuration.AutoDetectChangesEnabled = false;
-                    foreach (var item in departmentData)
+                    foreach (var item in campaignsData)
                     {
-                        var compaignDB = da.PTDB.CampaignDiscount.Where(m => m.CampaignDiscountId == item.campaignId).FirstOrDefault();
+                        var campaignDB = da.PTDB.CampaignDiscount.Where(m => m.CampaignDiscountId == item.campaignId).FirstOrDefault();
                         id = item.campaignId;
 
                         #region CampaignDiscount
-                        if (compaignDB == null)
+                        if (campaignDB == null)
                         {
-                            var compaignData = new CampaignDiscount();
-                            compaignData.CampaignDiscountId = item.campaignId;
-                            compaignData.EndAt = item.endAt;
-                            compaignData.Name = item.name;
-                            compaignData.StartAt = item.startAt;
-                            compaignData.IsActive = item.isActive;
-                            compaignData.IsDeleted = item.isDeleted;
-                            compaignData.CreatedAt = item.createdAt;
-                            compaignData.UpdatedAt = item.updatedAt;
+                            var newCampaign = new CampaignDiscount();
+                            newCampaign.CampaignDiscountId = item.campaignId;
+                            newCampaign.EndAt = item.endAt;
+                            newCampaign.Name = item.name;
+                            newCampaign.StartAt = item.startAt;
+                            newCampaign.IsActive = item.isActive;
+                            newCampaign.IsDeleted = item.isDeleted;
+                            newCampaign.CreatedAt = item.createdAt;
+                            newCampaign.UpdatedAt = item.updatedAt;
 
-                            da.PTDB.CampaignDiscount.Add(compaignData);
+                            da.PTDB.CampaignDiscount.Add(newCampaign);
                             da.PTDB.SaveChanges();
-                            campaignData.Add(compaignData);
+                            campaignData.Add(newCampaign);
 
-                            id = compaignData.CampaignDiscountId;
+                            id = newCampaign.CampaignDiscountId;
                         }
                         else
                         {                                
-                            compaignDB.EndAt = item.endAt;
-                            compaignDB.Name = item.name;
-                            compaignDB.StartAt = item.startAt;
-                            compaignDB.IsActive = item.isActive;
-                            compaignDB.IsDeleted = item.isDeleted;
-                            compaignDB.CreatedAt = item.createdAt;
-                            compaignDB.UpdatedAt = item.updatedAt;
+                            campaignDB.EndAt = item.endAt;
+                            campaignDB.Name = item.name;
+                            campaignDB.StartAt = item.startAt;
+                            campaignDB.IsActive = item.isActive;
+                            campaignDB.IsDeleted = item.isDeleted;
+                            campaignDB.CreatedAt = item.createdAt;
+                            campaignDB.UpdatedAt = item.updatedAt;
 
-                            campaignData.Add(compaignDB);
+                            campaignData.Add(campaignDB);
                         }
                         #endregion
 
                         #region Existing CampaignDiscountDetails
-                        if (compaignDB != null)
+                        if (campaignDB != null)
                         {
                             //Deleting the existing old records
-                            var _detailsDataDB = da.PTDB.CampaignDiscountDetails.Where(m => m.CampaignDiscountId == compaignDB.CampaignDiscountId);
+                            var _detailsDataDB = da.PTDB.CampaignDiscountDetails.Where(m => m.CampaignDiscountId == campaignDB.CampaignDiscountId);
                             da.PTDB.CampaignDiscountDetails.RemoveRange(_detailsDataDB);
                         }
                         #endregion
@@ -100,7 +100,7 @@ namespace TelreVo.DAO
                             campDiscDetails.VatratePercent = itemDetails.vatratePercent;
 
                             da.PTDB.CampaignDiscountDetails.Add(campDiscDetails);
-                            compaignDetailsData.Add(campDiscDetails);
+                            campaignDetailsData.Add(campDiscDetails);
                         }
                         #endregion
                         da.PTDB.SaveChanges();

@@ -17,13 +17,13 @@ namespace TelreVo.DAO
         public CashSettlementListClass GetCashSettlementByPosId(int posId, int totalCashSettlementToSync, int maximumFailSyncAttemptCount, int syncAttemptInHours)
         {
             CashSettlementListClass cashSettlement = new CashSettlementListClass();
-            List<CashSettlementDTO> cashSettlmentList = null;
+            List<CashSettlementDTO> cashSettlementList = null;
             try
             {
                 using (var _context = new BaseDA())
                 {
                     
-                    var CashSettlementList = _context.PTDB.CashSettlement.Where
+                    var cashSettlementQuery = _context.PTDB.CashSettlement.Where
                     (cs => cs.PosId == posId && ((cs.FailSyncAttemptCount < maximumFailSyncAttemptCount && cs.IsSyncSuccess == false) ||   
                     (cs.FailSyncAttemptCount == maximumFailSyncAttemptCount && System.DateTime.Now >= DbFunctions.AddHours(cs.SyncAttemptDate,syncAttemptInHours) &&  cs.IsSyncSuccess == false))).OrderBy(cs => cs.CashSettlementDate)
                     .AsEnumerable().Select(cs => new CashSettlementDTO()
@@ -81,7 +81,7 @@ namespace TelreVo.DAO
                             .Select(pt => new PaymentMethodTurnoverDTO()
                             {
                                 cashSettlementId = pt.CashSettlementId,
-                                paymentTypeId = (int)pt.PaymentTypeId,
+                                paymentTypeId = pt.PaymentTypeId,
                                 paymentType = pt.PaymentType,
                                 amount = pt.Amount,
                                 numberOfTransactions = pt.NumberOfTransactions
@@ -137,11 +137,11 @@ namespace TelreVo.DAO
                                             vat = nt.Vat
                                         }).ToList()
                     }).Take(totalCashSettlementToSync);
-                    cashSettlmentList = CashSettlementList.ToList();
+                    cashSettlementList = cashSettlementQuery.ToList();
                 }
-                if (cashSettlmentList != null)
+                if (cashSettlementList != null)
                 {
-                    cashSettlement.cashSettlementData = cashSettlmentList;
+                    cashSettlement.cashSettlementData = cashSettlementList;
                 }
             }
             catch (System.Data.Entity.Validation.DbEntityValidationException dbEx)
@@ -154,13 +154,13 @@ namespace TelreVo.DAO
                     }
                 }
             }
-            catch (System.Data.Entity.Core.UpdateException EX)
+            catch (System.Data.Entity.Core.UpdateException ex)
             {
-                AppLog.Error("CashSettlementDAO", "GetCashSettlementByPosId(2)", EX.ToString(), "");
+                AppLog.Error("CashSettlementDAO", "GetCashSettlementByPosId(2)", ex.ToString(), "");
             }
-            catch (System.Data.Entity.Infrastructure.DbUpdateException EXC)
+            catch (System.Data.Entity.Infrastructure.DbUpdateException ex)
             {
-                AppLog.Error("CashSettlementDAO", "GetCashSettlementByPosId(3)", EXC.ToString(), "");
+                AppLog.Error("CashSettlementDAO", "GetCashSettlementByPosId(3)", ex.ToString(), "");
             }
             catch (Exception ex)
             {
@@ -193,7 +193,7 @@ namespace TelreVo.DAO
                             else
                                 cs.FailSyncAttemptCount = Convert.ToByte(cs.FailSyncAttemptCount + 1); 
                         }
-                        cs.SyncAttemptDate = Convert.ToDateTime(System.DateTime.Now);
+                        cs.SyncAttemptDate = System.DateTime.Now;
                         _context.PTDB.SaveChanges();
                     }
                 }

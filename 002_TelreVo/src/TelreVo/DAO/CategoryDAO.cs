@@ -19,8 +19,8 @@ namespace TelreVo.DAO
 
         public DateTime GetCategoryLastSyncDate()
         {
-            DateTime? brands = PTDB.SyncDetails.Where(p => p.TableName == "Category").Select(p => p.LastSyncDate).SingleOrDefault();
-            return brands != null ? Convert.ToDateTime(brands).AddMinutes(-2) : CoreHelper.DefaultDateTime;
+            DateTime? syncDate = PTDB.SyncDetails.Where(p => p.TableName == "Category").Select(p => p.LastSyncDate).SingleOrDefault();
+            return syncDate != null ? Convert.ToDateTime(syncDate).AddMinutes(-2) : CoreHelper.DefaultDateTime;
         }
 
         public bool SaveCategories(IList<CategoryDTO> categoryData)

@@ -53,19 +53,19 @@ namespace TelreVo.DAO
 
         public bool UpdateSyncDateTime(DateTime updateSyncDate)
         {
-            bool isTransactionSucceded = false;
+            bool isTransactionSucceeded = false;
             try
             {
                 foreach (var record in PTDB.SyncDetails.Where(SyncDetails => SyncDetails.TableName == "ClientInfo"))
                     record.LastSyncDate = updateSyncDate;
                 PTDB.SaveChanges();
-                isTransactionSucceded = true;
+                isTransactionSucceeded = true;
             }
             catch (Exception ex)
             {
                 AppLog.Error("ClientDetailDAO", "UpdateSyncDateTime", ex.ToString(), "");
             }
-            return isTransactionSucceded;
+            return isTransactionSucceeded;
         }
     }
 }

@@ -17,7 +17,7 @@ namespace TelreVo.DAO
 
         }
 
-        public bool SaveConnectedProducts(IList<ConnectedProductsDTO> posdetailData)
+        public bool SaveConnectedProducts(IList<ConnectedProductsDTO> connectedProductsData)
         {
             var cpAry = PTDB.ConnectedProductsDetails.Select(m => m.Id).ToArray();
             int id = 0;
@@ -25,44 +25,44 @@ namespace TelreVo.DAO
             bool isError = false;
             try
             {
-                var cpDetailsData = (from posdetail in posdetailData
+                var cpDetailsData = (from connectedProduct in connectedProductsData
                                      select new ConnectedProductsDetails()
                                      {
-                                         Id = posdetail.id,
-                                         ProductId = posdetail.productId,
-                                         ConnectedProductId = posdetail.connectedProductId,
-                                         IsPerUnit = posdetail.isPerUnit,
-                                         IsForce = posdetail.isForce,
-                                         IsEditable = posdetail.isEditable,
-                                         IsDeleted = posdetail.isDeleted,
-                                         CreatedAt = posdetail.createdAt,
-                                         UpdatedAt = posdetail.updatedAt
+                                         Id = connectedProduct.id,
+                                         ProductId = connectedProduct.productId,
+                                         ConnectedProductId = connectedProduct.connectedProductId,
+                                         IsPerUnit = connectedProduct.isPerUnit,
+                                         IsForce = connectedProduct.isForce,
+                                         IsEditable = connectedProduct.isEditable,
+                                         IsDeleted = connectedProduct.isDeleted,
+                                         CreatedAt = connectedProduct.createdAt,
+                                         UpdatedAt = connectedProduct.updatedAt
                                      }).ToList();
 
-                foreach (var pos in cpDetailsData)
+                foreach (var cpDetail in cpDetailsData)
                 {
-                    id = pos.Id;
-                    if (!cpAry.Contains(pos.Id))
+                    id = cpDetail.Id;
+                    if (!cpAry.Contains(cpDetail.Id))
                     {
-                        PTDB.ConnectedProductsDetails.Add(pos);
+                        PTDB.ConnectedProductsDetails.Add(cpDetail);
                         PTDB.SaveChanges();
                     }
                     else
                     {
-                        var posdetailEntity = PTDB.ConnectedProductsDetails.Where(m => m.Id == pos.Id).FirstOrDefault();
-                        if (posdetailEntity != null)
+                        var existingCpDetail = PTDB.ConnectedProductsDetails.Where(m => m.Id == cpDetail.Id).FirstOrDefault();
+                        if (existingCpDetail != null)
                         {
-                            posdetailEntity.Id = pos.Id;
-                            posdetailEntity.ProductId = pos.ProductId;
-                            posdetailEntity.ConnectedProductId = pos.ConnectedProductId;
-                            posdetailEntity.IsPerUnit = pos.IsPerUnit;
-                            posdetailEntity.IsForce = pos.IsForce;
-                            posdetailEntity.IsEditable = pos.IsEditable;
-                            posdetailEntity.IsDeleted = pos.IsDeleted;
-                            posdetailEntity.CreatedAt = pos.CreatedAt;
-                            posdetailEntity.UpdatedAt = pos.UpdatedAt;
-                            posdetailEntity.CreatedBy = pos.CreatedBy;
-                            posdetailEntity.UpdatedBy = pos.UpdatedBy;
+                            existingCpDetail.Id = cpDetail.Id;
+                            existingCpDetail.ProductId = cpDetail.ProductId;
+                            existingCpDetail.ConnectedProductId = cpDetail.ConnectedProductId;
+                            existingCpDetail.IsPerUnit = cpDetail.IsPerUnit;
+                            existingCpDetail.IsForce = cpDetail.IsForce;
+                            existingCpDetail.IsEditable = cpDetail.IsEditable;
+                            existingCpDetail.IsDeleted = cpDetail.IsDeleted;
+                            existingCpDetail.CreatedAt = cpDetail.CreatedAt;
+                            existingCpDetail.UpdatedAt = cpDetail.UpdatedAt;
+                            existingCpDetail.CreatedBy = cpDetail.CreatedBy;
+                            existingCpDetail.UpdatedBy = cpDetail.UpdatedBy;
                         }
                         PTDB.SaveChanges();
                     }

@@ -43,8 +43,8 @@ namespace TelreVo.DAO
             bool retVal = false;
 
             var uuids = PTDB.Customers.Select(m => m.CustomerUuid).ToArray();
-            int? serCustomerId = 0;
-            Customers cust = null;
+            int? serverCustomerId = 0;
+            Customers existingCustomer = null;
             try
             {
                 PTDB.Configuration.AutoDetectChangesEnabled = false;
@@ -66,39 +66,39 @@ namespace TelreVo.DAO
                     IsSyncSuccess = true
                 }).ToList();
 
-                foreach (var cust1 in customerList)
+                foreach (var newCustomer in customerList)
                 {
-                    serCustomerId = cust1.ServerCustomerId;
-                    if (!uuids.Contains(cust1.CustomerUuid))
+                    serverCustomerId = newCustomer.ServerCustomerId;
+                    if (!uuids.Contains(newCustomer.CustomerUuid))
                     {
-                        cust1.FailSyncAttemptCount = 0;
-                        cust1.IsSyncSuccess = true;
-                        PTDB.Customers.Add(cust1);
+                        newCustomer.FailSyncAttemptCount = 0;
+                        newCustomer.IsSyncSuccess = true;
+                        PTDB.Customers.Add(newCustomer);
                     }
                     else
                     {
-                        cust = (from m in PTDB.Customers where m.CustomerUuid == cust1.CustomerUuid select m).FirstOrDefault();
+                        existingCustomer = (from m in PTDB.Customers where m.CustomerUuid == newCustomer.CustomerUuid select m).FirstOrDefault();
 
-                        if (cust != null)
+                        if (existingCustomer != null)
                         {
-                            cust.ServerCustomerId = cust1.ServerCustomerId;
-                            cust.CustomerName = cust1.CustomerName;
-                            cust.Address = cust1.Address;
-                            cust.ZipCode = cust1.ZipCode;
-                            cust.Location = cust1.Location;
-                            cust.PhoneNumber = cust1.PhoneNumber;
-                            cust.Email = cust1.Email;
-                            cust.IsActive = cust1.IsActive;
-                            cust.IsDeleted = cust1.IsDeleted;
+                            existingCustomer.ServerCustomerId = newCustomer.ServerCustomerId;
+                            existingCustomer.CustomerName = newCustomer.CustomerName;
+                            existingCustomer.Address = newCustomer.Address;
+                            existingCustomer.ZipCode = newCustomer.ZipCode;
+                            existingCustomer.Location = newCustomer.Location;
+                            existingCustomer.PhoneNumber = newCustomer.PhoneNumber;
+                            existingCustomer.Email = newCustomer.Email;
+                            existingCustomer.IsActive = newCustomer.IsActive;
+                            existingCustomer.IsDeleted = newCustomer.IsDeleted;
 
-                            if (cust1.CreatedDateTime != null)
-                                cust.CreatedDateTime = cust1.CreatedDateTime;
+                            if (newCustomer.CreatedDateTime != null)
+                                existingCustomer.CreatedDateTime = newCustomer.CreatedDateTime;
 
-                            if (cust1.UpdatedDateTime != null)
-                                cust.UpdatedDateTime = cust1.UpdatedDateTime;
+                            if (newCustomer.UpdatedDateTime != null)
+                                existingCustomer.UpdatedDateTime = newCustomer.UpdatedDateTime;
 
-                            cust.IsSyncSuccess = true;
-                            cust.FailSyncAttemptCount = 0;
+                            existingCustomer.IsSyncSuccess = true;
+                            existingCustomer.FailSyncAttemptCount = 0;
                         }
                     }
 
@@ -118,18 +118,18 @@ namespace TelreVo.DAO
             }
             catch (UpdateException ex)
             {
-                AppLog.Error("CustomerDAO", "SaveCustomers(2)", "Error in record - CustomerID: " + serCustomerId + ", error message : " + ex.ToString(), "");
+                AppLog.Error("CustomerDAO", "SaveCustomers(2)", "Error in record - CustomerID: " + serverCustomerId + ", error message : " + ex.ToString(), "");
                 retVal = true;
             }
             catch (DbUpdateException ex)
             {
-                AppLog.Error("CustomerDAO", "SaveCustomers(3)", "Error in record - CustomerID: " + serCustomerId + ", error message : " + ex.ToString(), "");
+                AppLog.Error("CustomerDAO", "SaveCustomers(3)", "Error in record - CustomerID: " + serverCustomerId + ", error message : " + ex.ToString(), "");
                 retVal = true;
             }
             catch (Exception ex)
             {
                 retVal = true;
-                AppLog.Error("CustomerDAO", "SaveCustomers(4)", "Error in record - CustomerID: " + serCustomerId + ", error message : " + ex.ToString(), "");
+                AppLog.Error("CustomerDAO", "SaveCustomers(4)", "Error in record - CustomerID: " + serverCustomerId + ", error message : " + ex.ToString(), "");
             }
             PTDB.Configuration.AutoDetectChangesEnabled = true;
 
@@ -152,9 +152,9 @@ namespace TelreVo.DAO
 
             try
             {
-                using (var tp = new BaseDA())
+                using (var baseDA = new BaseDA())
                 {
-                    customerDTOList = (from cu in tp.PTDB.Customers
+                    customerDTOList = (from cu in baseDA.PTDB.Customers
                                        where (cu.FailSyncAttemptCount < maximumFailSyncAttemptCount && cu.IsSyncSuccess == false) ||
                                        (cu.FailSyncAttemptCount == maximumFailSyncAttemptCount && DateTime.Now >= System.Data.Entity.DbFunctions.AddHours(cu.SyncAttemptDate, syncAttemptInHours) && cu.IsSyncSuccess == false)
 
@@ -217,7 +217,7 @@ namespace TelreVo.DAO
         /// To Update Customers list sync status
         /// </summary>
         /// <srstype>FUT</srstype>
-        /// <param name="syncCustomersReponse"></param>
+        /// <param name="syncCustomersResponse"></param>
         /// <param name="customerId"></param>
         /// <param name="maxAttempt"></param>
         /// <returns>true/false</returns>
@@ -248,22 +248,22 @@ namespace TelreVo.DAO
             };
         }
 
-        public bool UpdateCustomerSyncStatus(CustomersReponse syncCustomersReponse, int customerId, int maxAttempt)
+        public bool UpdateCustomerSyncStatus(CustomersReponse syncCustomersResponse, int customerId, int maxAttempt)
         {
             bool retval = false;
 
             try
             {
-                using (var tp = new BaseDA())
+                using (var baseDA = new BaseDA())
                 {
-                    var customer = (from cu in tp.PTDB.Customers
+                    var customer = (from cu in baseDA.PTDB.Customers
 
                                     where cu.CustomerId == customerId
                                     select cu).SingleOrDefault();
 
                     if (customer != null)
                     {
-                        if (syncCustomersReponse.status == true)
+                        if (syncCustomersResponse.status == true)
                         {
                             customer.IsSyncSuccess = true;
                         }
@@ -275,9 +275,9 @@ namespace TelreVo.DAO
                                 customer.FailSyncAttemptCount = Convert.ToByte(customer.FailSyncAttemptCount + 1); // To maintain the sync count for an record 
                         }
 
-                        customer.SyncAttemptDate = Convert.ToDateTime(DateTime.Now);//To mainatin the last Sync Attempt Date TIme
+                        customer.SyncAttemptDate = DateTime.Now;//To mainatin the last Sync Attempt Date TIme
 
-                        tp.PTDB.SaveChanges();
+                        baseDA.PTDB.SaveChanges();
                     }
                 }
 
@@ -321,9 +321,9 @@ namespace TelreVo.DAO
             bool retVal = false;
             try
             {
-                var results = (from push_person in this.PTDB.SyncDetails
-                               where push_person.TableName == "ReceiveCustomers"
-                               select push_person);
+                var results = (from syncDetail in this.PTDB.SyncDetails
+                               where syncDetail.TableName == "ReceiveCustomers"
+                               select syncDetail);
                 foreach (var result in results)
                 {
                     result.LastSyncDate = updateSyncDate;

@@ -39,7 +39,7 @@ namespace TelreVo.DAO
                             DepartmentDetails department = new DepartmentDetails()
                             {
 
-                                DepartmentId = (int)departmentData.departmentId,
+                                DepartmentId = departmentData.departmentId,
                                 DepartmentName = departmentData.departmentName,
                                 CompanyName = departmentData.companyName,
                                 Type = departmentData.type,
@@ -226,7 +226,7 @@ namespace TelreVo.DAO
         }
         public bool UpdateSyncDateTime(DateTime updateSyncDate)
         {
-            bool isTransactionSucceded = false;
+            bool isTransactionSucceeded = false;
             try
             {
                 using (BaseDA baseDA = new BaseDA())
@@ -238,13 +238,13 @@ namespace TelreVo.DAO
                     }
                     baseDA.PTDB.SaveChanges();
                 }
-                isTransactionSucceded = true;
+                isTransactionSucceeded = true;
             }
             catch (Exception ex)
             {
                 AppLog.Error("DepartmentDAO", "UpdateSyncDateTime", ex.ToString(), "");
             }
-            return isTransactionSucceded;
+            return isTransactionSucceeded;
         }
     }
 }

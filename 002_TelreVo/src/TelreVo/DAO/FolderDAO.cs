@@ -33,7 +33,7 @@ namespace TelreVo.DAO
         /// <returns></returns>
         public bool UpdateSyncDateTime(DateTime updateSyncDate)
         {
-            bool isError = false;
+            bool isSuccess = false;
             try
             {
 
@@ -43,14 +43,14 @@ namespace TelreVo.DAO
                     syncDetail.LastSyncDate = updateSyncDate;
                 }
                 PTDB.SaveChanges();
-                isError = true;
+                isSuccess = true;
             }
             catch (Exception ex)
             {
                 AppLog.Error("FolderDAO", "UpdateSyncDateTime", ex.ToString(), string.Empty);
             }
 
-            return isError;
+            return isSuccess;
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace TelreVo.DAO
             bool isError = false;
             int folderId = 0;
             string folderImageUrl = string.Empty;
-            TempFolders update = null;
+            TempFolders existingFolder = null;
             var tempfolders = PTDB.TempFolders.Select(m => m.FolderId).ToArray();
             try
             {
@@ -81,13 +81,13 @@ namespace TelreVo.DAO
                 })
                           .ToList();
 
-                var iCounter = 0;
+                var index = 0;
 
                 foreach (var folder in temps)
                 {
                     folderId = folder.FolderId;
-                    folderImageUrl = folderData[iCounter].folderImageUrl;
-                    iCounter++;
+                    folderImageUrl = folderData[index].folderImageUrl;
+                    index++;
                     //Saving folder to local database.
                     if (!tempfolders.Contains(folder.FolderId))
                     {
@@ -95,17 +95,17 @@ namespace TelreVo.DAO
                     }
                     else
                     {
-                        update = PTDB.TempFolders.Where(m => m.FolderId == folder.FolderId).FirstOrDefault();
-                        if (update != null)
+                        existingFolder = PTDB.TempFolders.Where(m => m.FolderId == folder.FolderId).FirstOrDefault();
+                        if (existingFolder != null)
                         {
-                            update.FolderId = folder.FolderId;
-                            update.FolderName = folder.FolderName;
-                            update.ParentFolderId = folder.ParentFolderId;
-                            update.FolderX = folder.FolderX;
-                            update.FolderY = folder.FolderY;
-                            update.FolderImage = folder.FolderImage;
-                            update.FolderColor = folder.FolderColor;
-                            update.GroupId = folder.GroupId;
+                            existingFolder.FolderId = folder.FolderId;
+                            existingFolder.FolderName = folder.FolderName;
+                            existingFolder.ParentFolderId = folder.ParentFolderId;
+                            existingFolder.FolderX = folder.FolderX;
+                            existingFolder.FolderY = folder.FolderY;
+                            existingFolder.FolderImage = folder.FolderImage;
+                            existingFolder.FolderColor = folder.FolderColor;
+                            existingFolder.GroupId = folder.GroupId;
                         }
                     }
 

@@ -23,13 +23,13 @@ namespace TelreVo.DAO
             {
                 using (var baseDA = new BaseDA())
                 {
-                    var loginHistorySmtpQuery = from lh in baseDA.PTDB.LoginHistory
+                    var loginHistoryQuery = from lh in baseDA.PTDB.LoginHistory
                                                 where lh.PosId == posId && ((lh.FailSyncAttemptCount < maximumFailSyncAttemptCount && lh.IsSyncSuccess == false)
                                                           || (lh.FailSyncAttemptCount == maximumFailSyncAttemptCount && DateTime.Now >= DbFunctions.AddHours(lh.SyncAttemptDate, syncAttemptInHours) && lh.IsSyncSuccess == false))
                                                 orderby lh.LoginDateTime
                                                 select lh;
 
-                    loginHistory = loginHistorySmtpQuery.AsEnumerable().Select(lh => new LoginHistoryDTO
+                    loginHistory = loginHistoryQuery.AsEnumerable().Select(lh => new LoginHistoryDTO
                     {
                         loginHistoryId = lh.LoginHistoryId,
                         serverLoginHistoryId = lh.ServerLoginHistoryId,
@@ -43,9 +43,9 @@ namespace TelreVo.DAO
                     }).FirstOrDefault();
                 }
             }
-            catch (DbEntityValidationException qvEx)
+            catch (DbEntityValidationException ex)
             {
-                foreach (var eve in qvEx.EntityValidationErrors)
+                foreach (var eve in ex.EntityValidationErrors)
                 {
                     foreach (var ve in eve.ValidationErrors)
                     {
@@ -53,13 +53,13 @@ namespace TelreVo.DAO
                     }
                 }
             }
-            catch (System.Data.Entity.Core.UpdateException qvEx)
+            catch (System.Data.Entity.Core.UpdateException ex)
             {
-                AppLog.Error("LoginHistoryDAO", "GetLoginHistory(2)", qvEx.ToString(), "");
+                AppLog.Error("LoginHistoryDAO", "GetLoginHistory(2)", ex.ToString(), "");
             }
-            catch (System.Data.Entity.Infrastructure.DbUpdateException qvEx)
+            catch (System.Data.Entity.Infrastructure.DbUpdateException ex)
             {
-                AppLog.Error("LoginHistoryDAO", "GetLoginHistory(3)", qvEx.ToString(), "");
+                AppLog.Error("LoginHistoryDAO", "GetLoginHistory(3)", ex.ToString(), "");
             }
             catch (Exception ex)
             {
@@ -70,7 +70,7 @@ namespace TelreVo.DAO
 
         public bool UpdateLoginHistorySyncStatus(LoginHistoryClassResponse loginHistoryResponse, long loginHistoryId, int maxAttempt)
         {
-            bool IsSuccess = false;
+            bool isSuccess = false;
             try
             {
                 using (var baseDA = new BaseDA())
@@ -90,18 +90,18 @@ namespace TelreVo.DAO
                             else
                                 loginHistory.FailSyncAttemptCount = Convert.ToByte(loginHistory.FailSyncAttemptCount + 1);
                         }
-                        loginHistory.SyncAttemptDate = Convert.ToDateTime(DateTime.Now);
+                        loginHistory.SyncAttemptDate = DateTime.Now;
                         baseDA.PTDB.SaveChanges();
                     }
                 }
-                IsSuccess = true;
+                isSuccess = true;
             }
-            catch (Exception determine)
+            catch (Exception ex)
             {
-                AppLog.Error("LoginHistoryDAO", "UpdateLoginHistorySyncStatus", determine.ToString(), "");
+                AppLog.Error("LoginHistoryDAO", "UpdateLoginHistorySyncStatus", ex.ToString(), "");
             }
 
-            return IsSuccess;
+            return isSuccess;
         }
     }
 }

@@ -55,7 +55,7 @@ namespace TelreVo.DAO
                             else
                                 existingOrder.FailSyncAttemptCount = Convert.ToByte(existingOrder.FailSyncAttemptCount + 1);
                         }
-                        existingOrder.SyncAttemptDate = Convert.ToDateTime(DateTime.Now);
+                        existingOrder.SyncAttemptDate = DateTime.Now;
                         
                     }
                     baseDA.PTDB.SaveChanges();
@@ -167,7 +167,7 @@ namespace TelreVo.DAO
         
         }
 
-        public bool UpdateReceiptCopyCountStatus(ApiResponse posSettingsSyncResponse, int orderId, int maxAttempt) 
+        public bool UpdateReceiptCopyCountStatus(ApiResponse receiptCopyCountSyncResponse, int orderId, int maxAttempt) 
         {
             bool status = false;
             try
@@ -178,7 +178,7 @@ namespace TelreVo.DAO
                     var existingOrder = baseDA.PTDB.Orders.Where(or => or.OrderId == orderId).SingleOrDefault();
                     if (existingOrder != null)
                     {
-                        if (posSettingsSyncResponse.status)
+                        if (receiptCopyCountSyncResponse.status)
                         {                           
                               existingOrder.ReceiptCopyCountSyncStatus = 2;
                         }
@@ -189,7 +189,7 @@ namespace TelreVo.DAO
                             else
                                 existingOrder.FailSyncAttemptCount = Convert.ToByte(existingOrder.FailSyncAttemptCount + 1);
                         }
-                        existingOrder.SyncAttemptDate = Convert.ToDateTime(DateTime.Now);
+                        existingOrder.SyncAttemptDate = DateTime.Now;
 
                     }
                     baseDA.PTDB.SaveChanges();

@@ -49,7 +49,7 @@ namespace TelreVo.DAO
             List<Guid> listTempOrderDeleted = parkedOrdersData.Where(x=>x.isDeleted==true).Select(x => x.parkedOrderUuid).Distinct().ToList();
             bool isError = false;
 
-            DateTime currentDateTime = Convert.ToDateTime(DateTime.Now);
+            DateTime currentDateTime = DateTime.Now;
             using (BaseDA baseDA = new BaseDA())
             {
                 using (var dbTransaction = baseDA.PTDB.Database.BeginTransaction())
@@ -122,8 +122,8 @@ namespace TelreVo.DAO
                             {
                                 for (var i = 0; i < listTempOrderPaid.Count(); i++)
                                 {
-                                    Guid parkedOrderUuid = listTempOrderPaid[i];
-                                    var sameTempOrders = baseDA.PTDB.ServerParkedOrders.Where(m => m.RowNumberUuid == parkedOrderUuid)?.ToList();
+                                    Guid rowNumberUuid = listTempOrderPaid[i];
+                                    var sameTempOrders = baseDA.PTDB.ServerParkedOrders.Where(m => m.RowNumberUuid == rowNumberUuid)?.ToList();
                                      if (sameTempOrders != null && sameTempOrders.Count()>0)
                                     {
                                         baseDA.PTDB.ServerParkedOrders.RemoveRange(sameTempOrders);
@@ -136,8 +136,8 @@ namespace TelreVo.DAO
                             {
                                 for (var i = 0; i < listTempOrderPaid.Count(); i++)
                                 {
-                                    Guid parkedOrderUuid = listTempOrderPaid[i];
-                                    var sameTempOrders = baseDA.PTDB.ParkedOrders.Where(m => m.RowNumberUuid == parkedOrderUuid)?.ToList();
+                                    Guid rowNumberUuid = listTempOrderPaid[i];
+                                    var sameTempOrders = baseDA.PTDB.ParkedOrders.Where(m => m.RowNumberUuid == rowNumberUuid)?.ToList();
                                     if (sameTempOrders != null && sameTempOrders.Count() > 0)
                                     {
                                         baseDA.PTDB.ParkedOrders.RemoveRange(sameTempOrders);
@@ -315,7 +315,7 @@ namespace TelreVo.DAO
                                 foreach (var result in baseDA.PTDB.ParkedOrders.Where(x => x.ParkedOrderUuid.Equals(tempGuid)).ToList())
                                 {
                                     result.IsSyncSuccess = true;
-                                    result.SyncAttemptDate = Convert.ToDateTime(DateTime.Now);
+                                    result.SyncAttemptDate = DateTime.Now;
                                 }
 
                                 if (customerId > 0)
@@ -331,7 +331,7 @@ namespace TelreVo.DAO
                             {
                                 foreach (var result in baseDA.PTDB.ParkedOrders.Where(x => x.ParkedOrderUuid.Equals(tempGuid)).ToList())
                                 {
-                                    result.SyncAttemptDate = Convert.ToDateTime(DateTime.Now);
+                                    result.SyncAttemptDate = DateTime.Now;
                                     if (orderResult.FailSyncAttemptCount == maxAttempt)
                                     {
                                         result.FailSyncAttemptCount = 1;                                    
@@ -404,7 +404,7 @@ namespace TelreVo.DAO
                                 foreach (var result in baseDA.PTDB.ParkedOrders.Where(x => x.RowNumberUuid.Equals(tempGuid)).ToList())
                                 {
                                     result.IsSyncSuccess = true;
-                                    result.SyncAttemptDate = Convert.ToDateTime(DateTime.Now);
+                                    result.SyncAttemptDate = DateTime.Now;
                                 }
 
                                 if (customerId > 0)
@@ -420,7 +420,7 @@ namespace TelreVo.DAO
                             {
                                 foreach (var result in baseDA.PTDB.ParkedOrders.Where(x => x.RowNumberUuid.Equals(tempGuid)).ToList())
                                 {
-                                    result.SyncAttemptDate = Convert.ToDateTime(DateTime.Now);
+                                    result.SyncAttemptDate = DateTime.Now;
                                     if (orderResult.FailSyncAttemptCount == maxAttempt)
                                     {
                                         result.FailSyncAttemptCount = 1;

@@ -94,11 +94,11 @@ namespace TelreVo.DAO
             bool status = false;
             try
             {
-                var SyncDetailsForkot = (from SyncDetails in PTDB.SyncDetails
+                var syncDetailsForPaymentTypes = (from SyncDetails in PTDB.SyncDetails
                                          where SyncDetails.TableName == "PaymentTypes"
                                          select SyncDetails);
 
-                foreach (SyncDetails item in SyncDetailsForkot)
+                foreach (SyncDetails item in syncDetailsForPaymentTypes)
                 {
                     item.LastSyncDate = updateSyncDate;
                 }

@@ -30,33 +30,33 @@ namespace TelreVo.DAO
             bool isSyncFail = false;
             var AllPerIDs = PTDB.Permissions.Select(m => m.PermissionId).ToArray();
             Permissions modelPermission = null;
-            int count = 0;
+            int permissionId = 0;
 
             try
             {
-                var response = PermissionsData.Select(modulePer => new Permissions
+                var permissions = PermissionsData.Select(modulePer => new Permissions
                 {
                     PermissionId = modulePer.permissionId,
                     PermissionName = modulePer.permissionName,
                     IsActive = modulePer.isActive,
                 }).ToList();
 
-                foreach (var role in response)
+                foreach (var permission in permissions)
                 {
-                    count = role.PermissionId;
-                    if (!AllPerIDs.Contains(role.PermissionId))
+                    permissionId = permission.PermissionId;
+                    if (!AllPerIDs.Contains(permission.PermissionId))
                     {
-                        PTDB.Permissions.Add(role);
+                        PTDB.Permissions.Add(permission);
                     }
                     else
                     {
-                        modelPermission = PTDB.Permissions.FirstOrDefault(m => m.PermissionId == role.PermissionId);
+                        modelPermission = PTDB.Permissions.FirstOrDefault(m => m.PermissionId == permission.PermissionId);
 
                         if (modelPermission != null)
                         {
-                            modelPermission.PermissionId = role.PermissionId;
-                            modelPermission.PermissionName = role.PermissionName;                           
-                            modelPermission.IsActive = role.IsActive;
+                            modelPermission.PermissionId = permission.PermissionId;
+                            modelPermission.PermissionName = permission.PermissionName;                           
+                            modelPermission.IsActive = permission.IsActive;
                         }
                     }
 
@@ -69,25 +69,25 @@ namespace TelreVo.DAO
                 {
                     foreach (var validationError in validationErrors.ValidationErrors)
                     {
-                        AppLog.Error("PermissionsDAO", "SavePermissions(1)", "Error in record - PermissionID: " + count + ", == >Property: " + validationError.PropertyName + ", Error: " + validationError.ErrorMessage, "");
+                        AppLog.Error("PermissionsDAO", "SavePermissions(1)", "Error in record - PermissionID: " + permissionId + ", == >Property: " + validationError.PropertyName + ", Error: " + validationError.ErrorMessage, "");
                     }
                 }
                 isSyncFail = true;
             }
             catch (UpdateException ue)
             {
-                AppLog.Error("PermissionsDAO", "SavePermissions(2)", "Error in record - PermissionID: " + count + ", Error Message: " + ue.ToString(), "");
+                AppLog.Error("PermissionsDAO", "SavePermissions(2)", "Error in record - PermissionID: " + permissionId + ", Error Message: " + ue.ToString(), "");
                 isSyncFail = true;
             }
             catch (DbUpdateException due)
             {
-                AppLog.Error("PermissionsDAO", "SavePermissions(3)", "Error in record - PermissionID: " + count + ", Error Message: " + due.ToString(), "");
+                AppLog.Error("PermissionsDAO", "SavePermissions(3)", "Error in record - PermissionID: " + permissionId + ", Error Message: " + due.ToString(), "");
                 isSyncFail = true;
             }
             catch (Exception e)
             {
                 isSyncFail = true;
-                AppLog.Error("PermissionsDAO", "SavePermissions(4)", "Error in record - PermissionID: " + count + ", Error Message: " + e.ToString(), "");
+                AppLog.Error("PermissionsDAO", "SavePermissions(4)", "Error in record - PermissionID: " + permissionId + ", Error Message: " + e.ToString(), "");
             }
 
             return isSyncFail;

@@ -28,13 +28,13 @@ namespace TelreVo.DAO
         public bool SavePosDetails(IList<PosDetailDTO> posdetailData)
         {
             PosDetails modelPosDetails = null;
-            int count = 0;
+            int posId = 0;
             bool isSyncFail = false;
             var AllPosIDs = PTDB.PosDetails.Select(m => m.PosId).ToArray();
 
             try
             {
-                var response = posdetailData.Select(posdetail => new PosDetails
+                var posDetails = posdetailData.Select(posdetail => new PosDetails
                 {
                     PosId = posdetail.posId,
                     PosName = posdetail.name,
@@ -47,9 +47,9 @@ namespace TelreVo.DAO
                     IsDeleted = posdetail.isDeleted
                 }).ToList();
 
-                foreach (var pos in response)
+                foreach (var pos in posDetails)
                 {
-                     count = pos.PosId;
+                     posId = pos.PosId;
                      if (!AllPosIDs.Contains(pos.PosId))
                     {
                         PTDB.PosDetails.Add(pos);
@@ -83,25 +83,25 @@ namespace TelreVo.DAO
                 {
                     foreach (var validationError in validationErrors.ValidationErrors)
                     {
-                        AppLog.Error("PosDetailDAO", "SavePosDetails(1)", "Error in record - POS ID: " + count + ", == >Property: " + validationError.PropertyName + ", Error: " + validationError.ErrorMessage, "");
+                        AppLog.Error("PosDetailDAO", "SavePosDetails(1)", "Error in record - POS ID: " + posId + ", == >Property: " + validationError.PropertyName + ", Error: " + validationError.ErrorMessage, "");
                     }
                 }
                 isSyncFail = true;
             }
             catch (UpdateException ue)
             {
-                AppLog.Error("PosDetailDAO", "SavePosDetails(2)", "Error in record - POS ID: " + count + ", Error Message: " + ue.ToString(), "");
+                AppLog.Error("PosDetailDAO", "SavePosDetails(2)", "Error in record - POS ID: " + posId + ", Error Message: " + ue.ToString(), "");
                 isSyncFail = true;
             }
             catch (DbUpdateException due)
             {
-                AppLog.Error("PosDetailDAO", "SavePosDetails(3)", "Error in record - POS ID: " + count + ", Error Message: " + due.ToString(), "");
+                AppLog.Error("PosDetailDAO", "SavePosDetails(3)", "Error in record - POS ID: " + posId + ", Error Message: " + due.ToString(), "");
                 isSyncFail = true;
             }
             catch (Exception e)
             {
                 isSyncFail = true;
-                AppLog.Error("PosDetailDAO", "SavePosDetails(4)", "Error in record - POS ID: " + count + ", Error Message: " + e.ToString(), "");
+                AppLog.Error("PosDetailDAO", "SavePosDetails(4)", "Error in record - POS ID: " + posId + ", Error Message: " + e.ToString(), "");
             }
 
 

@@ -142,9 +142,9 @@ namespace TelreVo.DAO
 
             try
             {
-                var ssyncDetail = PTDB.SyncDetails.Where(SyncDetails => SyncDetails.TableName == "PosModules").ToList();
+                var syncDetails = PTDB.SyncDetails.Where(SyncDetails => SyncDetails.TableName == "PosModules").ToList();
 
-                foreach (var syncDetail in ssyncDetail)
+                foreach (var syncDetail in syncDetails)
                 {
                     syncDetail.LastSyncDate = updateSyncDate;
                 }

@@ -60,8 +60,8 @@ namespace TelreVo.DAO
                             pointLogLevel = ps.PointLogLevel,
                             customerDisplayModel = ps.CustomerDisplayModel,
                             customerDisplayComPort = ps.CustomerDisplayComPort,
-                            createdAt = (DateTime?)ps.CreatedDateTime,
-                            createdBy = (int?)ps.CreatedBy,
+                            createdAt = ps.CreatedDateTime,
+                            createdBy = ps.CreatedBy,
                             updatedAt = ps.UpdatedDateTime,
                             updatedBy = ps.UpdatedBy,
                             kitchenPrinterIp1 = ps.KitchenPrinterIp1,
@@ -124,7 +124,7 @@ namespace TelreVo.DAO
         /// <returns>true : Sync process done, false : Sync process fail</returns>
         public bool UpdatePosSettingsSyncStatus(ApiResponse posSettingsSyncResponse, int posId, int maxAttempt)
         {
-            bool flag = false;
+            bool status = false;
 
             try
             {
@@ -139,21 +139,18 @@ namespace TelreVo.DAO
                         }
                         else
                         {
-                            int? failSyncAttemptCount = posSettings.FailSyncAttemptCount;
-                            int maximumAttempt = maxAttempt;
-
-                            if (failSyncAttemptCount.GetValueOrDefault() == maximumAttempt && failSyncAttemptCount.HasValue)
+                            if (posSettings.FailSyncAttemptCount == maxAttempt)
                                 posSettings.FailSyncAttemptCount = 1;
                             else
-                                posSettings.FailSyncAttemptCount = Convert.ToByte((object)(failSyncAttemptCount + 1));
+                                posSettings.FailSyncAttemptCount = Convert.ToByte(posSettings.FailSyncAttemptCount + 1);
                         }
 
-                        posSettings.SyncAttemptDate = Convert.ToDateTime(DateTime.Now);
+                        posSettings.SyncAttemptDate = DateTime.Now;
                         baseDA.PTDB.SaveChanges();
                     }
                 }
 
-                flag = true;
+                status = true;
             }
             catch (DbEntityValidationException ex)
             {
@@ -178,7 +175,7 @@ namespace TelreVo.DAO
                 AppLog.Error("PosSettingsDAO", "UpdatePosSettingsSyncStatus(4)", ex.ToString());
             }
 
-            return flag;
+            return status;
         }
     }
 }

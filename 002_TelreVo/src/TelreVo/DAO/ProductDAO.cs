@@ -17,17 +17,16 @@ namespace TelreVo.DAO
 
         public DateTime GetProductLastSyncDate()
         {
-            var SDate = PTDB.SyncDetails.Where(p => p.TableName == "Products").Select(p => p.LastSyncDate).SingleOrDefault();
+            var syncDate = PTDB.SyncDetails.Where(p => p.TableName == "Products").Select(p => p.LastSyncDate).SingleOrDefault();
 
-            return (SDate != null) ? Convert.ToDateTime(SDate).AddMinutes(-2) : CoreHelper.DefaultDateTime;
+            return (syncDate != null) ? Convert.ToDateTime(syncDate).AddMinutes(-2) : CoreHelper.DefaultDateTime;
         }
 
-        public bool SaveProductsOld(IList<ProductDTO> ProductData, string acccessToken, string mainUrl, string headerName, string headerValuePrefix, int posId)
+        public bool SaveProductsOld(IList<ProductDTO> ProductData, string accessToken, string mainUrl, string headerName, string headerValuePrefix, int posId)
         {
-            DateTime serverDateTime = DateTime.Now;
+            DateTime serverDateTime;
 
-            ApiResponse apiResponse = new ApiResponse();
-            apiResponse = _syncClass.StartReceiveServerDateTime(acccessToken, mainUrl, headerName, headerValuePrefix);
+            ApiResponse apiResponse = _syncClass.StartReceiveServerDateTime(accessToken, mainUrl, headerName, headerValuePrefix);
             if (apiResponse.status)
                 serverDateTime = apiResponse.dateTimeBeforeQryExec;
             else
@@ -489,12 +488,11 @@ namespace TelreVo.DAO
         /// <summary>
         /// New - / Perform batch update - Change Tracking is off.
         /// </summary>
-        public bool SaveProducts(IList<ProductDTO> ProductData, string acccessToken, string mainUrl, string headerName, string headerValuePrefix, int posId)
+        public bool SaveProducts(IList<ProductDTO> ProductData, string accessToken, string mainUrl, string headerName, string headerValuePrefix, int posId)
         {
-            DateTime serverDateTime = new DateTime();
-            ApiResponse apiResponse = new ApiResponse();
+            DateTime serverDateTime;
 
-            apiResponse = _syncClass.StartReceiveServerDateTime(acccessToken, mainUrl, headerName, headerValuePrefix);
+            ApiResponse apiResponse = _syncClass.StartReceiveServerDateTime(accessToken, mainUrl, headerName, headerValuePrefix);
             if (apiResponse.status)
                 serverDateTime = apiResponse.dateTimeBeforeQryExec;
             else
@@ -826,21 +824,21 @@ namespace TelreVo.DAO
         {
             try
             {
-                using (BaseDA _DA = new BaseDA())
+                using (BaseDA baseDA = new BaseDA())
                 {
-                    var _newObj = new JournalEvents();
+                    var journalEvent = new JournalEvents();
 
-                    _newObj.EventId = Guid.NewGuid().ToString("N");
-                    _newObj.EventType = eventType;
-                    _newObj.EventDate = serverDateTime;
-                    _newObj.EventTime = serverDateTime.TimeOfDay;
-                    _newObj.TransId = "";
-                    _newObj.EmpId = "0";
-                    _newObj.EventText = eventText;
-                    _newObj.PosId = posId;
+                    journalEvent.EventId = Guid.NewGuid().ToString("N");
+                    journalEvent.EventType = eventType;
+                    journalEvent.EventDate = serverDateTime;
+                    journalEvent.EventTime = serverDateTime.TimeOfDay;
+                    journalEvent.TransId = "";
+                    journalEvent.EmpId = "0";
+                    journalEvent.EventText = eventText;
+                    journalEvent.PosId = posId;
 
-                    _DA.PTDB.JournalEvents.Add(_newObj);
-                    _DA.PTDB.SaveChanges();
+                    baseDA.PTDB.JournalEvents.Add(journalEvent);
+                    baseDA.PTDB.SaveChanges();
                 }
             }
             catch (Exception err)

@@ -41,24 +41,24 @@ namespace TelreVo.DAO
                 }).ToList();
 
                 //Add new or modify existing ProductPrinter
-                foreach (var print in productPrintersList)
+                foreach (var productPrinter in productPrintersList)
                 {
-                    productId = print.ProductId;
-                    printerId = print.PrinterId;
+                    productId = productPrinter.ProductId;
+                    printerId = productPrinter.PrinterId;
 
-                    if (!iExistingProductPrinterId.Contains(print.ProductPrinterId))
+                    if (!iExistingProductPrinterId.Contains(productPrinter.ProductPrinterId))
                     {
-                        PTDB.ProductPrinters.Add(print);
+                        PTDB.ProductPrinters.Add(productPrinter);
                     }
                     else
                     {
-                        existingProductPrinter = PTDB.ProductPrinters.Where(m => m.ProductPrinterId == print.ProductPrinterId).FirstOrDefault();
+                        existingProductPrinter = PTDB.ProductPrinters.Where(m => m.ProductPrinterId == productPrinter.ProductPrinterId).FirstOrDefault();
 
                         if (existingProductPrinter != null)
                         {
-                            existingProductPrinter.PrinterId = print.PrinterId;
-                            existingProductPrinter.ProductPrinterId = print.ProductPrinterId;
-                            existingProductPrinter.ProductId = print.ProductId;
+                            existingProductPrinter.PrinterId = productPrinter.PrinterId;
+                            existingProductPrinter.ProductPrinterId = productPrinter.ProductPrinterId;
+                            existingProductPrinter.ProductId = productPrinter.ProductId;
                         }
                     }
                      PTDB.SaveChanges();
@@ -100,9 +100,9 @@ namespace TelreVo.DAO
 
             try
             {
-                var ssyncDetail = PTDB.SyncDetails.Where(SyncDetails => SyncDetails.TableName.ToLower() == "productprinters").ToList();
+                var syncDetails = PTDB.SyncDetails.Where(SyncDetails => SyncDetails.TableName.ToLower() == "productprinters").ToList();
 
-                foreach (var syncDetail in ssyncDetail)
+                foreach (var syncDetail in syncDetails)
                 {
                     syncDetail.LastSyncDate = updateSyncDate;
                 }

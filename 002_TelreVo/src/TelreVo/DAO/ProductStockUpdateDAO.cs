@@ -18,7 +18,7 @@ namespace TelreVo.DAO
         }
         public bool UpdateProductStockInLocal(ProductStockUpdateClass productStockUpdateResponse, int productId)
         {
-            bool IsSuccess = false;
+            bool isSuccess = false;
             try
             {
                 using (var baseDA = new BaseDA())
@@ -27,7 +27,7 @@ namespace TelreVo.DAO
                     if (productStock != null)
                     {
                         productStock.InStock = productStockUpdateResponse.stockQuantity;
-                        productStock.UpdatedDateTime = Convert.ToDateTime(DateTime.Now);
+                        productStock.UpdatedDateTime = DateTime.Now;
                         baseDA.PTDB.SaveChanges();
                     }
                     else
@@ -35,16 +35,16 @@ namespace TelreVo.DAO
                         ProductStock productStockNew = new ProductStock();
                         productStockNew.ProductId = productId;
                         productStockNew.InStock = productStockUpdateResponse.stockQuantity;
-                        productStockNew.UpdatedDateTime = Convert.ToDateTime(DateTime.Now);
+                        productStockNew.UpdatedDateTime = DateTime.Now;
                         baseDA.PTDB.ProductStock.Add(productStockNew);
                         baseDA.PTDB.SaveChanges();
                     }
                 }
-                IsSuccess = true;
+                isSuccess = true;
             }
-            catch (DbEntityValidationException qvEx)
+            catch (DbEntityValidationException ex)
             {
-                foreach (var eve in qvEx.EntityValidationErrors)
+                foreach (var eve in ex.EntityValidationErrors)
                 {
                     foreach (var ve in eve.ValidationErrors)
                     {
@@ -52,20 +52,20 @@ namespace TelreVo.DAO
                     }
                 }
             }
-            catch (System.Data.Entity.Core.UpdateException qvEx)
+            catch (System.Data.Entity.Core.UpdateException ex)
             {
-                AppLog.Error("ProductStockUpdateDAO", "UpdateProductStockInLocal(2)", qvEx.ToString(), "");
+                AppLog.Error("ProductStockUpdateDAO", "UpdateProductStockInLocal(2)", ex.ToString(), "");
             }
-            catch (System.Data.Entity.Infrastructure.DbUpdateException qvEx)
+            catch (System.Data.Entity.Infrastructure.DbUpdateException ex)
             {
-                AppLog.Error("ProductStockUpdateDAO", "UpdateProductStockInLocal(3)", qvEx.ToString(), "");
+                AppLog.Error("ProductStockUpdateDAO", "UpdateProductStockInLocal(3)", ex.ToString(), "");
             }
-            catch (Exception determine)
+            catch (Exception ex)
             {
-                AppLog.Error("ProductStockUpdateDAO", "UpdateProductStockInLocal(4)", determine.ToString(), "");
+                AppLog.Error("ProductStockUpdateDAO", "UpdateProductStockInLocal(4)", ex.ToString(), "");
             }
 
-            return IsSuccess;
+            return isSuccess;
 
         }
 

@@ -55,7 +55,7 @@ namespace TelreVo.DAO
             ProductUnit productUnitInfo = null;
             int[] productUnitIds = (from m in PTDB.ProductUnit select m.ProductUnitId).ToArray();
             bool hasError = false;
-            int gblProductUnitId = 0;
+            int currentProductUnitId = 0;
 
             try
             {
@@ -69,7 +69,7 @@ namespace TelreVo.DAO
 
                 foreach (var ProductUnit in ProductUnitInfoList)
                 {
-                    gblProductUnitId = ProductUnit.ProductUnitId;
+                    currentProductUnitId = ProductUnit.ProductUnitId;
 
                     if (!productUnitIds.Contains(ProductUnit.ProductUnitId))
                     {
@@ -96,7 +96,7 @@ namespace TelreVo.DAO
                 {
                     foreach (var ve in eve.ValidationErrors)
                     {
-                        AppLog.Error("ProductUnitDAO", "SaveProductUnit(1)", "Error in record - ProductUnitID: " + gblProductUnitId +
+                        AppLog.Error("ProductUnitDAO", "SaveProductUnit(1)", "Error in record - ProductUnitID: " + currentProductUnitId +
                                                                                         " == >Property: " + ve.PropertyName +
                                                                                         ", Error: " + ve.ErrorMessage, "");
                     }
@@ -105,20 +105,20 @@ namespace TelreVo.DAO
             }
             catch (UpdateException ex)
             {
-                AppLog.Error("ProductUnitDAO", "SaveProductUnit(2)", "Error in record - ProductUnitID: " + gblProductUnitId +
+                AppLog.Error("ProductUnitDAO", "SaveProductUnit(2)", "Error in record - ProductUnitID: " + currentProductUnitId +
                                                                                 ", Error Message: " + ex.ToString(), "");
                 hasError = true;
             }
             catch (DbUpdateException ex)
             {
-                AppLog.Error("ProductUnitDAO", "SaveProductUnit(3)", "Error in record - ProductUnitID: " + gblProductUnitId +
+                AppLog.Error("ProductUnitDAO", "SaveProductUnit(3)", "Error in record - ProductUnitID: " + currentProductUnitId +
                                                                                 ", Error Message: " + ex.ToString(), "");
                 hasError = true;
             }
             catch (Exception ex)
             {
                 hasError = true;
-                AppLog.Error("ProductUnitDAO", "SaveProductUnit(4)", "Error in record - ProductUnitID: " + gblProductUnitId +
+                AppLog.Error("ProductUnitDAO", "SaveProductUnit(4)", "Error in record - ProductUnitID: " + currentProductUnitId +
                                                                                 ", Error Message: " + ex.ToString(), "");
             }
 
@@ -137,13 +137,13 @@ namespace TelreVo.DAO
 
             try
             {
-                var SyncWithServerVAR = (from SyncDetails in PTDB.SyncDetails
+                var syncDetails = (from SyncDetails in PTDB.SyncDetails
                                          where SyncDetails.TableName == "ProductUnit"
                                          select SyncDetails);
 
-                foreach (var SyncDetails in SyncWithServerVAR)
+                foreach (var syncDetail in syncDetails)
                 {
-                    SyncDetails.LastSyncDate = updateSyncDate;
+                    syncDetail.LastSyncDate = updateSyncDate;
                 }
                 PTDB.SaveChanges();
                 returnStatus = true;

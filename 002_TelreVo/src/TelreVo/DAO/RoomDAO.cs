@@ -27,7 +27,7 @@ namespace TelreVo.DAO
         {
             bool isError = false;
             int currentRoomID = 0;
-            TempRooms modificationRoom = null;
+            TempRooms existingRoom = null;
             int[] existingRoomIDs = PTDB.TempRooms.Select(m => m.RoomId).ToArray();
             try
             {
@@ -47,23 +47,23 @@ namespace TelreVo.DAO
                     //UPDATE
                     else
                     {
-                        modificationRoom = PTDB.TempRooms.Where(m => m.RoomId == room.RoomId).FirstOrDefault();
-                        if (modificationRoom != null)
+                        existingRoom = PTDB.TempRooms.Where(m => m.RoomId == room.RoomId).FirstOrDefault();
+                        if (existingRoom != null)
                         {
-                            modificationRoom.RoomId = room.RoomId;
-                            modificationRoom.RoomName = room.RoomName;
-                            modificationRoom.SortOrder = room.SortOrder;
-                            modificationRoom.IsActive = room.IsActive;
-                            modificationRoom.IsDeleted = room.IsDeleted;
+                            existingRoom.RoomId = room.RoomId;
+                            existingRoom.RoomName = room.RoomName;
+                            existingRoom.SortOrder = room.SortOrder;
+                            existingRoom.IsActive = room.IsActive;
+                            existingRoom.IsDeleted = room.IsDeleted;
                         }
                     }
                     PTDB.SaveChanges();
                 }
 
             }
-            catch (DbEntityValidationException determine)
+            catch (DbEntityValidationException ex)
             {
-                foreach (DbEntityValidationResult eve in determine.EntityValidationErrors)
+                foreach (DbEntityValidationResult eve in ex.EntityValidationErrors)
                 {
                     foreach (DbValidationError ve in eve.ValidationErrors)
                     {
@@ -72,20 +72,20 @@ namespace TelreVo.DAO
                 }
                 isError = true;
             }
-            catch (System.Data.Entity.Core.UpdateException determine)
+            catch (System.Data.Entity.Core.UpdateException ex)
             {
-                AppLog.Error("RoomDAO", "SaveRooms(2)", "Error in record - RoomID: " + currentRoomID + ", Error Message: " + determine.ToString(), "");
+                AppLog.Error("RoomDAO", "SaveRooms(2)", "Error in record - RoomID: " + currentRoomID + ", Error Message: " + ex.ToString(), "");
                 isError = true;
             }
-            catch (System.Data.Entity.Infrastructure.DbUpdateException detex)
+            catch (System.Data.Entity.Infrastructure.DbUpdateException ex)
             {
-                AppLog.Error("RoomDAO", "SaveRooms(3)", "Error in record - RoomID: " + currentRoomID + ", Error Message: " + detex.ToString(), "");
+                AppLog.Error("RoomDAO", "SaveRooms(3)", "Error in record - RoomID: " + currentRoomID + ", Error Message: " + ex.ToString(), "");
                 isError = true;
             }
-            catch (Exception determine)
+            catch (Exception ex)
             {
                 isError = true;
-                AppLog.Error("RoomDAO", "SaveRooms(4)", "Error in record - RoomID: " + currentRoomID + ", Error Message: " + determine.ToString(), "");
+                AppLog.Error("RoomDAO", "SaveRooms(4)", "Error in record - RoomID: " + currentRoomID + ", Error Message: " + ex.ToString(), "");
             }
             PTDB.Configuration.AutoDetectChangesEnabled = true;
             return isError;
@@ -105,9 +105,9 @@ namespace TelreVo.DAO
                 PTDB.SaveChanges();
                 isSuccess = true;
             }
-            catch (Exception determine)
+            catch (Exception ex)
             {
-                AppLog.Error("RoomDAO", "UpdateSyncDateTime", determine.ToString(), "");
+                AppLog.Error("RoomDAO", "UpdateSyncDateTime", ex.ToString(), "");
             }
             return isSuccess;
         }
@@ -124,9 +124,9 @@ namespace TelreVo.DAO
                 else
                     success = false;
             }
-            catch (Exception determine)
+            catch (Exception ex)
             {
-                AppLog.Error("RoomDAO", "IsCopyRoomsTablesDataSuccessful", determine.ToString(), "");
+                AppLog.Error("RoomDAO", "IsCopyRoomsTablesDataSuccessful", ex.ToString(), "");
             }
             return success;
         }
@@ -154,9 +154,9 @@ namespace TelreVo.DAO
 
                 isSuccess = true;
             }
-            catch (DbEntityValidationException qvEx)
+            catch (DbEntityValidationException ex)
             {
-                foreach (var eve in qvEx.EntityValidationErrors)
+                foreach (var eve in ex.EntityValidationErrors)
                 {
                     foreach (var ve in eve.ValidationErrors)
                     {
@@ -164,17 +164,17 @@ namespace TelreVo.DAO
                     }
                 }
             }
-            catch (System.Data.Entity.Core.UpdateException qvEx)
+            catch (System.Data.Entity.Core.UpdateException ex)
             {
-                AppLog.Error("RoomDAO", "RemoveOldRoomAndTableData(2)", qvEx.ToString(), "");
+                AppLog.Error("RoomDAO", "RemoveOldRoomAndTableData(2)", ex.ToString(), "");
             }
-            catch (System.Data.Entity.Infrastructure.DbUpdateException qvEx)
+            catch (System.Data.Entity.Infrastructure.DbUpdateException ex)
             {
-                AppLog.Error("RoomDAO", "RemoveOldRoomAndTableData(3)", qvEx.ToString(), "");
+                AppLog.Error("RoomDAO", "RemoveOldRoomAndTableData(3)", ex.ToString(), "");
             }
-            catch (Exception determine)
+            catch (Exception ex)
             {
-                AppLog.Error("RoomDAO", "RemoveOldRoomAndTableData(4)", determine.ToString(), "");
+                AppLog.Error("RoomDAO", "RemoveOldRoomAndTableData(4)", ex.ToString(), "");
             }
             return isSuccess;
         }

@@ -25,7 +25,7 @@ namespace TelreVo.DAO
         }
 
 
-        public bool SaveSASettings(IList<SASettingDTO> posdetailData)
+        public bool SaveSASettings(IList<SASettingDTO> saSettingsData)
         {
             bool isErrorOccured = false;
             SASettings savedSASettings = null; // This is used to add or update the entity only when it is not existed or updated only on those conditions 
@@ -34,7 +34,7 @@ namespace TelreVo.DAO
             var sasettingsCodes = PTDB.SASettings.Select(m => m.Code).ToArray();
             try
             {
-                var saSettingsList = posdetailData.Select(sasettings => new SASettings
+                var saSettingsList = saSettingsData.Select(sasettings => new SASettings
                 {
 
                     Id = sasettings.Id,
@@ -67,11 +67,11 @@ namespace TelreVo.DAO
 
             catch (DbEntityValidationException ex)
             {
-                foreach (DbEntityValidationResult validationError in ex.EntityValidationErrors)
+                foreach (DbEntityValidationResult validationResult in ex.EntityValidationErrors)
                 {
-                    foreach (DbValidationError err in validationError.ValidationErrors)
+                    foreach (DbValidationError validationError in validationResult.ValidationErrors)
                     {
-                        AppLog.Error("SASettingDAO", "SaveSASettings(1)", "Error in record - code " + sasettingsCode + ", == >Property: " + err.PropertyName + ", Error: " + err.ErrorMessage, "");
+                        AppLog.Error("SASettingDAO", "SaveSASettings(1)", "Error in record - code " + sasettingsCode + ", == >Property: " + validationError.PropertyName + ", Error: " + validationError.ErrorMessage, "");
 
                     }
                 }

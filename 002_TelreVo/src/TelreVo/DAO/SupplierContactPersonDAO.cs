@@ -55,8 +55,8 @@ namespace TelreVo.DAO
             SupplierContactPersons supplierContactInformation = null;
             int[] supplierContactIds = (from m in PTDB.SupplierContactPersons select m.Id).ToArray();
             bool hasError = false;
-            int gblSupplierContactPersonId = 0;
-            int gblSupplierId = 0;
+            int currentSupplierContactPersonId = 0;
+            int currentSupplierId = 0;
 
             try
             {
@@ -72,8 +72,8 @@ namespace TelreVo.DAO
 
                 foreach (var sup in supplierList)
                 {
-                    gblSupplierContactPersonId = sup.Id;
-                    gblSupplierId = sup.SupplierId;
+                    currentSupplierContactPersonId = sup.Id;
+                    currentSupplierId = sup.SupplierId;
 
                     if (!supplierContactIds.Contains(sup.Id))
                     {
@@ -104,8 +104,8 @@ namespace TelreVo.DAO
                     foreach (var ve in eve.ValidationErrors)
                     {
                         AppLog.Error("SupplierContactPersonDAO", "SaveSupplierContactPersons(1)",
-                                                                                "Error in record - SupplierContactPerson Id: " + gblSupplierContactPersonId +
-                                                                                ", SupplierID: " + gblSupplierId +
+                                                                                "Error in record - SupplierContactPerson Id: " + currentSupplierContactPersonId +
+                                                                                ", SupplierID: " + currentSupplierId +
                                                                                 ", == >Property: " + ve.PropertyName +
                                                                                 ", Error: " + ve.ErrorMessage, "");
                     }
@@ -114,23 +114,23 @@ namespace TelreVo.DAO
             }
             catch (UpdateException ex)
             {
-                AppLog.Error("SupplierContactPersonDAO", "SaveSupplierContactPersons(2)", "Error in record - SupplierContactPerson Id: " + gblSupplierContactPersonId +
-                                                                                ", SupplierID: " + gblSupplierId +
+                AppLog.Error("SupplierContactPersonDAO", "SaveSupplierContactPersons(2)", "Error in record - SupplierContactPerson Id: " + currentSupplierContactPersonId +
+                                                                                ", SupplierID: " + currentSupplierId +
                                                                                 ", Error Message: " + ex.ToString(), "");
                 hasError = true;
             }
             catch (DbUpdateException ex)
             {
-                AppLog.Error("SupplierContactPersonDAO", "SaveSupplierContactPersons(3)", "Error in record - SupplierContactPerson Id: " + gblSupplierContactPersonId +
-                                                                                ", SupplierID: " + gblSupplierId +
+                AppLog.Error("SupplierContactPersonDAO", "SaveSupplierContactPersons(3)", "Error in record - SupplierContactPerson Id: " + currentSupplierContactPersonId +
+                                                                                ", SupplierID: " + currentSupplierId +
                                                                                 ", Error Message: " + ex.ToString(), "");
                 hasError = true;
             }
             catch (Exception ex)
             {
                 hasError = true;
-                AppLog.Error("SupplierContactPersonDAO", "SaveSupplierContactPersons(4)", "Error in record - SupplierContactPerson Id: " + gblSupplierContactPersonId +
-                                                                                    ", SupplierID: " + gblSupplierId +
+                AppLog.Error("SupplierContactPersonDAO", "SaveSupplierContactPersons(4)", "Error in record - SupplierContactPerson Id: " + currentSupplierContactPersonId +
+                                                                                    ", SupplierID: " + currentSupplierId +
                                                                                     ", Error Message: " + ex.ToString(), "");
             }
 
@@ -149,13 +149,13 @@ namespace TelreVo.DAO
 
             try
             {
-                var SyncWithServerVAR = (from SyncDetails in PTDB.SyncDetails
+                var syncDetails = (from SyncDetails in PTDB.SyncDetails
                                          where SyncDetails.TableName == "SupplierContactPersons"
                                          select SyncDetails);
 
-                foreach (var SyncDetails in SyncWithServerVAR)
+                foreach (var syncDetail in syncDetails)
                 {
-                    SyncDetails.LastSyncDate = updateSyncDate;
+                    syncDetail.LastSyncDate = updateSyncDate;
                 }
                 PTDB.SaveChanges();
                 returnStatus = true;

@@ -69,15 +69,15 @@ namespace TelreVo.DAO
             }
             catch (DbEntityValidationException ex)
             {
-                foreach (DbEntityValidationResult validationError in ex.EntityValidationErrors)
+                foreach (DbEntityValidationResult validationResult in ex.EntityValidationErrors)
                 {
-                    foreach (DbValidationError err in validationError.ValidationErrors)
+                    foreach (DbValidationError validationError in validationResult.ValidationErrors)
                     {
                         AppLog.Error("TableDAO",
                                      "SaveTables(1)",
                                      "Error in record - TableID: " + tableID + ", == >Property: "
-                                     + err.PropertyName
-                                     + ", Error: " + err.ErrorMessage, "");
+                                     + validationError.PropertyName
+                                     + ", Error: " + validationError.ErrorMessage, "");
                     }
                 }
                 isErrorOccured = true;

@@ -36,10 +36,10 @@ namespace TelreVo.DAO
         /// <returns></returns>
         public bool SaveTiles(IList<TileDTO> tileData)
         {
-            var isSyncFaild = false;
+            var isSyncFailed = false;
             var tileID = 0;
             int? folderID = null;
-            var tempLocalTileName = string.Empty;
+            var tileImageUrl = string.Empty;
 
             // Get All Existing Tile Ids
             var tileIds = PTDB.TempTiles.Select(m => m.TileId).ToArray();
@@ -53,11 +53,11 @@ namespace TelreVo.DAO
                 // Convert All Web DTO and Store in List
                 var listTiles = tileData.Select(tile => new TempTiles
                                                 {
-                                                    TileId = ((int)(tile.tileId)),
-                                                    FolderId = ((int?)(tile.tileFolderId == 0 ? null : (int?)tile.tileFolderId)),
+                                                    TileId = tile.tileId,
+                                                    FolderId = tile.tileFolderId == 0 ? null : (int?)tile.tileFolderId,
                                                     TileName = tile.tileName,
                                                     TileX = tile.tileX,
-                                                    GroupId = (int)tile.tileGroupId,
+                                                    GroupId = tile.tileGroupId,
                                                     TileY = tile.tileY,
                                                     TileImage = tile.tileImage,
                                                     TileColor = tile.color
@@ -71,7 +71,7 @@ namespace TelreVo.DAO
                 {
                     tileID = tile.TileId;
                     folderID = tile.FolderId;
-                    tempLocalTileName = tileData[index].tileImageUrl;
+                    tileImageUrl = tileData[index].tileImageUrl;
                     index++;
 
                     if (!tileIds.Contains(tile.TileId))
@@ -101,7 +101,7 @@ namespace TelreVo.DAO
 
                     try
                     {
-                        if (!(string.IsNullOrEmpty(tile.TileImage)) && !(string.IsNullOrEmpty(tempLocalTileName)))
+                        if (!(string.IsNullOrEmpty(tile.TileImage)) && !(string.IsNullOrEmpty(tileImageUrl)))
                         {
                             bool folderExists = Directory.Exists(Path.Combine(ApplicationVariables.ApplicationPath, ("Images\\Tiles")));
 
@@ -114,7 +114,7 @@ namespace TelreVo.DAO
                             {
                                 using (System.Net.WebClient myWebClient = new System.Net.WebClient())
                                 {
-                                    myWebClient.DownloadFile(tempLocalTileName, tileImagePath);
+                                    myWebClient.DownloadFile(tileImageUrl, tileImagePath);
                                 }
                             }
                         }
@@ -122,7 +122,7 @@ namespace TelreVo.DAO
                     catch (Exception innerEx)
                     {
                         // Log - Error for this TileID folderID
-                        isSyncFaild = true;
+                        isSyncFailed = true;
                         AppLog.Error("TileDAO", "SaveTiles(1)", "Error in record - TileID: " + tileID + ", FolderID: " + folderID + ", Error Message: " + innerEx.ToString(), "");
                     }
                 }
@@ -140,30 +140,30 @@ namespace TelreVo.DAO
                             + ", == >Property: " + validationError.PropertyName + ", Error: " + validationError.ErrorMessage, "");
                     }
                 }
-                isSyncFaild = true;
+                isSyncFailed = true;
             }
             catch (System.Data.Entity.Core.UpdateException ex)
             {
                 // Log - Error for this TileID & folderID
                 AppLog.Error("TileDAO", "SaveTiles(3)", "Error in record - TileID: " + tileID + ", FolderID: " + folderID + ", Error Message: " + ex.ToString(), "");
-                isSyncFaild = true;
+                isSyncFailed = true;
             }
             catch (System.Data.Entity.Infrastructure.DbUpdateException ex)
             {
                 // Log - Error for this TileID & folderID
                 AppLog.Error("TileDAO", "SaveTiles(4)", "Error in record - TileID: " + tileID + ", FolderID: " + folderID + ", Error Message: " + ex.ToString(), "");
-                isSyncFaild = true;
+                isSyncFailed = true;
             }
             catch (Exception ex)
             {
                 // Log - Error for this TileID & folderID
-                isSyncFaild = true;
+                isSyncFailed = true;
                 AppLog.Error("TileDAO", "SaveTiles(5)", "Error in record - TileID: " + tileID + ", FolderID: " + folderID + ", Error Message: " + ex.ToString(), "");
             }
 
             PTDB.Configuration.AutoDetectChangesEnabled = true;
 
-            return isSyncFaild;
+            return isSyncFailed;
         }
 
         /// <summary>
@@ -177,11 +177,11 @@ namespace TelreVo.DAO
 
             try
             {
-                var assembly = PTDB.SyncDetails.Where(SyncDetails => SyncDetails.TableName == "Tiles");
+                var syncDetails = PTDB.SyncDetails.Where(SyncDetails => SyncDetails.TableName == "Tiles");
 
-                foreach (SyncDetails data in assembly)
+                foreach (SyncDetails syncDetail in syncDetails)
                 {
-                    data.LastSyncDate = updateSyncDate;
+                    syncDetail.LastSyncDate = updateSyncDate;
                 }
 
                 PTDB.SaveChanges();

@@ -41,7 +41,7 @@ namespace TelreVo.DAO
         {
             bool hasErrors = false;
             int? tileGroupId = 0;     // Used on catch block
-            TempGroups tileGroupData1 = null;
+            TempGroups existingTileGroup = null;
             string groupName = string.Empty;
             var groupIds = PTDB.TempGroups.Select(m => m.GroupId).ToArray();
             try
@@ -67,15 +67,15 @@ namespace TelreVo.DAO
                     }
                     else
                     {
-                        tileGroupData1 = PTDB.TempGroups.Where(m => m.GroupId == tileGroup.GroupId).FirstOrDefault();
-                        if (tileGroupData1 != null)
+                        existingTileGroup = PTDB.TempGroups.Where(m => m.GroupId == tileGroup.GroupId).FirstOrDefault();
+                        if (existingTileGroup != null)
                         {
-                            tileGroupData1.GroupId = tileGroup.GroupId;
-                            tileGroupData1.GroupName = tileGroup.GroupName;
-                            tileGroupData1.GroupX = tileGroup.GroupX;
-                            tileGroupData1.GroupY = tileGroup.GroupY;
-                            tileGroupData1.GroupColor = tileGroup.GroupColor;
-                            tileGroupData1.IsDefaultSelected = tileGroup.IsDefaultSelected;
+                            existingTileGroup.GroupId = tileGroup.GroupId;
+                            existingTileGroup.GroupName = tileGroup.GroupName;
+                            existingTileGroup.GroupX = tileGroup.GroupX;
+                            existingTileGroup.GroupY = tileGroup.GroupY;
+                            existingTileGroup.GroupColor = tileGroup.GroupColor;
+                            existingTileGroup.IsDefaultSelected = tileGroup.IsDefaultSelected;
                         }
                     }
                     PTDB.SaveChanges();
@@ -148,8 +148,8 @@ namespace TelreVo.DAO
             bool result = false;
             try
             {
-                var IsSuccess = new ObjectParameter("IsSuccess", "0");
-                ObjectResult<int?> output = PTDB.sp_CopyTilesData(IsSuccess);
+                var isSuccess = new ObjectParameter("IsSuccess", "0");
+                ObjectResult<int?> output = PTDB.sp_CopyTilesData(isSuccess);
                 var val = output.ToList().FirstOrDefault();
                 if (val == 1 && val != null)
                     result = true;

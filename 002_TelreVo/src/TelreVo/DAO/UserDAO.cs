@@ -45,8 +45,6 @@ namespace TelreVo.DAO
             string url = string.Empty;
             Users user = null;
             bool hasErrors = false;
-            WebClient webClient;
-            Exception exp;
             try
             {
                 IList<Users> lstUsers = userData.Select(dto => new Users()
@@ -124,7 +122,7 @@ namespace TelreVo.DAO
                             string userImagePath = Path.GetFullPath(Path.Combine(userImageFolder, tempUser.UserImage));
                             if (!userImagePath.StartsWith(userImageFolder, StringComparison.OrdinalIgnoreCase))
                                 throw new InvalidOperationException("User image name '" + tempUser.UserImage + "' does not resolve to a file in the user images folder.");
-                            using (webClient = new WebClient())
+                            using (WebClient webClient = new WebClient())
                             {
                                 webClient.DownloadFile(url, userImagePath);
                             }
@@ -132,9 +130,8 @@ namespace TelreVo.DAO
                     }
                     catch (Exception ex)
                     {
-                        exp = ex;
                         hasErrors = true;
-                        AppLog.Error("UserDAO", "SaveUsers(1)", "Error in record - UserID: " + userId + ", Error Message: " + exp.ToString(), "");
+                        AppLog.Error("UserDAO", "SaveUsers(1)", "Error in record - UserID: " + userId + ", Error Message: " + ex.ToString(), "");
                     }
                 }
             }
@@ -161,9 +158,8 @@ namespace TelreVo.DAO
             }
             catch (Exception ex)
             {
-                exp = ex;
                 hasErrors = true;
-                AppLog.Error("UserDAO", "SaveUsers(5)", "Error in record - UserID: " + userId + ", Error Message: " + exp.ToString(), "");
+                AppLog.Error("UserDAO", "SaveUsers(5)", "Error in record - UserID: " + userId + ", Error Message: " + ex.ToString(), "");
             }
             return hasErrors;
         }

@@ -40,7 +40,7 @@ namespace TelreVo.DAO
         public bool SaveVariantGroups(IList<VariantGroupDTO> variantgroupData)
         {
             VariantGroups variantGroup = null;
-            int currentVariantGroupIdTest = 0;
+            int currentVariantGroupId = 0;
             bool transactionFailed = false;
 
             var currIDs = (from m in PTDB.VariantGroups select m.VariantGroupId).ToArray();
@@ -59,7 +59,7 @@ namespace TelreVo.DAO
 
                 foreach (VariantGroups variantGroup_ in listVariantGroups)
                 {
-                    currentVariantGroupIdTest = variantGroup_.VariantGroupId;
+                    currentVariantGroupId = variantGroup_.VariantGroupId;
                     if (!currIDs.Contains(variantGroup_.VariantGroupId))
                     {
                         PTDB.VariantGroups.Add(variantGroup_);
@@ -87,7 +87,7 @@ namespace TelreVo.DAO
                 {
                     foreach (var validationError in validationErrors.ValidationErrors)
                     {
-                        AppLog.Error("VariantGroupDAO", "SaveVariantGroups(1)", "Error in record - VariantGroupID: " + currentVariantGroupIdTest + ", == >Property: " + validationError.PropertyName + ", Error: " + validationError.ErrorMessage, "");
+                        AppLog.Error("VariantGroupDAO", "SaveVariantGroups(1)", "Error in record - VariantGroupID: " + currentVariantGroupId + ", == >Property: " + validationError.PropertyName + ", Error: " + validationError.ErrorMessage, "");
                     }
                 }
 
@@ -96,14 +96,14 @@ namespace TelreVo.DAO
 
             catch (System.Data.Entity.Core.UpdateException dbu)
             {
-                AppLog.Error("VariantGroupDAO", "SaveVariantGroups(2)", "Error in record - VariantGroupID: " + currentVariantGroupIdTest + ", Error Message: " + dbu.ToString(), "");
+                AppLog.Error("VariantGroupDAO", "SaveVariantGroups(2)", "Error in record - VariantGroupID: " + currentVariantGroupId + ", Error Message: " + dbu.ToString(), "");
 
                 transactionFailed = true;
             }
 
             catch (System.Data.Entity.Infrastructure.DbUpdateException dbu)
             {
-                AppLog.Error("VariantGroupDAO", "SaveVariantGroups(3)", "Error in record - VariantGroupID: " + currentVariantGroupIdTest + ", Error Message: " + dbu.ToString(), "");
+                AppLog.Error("VariantGroupDAO", "SaveVariantGroups(3)", "Error in record - VariantGroupID: " + currentVariantGroupId + ", Error Message: " + dbu.ToString(), "");
 
                 transactionFailed = true;
             }
@@ -111,7 +111,7 @@ namespace TelreVo.DAO
             catch (Exception e)
             {
                 transactionFailed = true;
-                AppLog.Error("VariantGroupDAO", "SaveVariantGroups(4)", "Error in record - VariantGroupID: " + currentVariantGroupIdTest + ", Error Message: " + e.ToString(), "");
+                AppLog.Error("VariantGroupDAO", "SaveVariantGroups(4)", "Error in record - VariantGroupID: " + currentVariantGroupId + ", Error Message: " + e.ToString(), "");
             }
 
             return transactionFailed;

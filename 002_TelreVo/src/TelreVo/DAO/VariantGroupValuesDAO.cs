@@ -39,41 +39,41 @@ namespace TelreVo.DAO
         /// <returns>True if failed, false if successful</returns>
         public bool SaveVariantGroupValues(IList<VariantGroupValueDTO> variantData)
         {
-            VariantGroupValues variant = null;
-            int currentStatusCodeTest = 0;
+            VariantGroupValues existingVariantGroupValue = null;
+            int currentVariantValueId = 0;
             bool transactionFailed = false;
             var currIDs = (from m in PTDB.VariantGroupValues select m.VariantValueId).ToArray();
 
             try
             {
-                var listVariantGroups = (from variant1 in variantData
+                var listVariantGroupValues = (from variantValue in variantData
                                          select new VariantGroupValues
                                          {
-                                             VariantValueId = variant1.variantValueId,
-                                             VariantValue = variant1.variantValue,
-                                             VariantGroupId = variant1.variantGroupId,
-                                             IsActive = variant1.isActive,
-                                             IsDeleted = variant1.isDeleted
+                                             VariantValueId = variantValue.variantValueId,
+                                             VariantValue = variantValue.variantValue,
+                                             VariantGroupId = variantValue.variantGroupId,
+                                             IsActive = variantValue.isActive,
+                                             IsDeleted = variantValue.isDeleted
                                          }).ToList();
 
-                foreach (VariantGroupValues variant1 in listVariantGroups)
+                foreach (VariantGroupValues variantGroupValue in listVariantGroupValues)
                 {
-                    currentStatusCodeTest = variant1.VariantValueId;
-                    if (!currIDs.Contains(variant1.VariantValueId))
+                    currentVariantValueId = variantGroupValue.VariantValueId;
+                    if (!currIDs.Contains(variantGroupValue.VariantValueId))
                     {
-                        PTDB.VariantGroupValues.Add(variant1);
+                        PTDB.VariantGroupValues.Add(variantGroupValue);
                     }
                     else
                     {
-                        variant = (from m in PTDB.VariantGroupValues where m.VariantValueId == variant1.VariantValueId select m).FirstOrDefault();
+                        existingVariantGroupValue = (from m in PTDB.VariantGroupValues where m.VariantValueId == variantGroupValue.VariantValueId select m).FirstOrDefault();
 
-                        if (variant != null)
+                        if (existingVariantGroupValue != null)
                         {
-                            variant.VariantValueId = variant1.VariantValueId;
-                            variant.VariantValue = variant1.VariantValue;
-                            variant.VariantGroupId = variant1.VariantGroupId;
-                            variant.IsActive = variant1.IsActive;
-                            variant.IsDeleted = variant1.IsDeleted;
+                            existingVariantGroupValue.VariantValueId = variantGroupValue.VariantValueId;
+                            existingVariantGroupValue.VariantValue = variantGroupValue.VariantValue;
+                            existingVariantGroupValue.VariantGroupId = variantGroupValue.VariantGroupId;
+                            existingVariantGroupValue.IsActive = variantGroupValue.IsActive;
+                            existingVariantGroupValue.IsDeleted = variantGroupValue.IsDeleted;
 
                         }
                     }
@@ -87,7 +87,7 @@ namespace TelreVo.DAO
                 {
                     foreach (var validationError in validationErrors.ValidationErrors)
                     {
-                        AppLog.Error("VariantGroupValuesDAO", "SaveVariantGroupValues(1)", "Error in record - VariantValueID: " + currentStatusCodeTest + ", == >Property: " + validationError.PropertyName + ", Error: " + validationError.ErrorMessage, "");
+                        AppLog.Error("VariantGroupValuesDAO", "SaveVariantGroupValues(1)", "Error in record - VariantValueID: " + currentVariantValueId + ", == >Property: " + validationError.PropertyName + ", Error: " + validationError.ErrorMessage, "");
                     }
                 }
                 transactionFailed = true;
@@ -95,20 +95,20 @@ namespace TelreVo.DAO
 
             catch (System.Data.Entity.Core.UpdateException dbu)
             {
-                AppLog.Error("VariantGroupValuesDAO", "SaveVariantGroupValues(2)", "Error in record - VariantValueID: " + currentStatusCodeTest + ", Error Message: " + dbu.ToString(), "");
+                AppLog.Error("VariantGroupValuesDAO", "SaveVariantGroupValues(2)", "Error in record - VariantValueID: " + currentVariantValueId + ", Error Message: " + dbu.ToString(), "");
                 transactionFailed = true;
             }
 
             catch (System.Data.Entity.Infrastructure.DbUpdateException dbu)
             {
-                AppLog.Error("VariantGroupValuesDAO", "SaveVariantGroupValues(3)", "Error in record - VariantValueID: " + currentStatusCodeTest + ", Error Message: " + dbu.ToString(), "");
+                AppLog.Error("VariantGroupValuesDAO", "SaveVariantGroupValues(3)", "Error in record - VariantValueID: " + currentVariantValueId + ", Error Message: " + dbu.ToString(), "");
                 transactionFailed = true;
             }
 
             catch (Exception e)
             {
                 transactionFailed = true;
-                AppLog.Error("VariantGroupValuesDAO", "SaveVariantGroupValues(4)", "Error in record - VariantValueID: " + currentStatusCodeTest + ", Error Message: " + e.ToString(), "");
+                AppLog.Error("VariantGroupValuesDAO", "SaveVariantGroupValues(4)", "Error in record - VariantValueID: " + currentVariantValueId + ", Error Message: " + e.ToString(), "");
             }
 
             return transactionFailed;

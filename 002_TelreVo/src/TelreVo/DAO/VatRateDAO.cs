@@ -12,8 +12,7 @@ namespace TelreVo.DAO
         public DateTime GetVatRateLastSyncDate()
         {
             var Sync = (from p in PTDB.SyncDetails where p.TableName == "VatRate" select p.LastSyncDate).SingleOrDefault();
-            DateTime myDate = Sync.HasValue ? Convert.ToDateTime(Sync).AddMinutes(-2) : CoreHelper.DefaultDateTime;
-            return myDate;
+            return Sync.HasValue ? Convert.ToDateTime(Sync).AddMinutes(-2) : CoreHelper.DefaultDateTime;
         }
 
         public bool SaveVatRate(IList<VatRateDTO> vatRateData)
@@ -83,25 +82,25 @@ namespace TelreVo.DAO
 
         public bool UpdateSyncDateTime(DateTime updateSyncDate)
         {
-            bool IsSucces = false;
+            bool isSuccess = false;
             try
             {
                 var syncDetails = from SyncDetails in PTDB.SyncDetails
                                   where SyncDetails.TableName == "VatRate"
                                   select SyncDetails;
 
-                foreach (PTEntityModel.SyncDetails order in syncDetails)
+                foreach (PTEntityModel.SyncDetails syncDetail in syncDetails)
                 {
-                    order.LastSyncDate = updateSyncDate;
+                    syncDetail.LastSyncDate = updateSyncDate;
                 }
                 PTDB.SaveChanges();
-                IsSucces = true;
+                isSuccess = true;
             }
             catch (Exception ex)
             {
                 AppLog.Error("VatRateDAO", "UpdateSyncDateTime", ex.ToString(), "");
             }
-            return IsSucces;
+            return isSuccess;
         }
     }
 }

@@ -13,11 +13,10 @@ namespace TelreVo.DAO
         public DateTime GetWasteLastSyncDate()
         {
             var Sync = (from p in PTDB.SyncDetails where p.TableName == "WasteProduct" select p.LastSyncDate).SingleOrDefault();
-            DateTime myDate = Sync.HasValue ? Convert.ToDateTime(Sync) : CoreHelper.DefaultDateTime;
-            return myDate;
+            return Sync.HasValue ? Convert.ToDateTime(Sync) : CoreHelper.DefaultDateTime;
         }
 
-        public bool SaveWasteSyncData(WasteReponse reponse, int[] saveIdList, int maxAttempt, IList<WasteDTO> sentWaste)
+        public bool SaveWasteSyncData(WasteReponse wasteResponse, int[] saveIdList, int maxAttempt, IList<WasteDTO> sentWaste)
         {
             int WasteId = 0;
             bool IsWasteSaveError = false;
@@ -41,7 +40,7 @@ namespace TelreVo.DAO
                     {
                         item.FailSyncAttemptCount = Convert.ToByte(item.FailSyncAttemptCount + 1);
                     }
-                    item.SyncAttemptDate = Convert.ToDateTime(DateTime.Now);
+                    item.SyncAttemptDate = DateTime.Now;
                     PTDB.SaveChanges();
                 }
             }
@@ -76,25 +75,25 @@ namespace TelreVo.DAO
 
         public bool UpdateWasteSyncDateTime(DateTime updateSyncDate)
         {
-            bool IsSucces = false;
+            bool isSuccess = false;
             try
             {
                 var syncDetails = from SyncDetails in PTDB.SyncDetails
                                   where SyncDetails.TableName == "WasteProduct"
                                   select SyncDetails;
 
-                foreach (PTEntityModel.SyncDetails order in syncDetails)
+                foreach (PTEntityModel.SyncDetails syncDetail in syncDetails)
                 {
-                    order.LastSyncDate = updateSyncDate;
+                    syncDetail.LastSyncDate = updateSyncDate;
                 }
                 PTDB.SaveChanges();
-                IsSucces = true;
+                isSuccess = true;
             }
             catch (Exception ex)
             {
                 AppLog.Error("WasteDAO", "UpdateSyncDateTime", ex.ToString(), "");
             }
-            return IsSucces;
+            return isSuccess;
         }
     
         public WasteDTOClass GetWasteData(int limit, int maxAttempt, int attemptDurationInHours)
