@@ -21,7 +21,7 @@ namespace TelreVo
     {
         private string _accessToken = String.Empty;
         private int _limit = 2;
-        IList<CheckInOutDTO> CheckInOutRecivedList = new List<CheckInOutDTO>();
+        IList<CheckInOutDTO> CheckInOutReceivedList = new List<CheckInOutDTO>();
 
         private ApiResponse StartSendClientAppLog(int _posID, AppLogDTOClass appLogForSync, string accessToken,
                                                            string mainUrl,
@@ -33,8 +33,7 @@ namespace TelreVo
             var httpWebRequest = (HttpWebRequest)WebRequest.Create(mainUrl + urlTail);
             httpWebRequest.Method = "POST";
 
-            var postDataToSerialize = appLogForSync;
-            var serializedPostData = JsonConvert.SerializeObject(postDataToSerialize, Newtonsoft.Json.Formatting.None,
+            var serializedPostData = JsonConvert.SerializeObject(appLogForSync, Newtonsoft.Json.Formatting.None,
                    new JsonConverter[] {
                     new IsoDateTimeConverter () {
                         DateTimeFormat = "yyyy-MM-dd HH:mm:ss",
@@ -107,7 +106,7 @@ namespace TelreVo
                                                    string _mainUrl, string _headerName, string _headerValuePrefix, bool _isFullSync = false)
         {
             var response = new MethodResponse();
-            WasteReponse wasteReponse = null;
+            WasteReponse wasteResponse = null;
 
             try
             {
@@ -120,33 +119,33 @@ namespace TelreVo
                 {
                     if (dataToSend.wasteProductsData.Count > 0)
                     {
-                        wasteReponse = StartSendWaste(dataToSend, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
+                        wasteResponse = StartSendWaste(dataToSend, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
 
-                        if (wasteReponse == null)
+                        if (wasteResponse == null)
                         {
                             response.Status = false;
                         }
-                        else if (wasteReponse.isUnauthorized)
+                        else if (wasteResponse.isUnauthorized)
                         {
                             response.IsUnauthorized = true;
                         }
-                        else if (wasteReponse != null)
+                        else if (wasteResponse != null)
                         {
                             //Update the attempt counts for document received for sync
-                            if (!objWaste.SaveWasteSyncData(wasteReponse, wasteReponse.saved_waste_product_ids, _maxAttempt, dataToSend.wasteProductsData))
+                            if (!objWaste.SaveWasteSyncData(wasteResponse, wasteResponse.saved_waste_product_ids, _maxAttempt, dataToSend.wasteProductsData))
                             {
-                                if (wasteReponse.status)
+                                if (wasteResponse.status)
                                     response.Status = true;
                                 else
                                 {
                                     AppLog.Error(MethodBase.GetCurrentMethod().DeclaringType.Name,
                                     MethodBase.GetCurrentMethod().Name,
                                         "Error in send Waste : " +
-                                        "\terror code - " + wasteReponse.code +
-                                        " || error - " + wasteReponse.message, "");
+                                        "\terror code - " + wasteResponse.code +
+                                        " || error - " + wasteResponse.message, "");
                                     response.Status = false;
-                                    response.Code = wasteReponse.code;
-                                    response.Message = wasteReponse.message;
+                                    response.Code = wasteResponse.code;
+                                    response.Message = wasteResponse.message;
                                 }
                             }
                             else
@@ -179,7 +178,7 @@ namespace TelreVo
             }
         }
 
-        public WasteReponse StartSendWaste(WasteDTOClass customerForSync, string accessToken,
+        public WasteReponse StartSendWaste(WasteDTOClass wasteForSync, string accessToken,
                                                             string mainUrl,
                                                             string headerName, string headerValuePrefix)
         {
@@ -188,8 +187,7 @@ namespace TelreVo
             string urlTail = "api/v1/waste/products/sync";
             var httpWebRequest = (HttpWebRequest)WebRequest.Create(mainUrl + urlTail);
             httpWebRequest.Method = "POST";
-            var postDataToSerialize = customerForSync;
-            var serializedPostData = JsonConvert.SerializeObject(postDataToSerialize, Newtonsoft.Json.Formatting.None,
+            var serializedPostData = JsonConvert.SerializeObject(wasteForSync, Newtonsoft.Json.Formatting.None,
                    new JsonConverter[] {
                     new IsoDateTimeConverter () {
                         DateTimeFormat = "yyyy-MM-dd HH:mm:ss",
@@ -464,7 +462,7 @@ namespace TelreVo
             AllowSsl();
             OrderHandlerInfoClass apiResponse = null;
             string urltail = "api/v1/orderhandling/info?_format=json&receiptNumber="
-                                + orderNumber.ToString().Trim();
+                                + orderNumber.Trim();
 
             var httpWebRequest = (HttpWebRequest)WebRequest.Create(mainUrl + urltail);
             httpWebRequest.Method = "GET";

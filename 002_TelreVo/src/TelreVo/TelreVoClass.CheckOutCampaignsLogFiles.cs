@@ -30,11 +30,11 @@ namespace TelreVo
             var myReq = (HttpWebRequest)WebRequest.Create(_mainUrl + URI);
             myReq.Method = "POST";
 
-            CheckInOutClass checkinoutdata = new CheckInOutClass();
-            checkinoutdata.checkInOutData = new List<CheckInOutSendDTO>();
-            checkinoutdata.checkInOutData.Add(new CheckInOutSendDTO { posUserId = userID, employeeId = sellerID });
+            CheckInOutClass checkInOut = new CheckInOutClass();
+            checkInOut.checkInOutData = new List<CheckInOutSendDTO>();
+            checkInOut.checkInOutData.Add(new CheckInOutSendDTO { posUserId = userID, employeeId = sellerID });
 
-            var json = JsonConvert.SerializeObject(checkinoutdata, Formatting.None,
+            var json = JsonConvert.SerializeObject(checkInOut, Formatting.None,
                         new IsoDateTimeConverter
                         {
                             DateTimeFormat = "yyyy-MM-dd HH:mm:ss",
@@ -105,7 +105,7 @@ namespace TelreVo
                 CheckInOutClass checkInOut = StartReceiveCheckOutStatus(userID, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
 
                 {
-                    CheckInOutRecivedList = checkInOut?.check_in_out_info;
+                    CheckInOutReceivedList = checkInOut?.check_in_out_info;
 
                     if (checkInOut == null)
                     {
@@ -208,7 +208,7 @@ namespace TelreVo
         }
         public IList<TelreVo.DTO.CheckInOutDTO> GetCheckOutList()
         {
-            return CheckInOutRecivedList;
+            return CheckInOutReceivedList;
         }
         /// <summary>
         /// Get CampaignDiscount
@@ -516,7 +516,7 @@ namespace TelreVo
             DateTime startDate = CoreHelper.DefaultDateTime;
             Dictionary<DateTime, MethodResponse> dictionaryMethodResp = new Dictionary<DateTime, MethodResponse>();
 
-            MethodResponse appLogDTO = null;
+            MethodResponse appLogResponse = null;
             try
             {
                 var dao = new TelreVo.DAO.AppLogDAO();
@@ -540,14 +540,14 @@ namespace TelreVo
                             break;
                         }
 
-                        appLogDTO = StartSendClientAppLogFile(_posID, tempDate, _posClientDetail, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
-                        if (appLogDTO == null && retryAttemptCount < 2) //atempt thrice
+                        appLogResponse = StartSendClientAppLogFile(_posID, tempDate, _posClientDetail, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
+                        if (appLogResponse == null && retryAttemptCount < 2) //atempt thrice
                         {
                             response.Status = false;
                             retryAttemptCount++;
                             continue;
                         }
-                        else if (appLogDTO.IsUnauthorized && retryAttemptCount < 2) //atempt thrice
+                        else if (appLogResponse.IsUnauthorized && retryAttemptCount < 2) //atempt thrice
                         {
                             response.IsUnauthorized = true;
                             retryAttemptCount++;
@@ -557,9 +557,9 @@ namespace TelreVo
                             break;
                     } while (true);
 
-                    if (!isSkipped && appLogDTO != null)
+                    if (!isSkipped && appLogResponse != null)
                     {
-                        dictionaryMethodResp.Add(tempDate, appLogDTO);
+                        dictionaryMethodResp.Add(tempDate, appLogResponse);
                         tempDate = tempDate.AddDays(1);
                         retryAttemptCount = 0;
                     }
@@ -594,7 +594,7 @@ namespace TelreVo
             myReq.Headers.Add(headerName, headerValuePrefix + " " + accessToken.Trim());
             myReq.Method = "POST";
 
-            string str = string.Empty;
+            string base64LogContent = string.Empty;
             var fileName = Path.Combine(ApplicationVariables.ApplicationPath, @"AppLog\", "AppLog_" + _sendTime.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + ".log");
             if (File.Exists(fileName))
             {
@@ -633,8 +633,7 @@ namespace TelreVo
                                     {
                                         source.CopyTo(memoryStream);
                                     }
-                                    byte[] array = memoryStream.ToArray();
-                                    str = Convert.ToBase64String(array);
+                                    base64LogContent = Convert.ToBase64String(memoryStream.ToArray());
                                 }
 
                                 AppLog.WriteLock = false;
@@ -657,10 +656,10 @@ namespace TelreVo
                     break;
                 } while (true);
 
-                StringWriter sb = new StringWriter(new StringBuilder());
+                StringWriter stringWriter = new StringWriter(new StringBuilder());
                 try
                 {
-                    using (JsonWriter jsonWriter = new JsonTextWriter(sb))
+                    using (JsonWriter jsonWriter = new JsonTextWriter(stringWriter))
                     {
                         FileInfo fileInfo = new FileInfo(fileName);
 
@@ -675,7 +674,7 @@ namespace TelreVo
                         jsonWriter.WritePropertyName("posMetaDetails");
                         jsonWriter.WriteValue(posMetaInfo);
                         jsonWriter.WritePropertyName("posErrorLogData");
-                        jsonWriter.WriteValue(str);
+                        jsonWriter.WriteValue(base64LogContent);
                         jsonWriter.WriteEndObject();
                     }
                 }
@@ -690,7 +689,7 @@ namespace TelreVo
                     return new MethodResponse { Status = true };
                 }
 
-                var data = sb.ToString();
+                var data = stringWriter.ToString();
 
                 using (var stream = myReq.GetRequestStream())
                 using (var writer = new StreamWriter(stream))
@@ -763,39 +762,39 @@ namespace TelreVo
 
                 AppLogDTOClass appLogDTOClass = dao.GetAppLogDTO(_sendTime);
                 appLogDTOClass.posId = _posID;
-                ApiResponse appLogDTO;
+                ApiResponse appLogResponse;
                 if (appLogDTOClass.pos_app_log != null && appLogDTOClass.pos_app_log.Count > 0 && !string.IsNullOrWhiteSpace( appLogDTOClass.pos_app_log[0].logDetails))
-                    appLogDTO = StartSendClientAppLog(_posID, appLogDTOClass, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
+                    appLogResponse = StartSendClientAppLog(_posID, appLogDTOClass, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
                 else
-                    appLogDTO = new ApiResponse() { status = true };
+                    appLogResponse = new ApiResponse() { status = true };
 
-                if (appLogDTO == null)
+                if (appLogResponse == null)
                 {
                     response.Status = false;
                     return response;
                 }
 
-                if (appLogDTO.isUnauthorized)
+                if (appLogResponse.isUnauthorized)
                 {
                     response.IsUnauthorized = true;
                     return response;
                 }
 
-                if (!appLogDTO.status)
+                if (!appLogResponse.status)
                 {
-                    AppLog.Error("TelreVoClass", "SendClientAppLog", "Error in AppLog: " + "\t" + "error code - " + appLogDTO.code + " || error - " + appLogDTO.message, "");
+                    AppLog.Error("TelreVoClass", "SendClientAppLog", "Error in AppLog: " + "\t" + "error code - " + appLogResponse.code + " || error - " + appLogResponse.message, "");
 
                     response.Status = false;
-                    response.Code = appLogDTO.code;
-                    response.Message = appLogDTO.message;
+                    response.Code = appLogResponse.code;
+                    response.Message = appLogResponse.message;
 
                     return response;
                 }
 
                 //start datetime is the time just before calling the service (in case data is added between post done and response received)
-                startDate = appLogDTO.dateTimeBeforeQryExec;
+                startDate = appLogResponse.dateTimeBeforeQryExec;
 
-                if (appLogDTO.status)
+                if (appLogResponse.status)
                 {
                     dao.UpdateSyncDateTime(_sendTime);
                 }

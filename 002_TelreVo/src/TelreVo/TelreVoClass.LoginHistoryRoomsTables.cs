@@ -104,41 +104,41 @@ namespace TelreVo
             Boolean _isFullSync = false)
         {
             MethodResponse methodResponse = new MethodResponse();
-            LoginHistoryClassResponse loginHistoryClass = null;
+            LoginHistoryClassResponse loginHistoryResponse = null;
             try
             {
                 LoginHistoryDAO loginHistoryDAO = new LoginHistoryDAO();
                 LoginHistoryDTO loginHistoryDTO = loginHistoryDAO.GetLoginHistory(_posId, _maxAttempt, _attemptDurationInHours);
                 if (loginHistoryDTO != null)
                 {
-                    loginHistoryClass = StartSendLoginHistory(loginHistoryDTO, _posId, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
-                    if (loginHistoryClass == null)
+                    loginHistoryResponse = StartSendLoginHistory(loginHistoryDTO, _posId, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
+                    if (loginHistoryResponse == null)
                     {
                         methodResponse.Status = false;
                     }
-                    else if (loginHistoryClass.isUnauthorized)
+                    else if (loginHistoryResponse.isUnauthorized)
                     {
                         methodResponse.IsUnauthorized = true;
                     }
                     else
                     {
                         if (loginHistoryDAO.UpdateLoginHistorySyncStatus(
-                            loginHistoryClass
+                            loginHistoryResponse
                             , loginHistoryDTO.loginHistoryId, _maxAttempt))
                         {
-                            if (loginHistoryClass.status)
+                            if (loginHistoryResponse.status)
                                 methodResponse.Status = true;
                             else
                             {
                                 TelreVo.Common.AppLog.Error(
                                 "TelreVoClass", "SendLoginHistory",
                                 "Error in send login history : " +
-                                "\terror code - " + loginHistoryClass.code +
-                                " || error - " + loginHistoryClass.message, "");
+                                "\terror code - " + loginHistoryResponse.code +
+                                " || error - " + loginHistoryResponse.message, "");
 
                                 methodResponse.Status = false;
-                                methodResponse.Code = loginHistoryClass.code;
-                                methodResponse.Message = loginHistoryClass.message;
+                                methodResponse.Code = loginHistoryResponse.code;
+                                methodResponse.Message = loginHistoryResponse.message;
                             }
                         }
                     }
@@ -165,7 +165,7 @@ namespace TelreVo
         {
 
             AllowSsl();
-            LoginHistoryClassResponse loginHistoryClass = null;
+            LoginHistoryClassResponse loginHistoryResponse = null;
             string qryStr = "api/v2/posuser/loginactivity";
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(mainUrl + qryStr);
 
@@ -202,9 +202,9 @@ namespace TelreVo
                 {
                     string result = streamReader.ReadToEnd();
 
-                    loginHistoryClass = JsonConvert.DeserializeObject<LoginHistoryClassResponse>(result);
+                    loginHistoryResponse = JsonConvert.DeserializeObject<LoginHistoryClassResponse>(result);
                 }
-                return loginHistoryClass;
+                return loginHistoryResponse;
             }
             catch (WebException webException)
             {
@@ -217,7 +217,7 @@ namespace TelreVo
 
                         if (response.StatusCode == HttpStatusCode.Unauthorized)
                         {
-                            loginHistoryClass = new LoginHistoryClassResponse
+                            loginHistoryResponse = new LoginHistoryClassResponse
                             {
                                 isUnauthorized = true
                             };
@@ -230,20 +230,20 @@ namespace TelreVo
                             {
                                 string result = streamReader.ReadToEnd();
 
-                                loginHistoryClass = JsonConvert.DeserializeObject<LoginHistoryClassResponse>(result);
+                                loginHistoryResponse = JsonConvert.DeserializeObject<LoginHistoryClassResponse>(result);
                             }
                         }
                     }
                 }
-                if (loginHistoryClass == null)
+                if (loginHistoryResponse == null)
                 {
-                    loginHistoryClass = new LoginHistoryClassResponse();
+                    loginHistoryResponse = new LoginHistoryClassResponse();
                 }
-                if (!loginHistoryClass.status && !loginHistoryClass.isUnauthorized)
+                if (!loginHistoryResponse.status && !loginHistoryResponse.isUnauthorized)
                     TelreVo.Common.AppLog.Error(
                         "TelreVoClass", "StartSendLoginHistory", webException.ToString(), "");
 
-                return loginHistoryClass;
+                return loginHistoryResponse;
             }
         }
 
@@ -266,7 +266,7 @@ namespace TelreVo
 
                 if (orderDTO != null)
                 {
-                    response = StartSendSendReceiptCopyCount(
+                    response = StartSendReceiptCopyCount(
                         orderDTO.receiptNumber, Convert.ToInt32(orderDTO.ReceiptCopyCount),
                         _accessToken, _mainUrl, _headerName, _headerValuePrefix);
 
@@ -317,7 +317,7 @@ namespace TelreVo
             }
         }
 
-        public ApiResponse StartSendSendReceiptCopyCount(
+        public ApiResponse StartSendReceiptCopyCount(
                             string receiptNumber,
                             int receiptCopyCount,
                             String accessToken,
@@ -381,7 +381,7 @@ namespace TelreVo
 
                 if (!response.status && !response.isUnauthorized)
                     TelreVo.Common.AppLog.Error(
-                        "TelreVoClass", "StartSendSendReceiptCopyCount", webException.ToString(), "");
+                        "TelreVoClass", "StartSendReceiptCopyCount", webException.ToString(), "");
 
                 return response;
             }
@@ -396,30 +396,30 @@ namespace TelreVo
             string _accessToken, string _mainUrl, string _headerName, string _headerValuePrefix)
         {
 
-            UserInfoClass userInfoclass = null;
+            UserInfoClass userInfoClass = null;
             try
             {
-                userInfoclass = StartReceiveUserInfo(
+                userInfoClass = StartReceiveUserInfo(
                     _userId,
                     _accessToken, _mainUrl,
                     _headerName, _headerValuePrefix);
 
-                if (userInfoclass == null)
+                if (userInfoClass == null)
                 {
-                    return userInfoclass;
+                    return userInfoClass;
                 }
-                else if (userInfoclass.isUnauthorized)
+                else if (userInfoClass.isUnauthorized)
                 {
-                    return userInfoclass;
+                    return userInfoClass;
                 }
                 else
                 {
-                    if (!userInfoclass.status)
+                    if (!userInfoClass.status)
                     {
                         TelreVo.Common.AppLog.Error("TelreVoClass", "ReceiveUserInfo",
                             "Error in getting user info : " +
-                            "\terror code - " + userInfoclass.code +
-                            " || error - " + userInfoclass.message, "");
+                            "\terror code - " + userInfoClass.code +
+                            " || error - " + userInfoClass.message, "");
                     }
                 }
             }
@@ -427,7 +427,7 @@ namespace TelreVo
             {
                 TelreVo.Common.AppLog.Error("TelreVoClass", "ReceiveUserInfo", exception.ToString(), "");
             }
-            return userInfoclass;
+            return userInfoClass;
         }
 
         public UserInfoClass StartReceiveUserInfo(string userId,
@@ -436,8 +436,8 @@ namespace TelreVo
         {
 
             AllowSsl();
-            UserInfoClass userInfoclass = null;
-            string qryStr = "api/v1/posuser/info?_format=json&posUserId=" + userId.ToString().Trim();
+            UserInfoClass userInfoClass = null;
+            string qryStr = "api/v1/posuser/info?_format=json&posUserId=" + userId.Trim();
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(mainUrl + qryStr);
 
             request.Method = CoreConstants.HTTP_REQUEST_METHOD_GET;
@@ -453,9 +453,9 @@ namespace TelreVo
                 using (var streamReader = new StreamReader(response.GetResponseStream()))
                 {
                     string result = streamReader.ReadToEnd();
-                    userInfoclass = JsonConvert.DeserializeObject<UserInfoClass>(result);
+                    userInfoClass = JsonConvert.DeserializeObject<UserInfoClass>(result);
                 }
-                return userInfoclass;
+                return userInfoClass;
             }
             catch (WebException webException)
             {
@@ -467,7 +467,7 @@ namespace TelreVo
 
                         if (response.StatusCode == HttpStatusCode.Unauthorized)
                         {
-                            userInfoclass = new UserInfoClass
+                            userInfoClass = new UserInfoClass
                             {
                                 isUnauthorized = true
                             };
@@ -478,17 +478,17 @@ namespace TelreVo
                             {
                                 string result = streamReader.ReadToEnd();
 
-                                userInfoclass = JsonConvert.DeserializeObject<UserInfoClass>(result);
+                                userInfoClass = JsonConvert.DeserializeObject<UserInfoClass>(result);
                             }
                             TelreVo.Common.AppLog.Error(
                                     "TelreVoClass", "StartReceiveUserInfo", webException.ToString(), "");
                         }
                     }
                 }
-                if (userInfoclass == null)
-                    userInfoclass = new UserInfoClass();
+                if (userInfoClass == null)
+                    userInfoClass = new UserInfoClass();
 
-                return userInfoclass;
+                return userInfoClass;
             }
         }
 
@@ -740,8 +740,7 @@ namespace TelreVo
                                     {
                                         isDataCopiedToMainTable = true;
                                         //Also call for sync Tables
-                                        MethodResponse tableMethodResponse = new MethodResponse();
-                                        tableMethodResponse = ReceiveTablesList(
+                                        MethodResponse tableMethodResponse = ReceiveTablesList(
                                                 _limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix, true);
 
                                         if (tableMethodResponse.Status || tableMethodResponse.IsEmptyDataFound)
@@ -950,21 +949,20 @@ namespace TelreVo
                     if (tableList != null && (tableList.Count > 0 || offset > 0))
                     /**************     RECEIVED DATA IS NOT EMPTY     *********************/
                     {
-                        RoomDAO RoomDAO = new RoomDAO();
+                        RoomDAO roomDAO = new RoomDAO();
                         if (!_isFullSync && _isRemoveAllOldData == true && isDateTimeMapped)
                         {
                             if (!isDataCopiedToMainTable)
-                                isOldDataRemoved = RoomDAO.RemoveOldRoomAndTableData();
+                                isOldDataRemoved = roomDAO.RemoveOldRoomAndTableData();
 
                             if (isOldDataRemoved)
                             {
                                 isDataCopiedToMainTable = true;
                                 //Also call for sync Rooms
-                                MethodResponse tableMethodResponse = new MethodResponse();
-                                tableMethodResponse = ReceiveRoomList(
+                                MethodResponse roomMethodResponse = ReceiveRoomList(
                                         _limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix, true); //need to pass true since always full type of sync will be called for it
 
-                                if (!tableMethodResponse.Status && !tableMethodResponse.IsEmptyDataFound)
+                                if (!roomMethodResponse.Status && !roomMethodResponse.IsEmptyDataFound)
                                 {
                                     methodResponse.Status = false;
                                     return methodResponse;
@@ -989,7 +987,7 @@ namespace TelreVo
                                 {
                                     if (isOldDataRemoved)
                                     {
-                                        if (RoomDAO.IsCopyRoomsTablesDataSuccessful())
+                                        if (roomDAO.IsCopyRoomsTablesDataSuccessful())
                                             tableDAO.UpdateSyncDateTime(previousSyncdateTime);
                                         else
                                         {

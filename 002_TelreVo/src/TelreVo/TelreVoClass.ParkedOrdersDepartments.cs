@@ -23,11 +23,11 @@ namespace TelreVo
         TableClass StartReceiveTablesList(DateTime lastSyncDate, int offset, int limit, string accessToken,
                                      string mainUrl, string headerName, string headerValuePrefix, bool isFullSync)
         {
-            bool flagForAPIcall = false;
+            bool isLastSyncDateResetedToDefault = false;
             AllowSsl();
             while (true)
             {
-                TableClass list = null;
+                TableClass tableClass = null;
                 string url = "api/v1/table/list?" + "_format=json" +
                     "&fromDate=" + lastSyncDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture).Trim() +
                     "&offset=" + offset.ToString().Trim() +
@@ -42,17 +42,17 @@ namespace TelreVo
                     webResponse = (HttpWebResponse)request.GetResponse();
                     using (var streamReader = new StreamReader(webResponse.GetResponseStream()))
                     {
-                        string jsonAuthResult = streamReader.ReadToEnd();
-                        list = (TableClass)JsonConvert.DeserializeObject<TableClass>(jsonAuthResult);
-                        if (list.total_count > 0 && !isFullSync && !flagForAPIcall)
+                        string jsonResult = streamReader.ReadToEnd();
+                        tableClass = JsonConvert.DeserializeObject<TableClass>(jsonResult);
+                        if (tableClass.total_count > 0 && !isFullSync && !isLastSyncDateResetedToDefault)
                         {
                             lastSyncDate = CoreHelper.DefaultDateTime;
-                            flagForAPIcall = true;
+                            isLastSyncDateResetedToDefault = true;
                             continue;
                         }
                         
                     }
-                    return list;
+                    return tableClass;
                 }
                 catch (WebException ex)
                 {
@@ -65,7 +65,7 @@ namespace TelreVo
                         {
                             if (webResponse.StatusCode == HttpStatusCode.Unauthorized)
                             {
-                                list = new TableClass()
+                                tableClass = new TableClass()
                                 {
                                     isUnauthorized = true
                                 };
@@ -74,17 +74,17 @@ namespace TelreVo
                             {
                                 using (var streamReader = new StreamReader(webResponse.GetResponseStream()))
                                 {
-                                    string jsonAuthError = streamReader.ReadToEnd();
-                                    list = (TableClass)JsonConvert.DeserializeObject<TableClass>(jsonAuthError);
+                                    string jsonError = streamReader.ReadToEnd();
+                                    tableClass = JsonConvert.DeserializeObject<TableClass>(jsonError);
                                 }
 
                                 AppLog.Error("TelreVoClass", "StartReceiveTablesList", ex.ToString(), "");
                             }
                         }
                     }
-                    if (list == null)
-                        list = new TableClass();
-                    return list;
+                    if (tableClass == null)
+                        tableClass = new TableClass();
+                    return tableClass;
 
                 }
 
@@ -98,14 +98,14 @@ namespace TelreVo
             ParkedOrdersReponse ackResult = null;
             try
             {
-                ParkedOrderDAO csDAO = new ParkedOrderDAO();
-                ParkedOrderListClass cs = csDAO.GetParkedOrder(_posId, _limit, _maxAttempt, _attemptDurationInHours);
-                if (cs == null)
+                ParkedOrderDAO parkedOrderDAO = new ParkedOrderDAO();
+                ParkedOrderListClass parkedOrderList = parkedOrderDAO.GetParkedOrder(_posId, _limit, _maxAttempt, _attemptDurationInHours);
+                if (parkedOrderList == null)
                     return mr;
 
-                if (cs.parkedOrderData != null && cs.parkedOrderData.Count > 0)
+                if (parkedOrderList.parkedOrderData != null && parkedOrderList.parkedOrderData.Count > 0)
                 {                           
-                        ackResult = StartSendParkedOrder(cs, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
+                        ackResult = StartSendParkedOrder(parkedOrderList, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
                     if(ackResult == null)
                     {
                         mr.Status = false;
@@ -118,13 +118,13 @@ namespace TelreVo
                     }
                     if (ackResult != null)
                     {
-                        int output = cs.parkedOrderData[0].customer_info != null ? cs.parkedOrderData[0].customer_info.customerId : 0;
-                        var distinctParkedOrderData = cs.parkedOrderData.GroupBy(x => x.parkedOrderUuid)
+                        int customerId = parkedOrderList.parkedOrderData[0].customer_info != null ? parkedOrderList.parkedOrderData[0].customer_info.customerId : 0;
+                        var distinctParkedOrderData = parkedOrderList.parkedOrderData.GroupBy(x => x.parkedOrderUuid)
                                         .Select(y => y.First())
                                         .Distinct();
 
-                        List<Guid> ParkedOrderIds = distinctParkedOrderData.Select(p => p.parkedOrderUuid).ToList();
-                        if(csDAO.UpdateParkedOrderSyncStatus(ackResult, ParkedOrderIds, _maxAttempt, output))
+                        List<Guid> parkedOrderIds = distinctParkedOrderData.Select(p => p.parkedOrderUuid).ToList();
+                        if(parkedOrderDAO.UpdateParkedOrderSyncStatus(ackResult, parkedOrderIds, _maxAttempt, customerId))
                         {
                             if (ackResult.status)
                             {
@@ -142,7 +142,7 @@ namespace TelreVo
                     }
                     
                 }
-                else if (cs.parkedOrderData == null || cs.parkedOrderData.Count == 0)
+                else if (parkedOrderList.parkedOrderData == null || parkedOrderList.parkedOrderData.Count == 0)
                 {
                     mr.Status = false;
                     mr.IsEmptyDataFound = true;
@@ -179,7 +179,7 @@ namespace TelreVo
                 using (var streamReader = new StreamReader(webResponse.GetResponseStream()))
                 {
                     string jsonAckResult = streamReader.ReadToEnd();
-                    ackResult = (ParkedOrdersReponse)JsonConvert.DeserializeObject<ParkedOrdersReponse>(jsonAckResult);
+                    ackResult = JsonConvert.DeserializeObject<ParkedOrdersReponse>(jsonAckResult);
                 }
                 return ackResult;
             }
@@ -201,7 +201,7 @@ namespace TelreVo
                             using (var streamReader = new StreamReader(webResponse.GetResponseStream()))
                             {
                                 string jsonAckResult = streamReader.ReadToEnd();
-                                ackResult = (ParkedOrdersReponse)JsonConvert.DeserializeObject<ParkedOrdersReponse>(jsonAckResult);
+                                ackResult = JsonConvert.DeserializeObject<ParkedOrdersReponse>(jsonAckResult);
                             }
                             
                         }
@@ -255,7 +255,7 @@ namespace TelreVo
             ParkedOrderInfoClass pocs = null;
             string url = "api/v1/parkorders/info?" +
                             "_format=json" +
-                            "&tableId=" + tableId.ToString().Trim();
+                            "&tableId=" + tableId.Trim();
 
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(mainUrl + url);
             request.Method = "GET";
@@ -268,8 +268,8 @@ namespace TelreVo
                 webResponse = (HttpWebResponse)request.GetResponse();
                 using (var streamReader = new StreamReader(webResponse.GetResponseStream()))
                 {
-                    string jsonAuthResult = streamReader.ReadToEnd();
-                    pocs = JsonConvert.DeserializeObject<ParkedOrderInfoClass>(jsonAuthResult);
+                    string jsonResult = streamReader.ReadToEnd();
+                    pocs = JsonConvert.DeserializeObject<ParkedOrderInfoClass>(jsonResult);
                 }
                 return pocs;
             }
@@ -293,8 +293,8 @@ namespace TelreVo
                         {
                             using (var streamReader = new StreamReader(webResponse.GetResponseStream()))
                             {
-                                string jsonAuthError = streamReader.ReadToEnd();
-                                pocs = JsonConvert.DeserializeObject<ParkedOrderInfoClass>(jsonAuthError);
+                                string jsonError = streamReader.ReadToEnd();
+                                pocs = JsonConvert.DeserializeObject<ParkedOrderInfoClass>(jsonError);
                             }
 
                             AppLog.Error("TelreVoClass", "StartReceiveParkedOrderInfo", ex.ToString(), "");
@@ -434,8 +434,8 @@ namespace TelreVo
                 webResponse = (HttpWebResponse)request.GetResponse();
                 using (var streamReader = new StreamReader(webResponse.GetResponseStream()))
                 {
-                    string jsonAuthResult = streamReader.ReadToEnd();
-                    pocl = JsonConvert.DeserializeObject<ParkedOrdersClass>(jsonAuthResult);
+                    string jsonResult = streamReader.ReadToEnd();
+                    pocl = JsonConvert.DeserializeObject<ParkedOrdersClass>(jsonResult);
                 }
                 return pocl;
             }
@@ -459,8 +459,8 @@ namespace TelreVo
                         {
                             using (var streamReader = new StreamReader(webResponse.GetResponseStream()))
                             {
-                                string jsonAuthError = streamReader.ReadToEnd();
-                                pocl = JsonConvert.DeserializeObject<ParkedOrdersClass>(jsonAuthError);
+                                string jsonError = streamReader.ReadToEnd();
+                                pocl = JsonConvert.DeserializeObject<ParkedOrdersClass>(jsonError);
                             }
 
                             AppLog.Error("TelreVoClass", "StartReceiveParkedOrdersList", ex.ToString(), "");
@@ -529,8 +529,8 @@ namespace TelreVo
                 webResponse = (HttpWebResponse)request.GetResponse();
                 using (var streamReader = new StreamReader(webResponse.GetResponseStream()))
                 {
-                    string jsonAuthResult = streamReader.ReadToEnd();
-                    pdsc = JsonConvert.DeserializeObject<DepartmentStockClass>(jsonAuthResult);
+                    string jsonResult = streamReader.ReadToEnd();
+                    pdsc = JsonConvert.DeserializeObject<DepartmentStockClass>(jsonResult);
                 }
                 return pdsc;
             }
@@ -552,8 +552,8 @@ namespace TelreVo
                         {
                             using (var streamReader = new StreamReader(webResponse.GetResponseStream()))
                             {
-                                string jsonAuthError = streamReader.ReadToEnd();
-                                pdsc = JsonConvert.DeserializeObject<DepartmentStockClass>(jsonAuthError);
+                                string jsonError = streamReader.ReadToEnd();
+                                pdsc = JsonConvert.DeserializeObject<DepartmentStockClass>(jsonError);
                             }
 
                             AppLog.Error("TelreVoClass", "StartReceiveProductDepartmentStockList", ex.ToString(), "");
@@ -690,8 +690,8 @@ namespace TelreVo
                 webResponse = (HttpWebResponse)request.GetResponse();
                 using (var streamReader = new StreamReader(webResponse.GetResponseStream()))
                 {
-                    string jsonAuthResult = streamReader.ReadToEnd();
-                    dl = JsonConvert.DeserializeObject<DepartmentListClass>(jsonAuthResult);
+                    string jsonResult = streamReader.ReadToEnd();
+                    dl = JsonConvert.DeserializeObject<DepartmentListClass>(jsonResult);
                 }
                 return dl;
             }
@@ -715,8 +715,8 @@ namespace TelreVo
                         {
                             using (var streamReader = new StreamReader(webResponse.GetResponseStream()))
                             {
-                                string jsonAuthError = streamReader.ReadToEnd();
-                                dl = JsonConvert.DeserializeObject<DepartmentListClass>(jsonAuthError);
+                                string jsonError = streamReader.ReadToEnd();
+                                dl = JsonConvert.DeserializeObject<DepartmentListClass>(jsonError);
                             }
 
                             AppLog.Error("TelreVoClass", "StartReceiveDepartmentsList", ex.ToString(), "");
@@ -734,26 +734,25 @@ namespace TelreVo
                 string accessToken, string _mainUrl, string _headerName, string _headerValuePrefix, bool _isFullSync = false)
         {
             MethodResponse mr = new MethodResponse();
-            ApiResponse addPaymentStatusResult = null;
+            ApiResponse checkOutStatusResult = null;
             try
             {
-                CheckInOutDTO addPaymentStatus = new CheckInOutDTO();
 
-                addPaymentStatusResult = StartSendCheckOutStatus(sellerID, userID, accessToken, _mainUrl, _headerName, _headerValuePrefix);
-                if (addPaymentStatusResult == null)
+                checkOutStatusResult = StartSendCheckOutStatus(sellerID, userID, accessToken, _mainUrl, _headerName, _headerValuePrefix);
+                if (checkOutStatusResult == null)
                 {
                     mr.Status = false;
                 }
-                else if (addPaymentStatusResult.isUnauthorized)
+                else if (checkOutStatusResult.isUnauthorized)
                 {
                     mr.IsUnauthorized = true;
                 }
                 else
                 {
-                    mr.IsUnauthorized = addPaymentStatusResult.isUnauthorized;
-                    mr.Status = addPaymentStatusResult.status;
-                    mr.Code = addPaymentStatusResult.code;
-                    mr.Message = addPaymentStatusResult.message;
+                    mr.IsUnauthorized = checkOutStatusResult.isUnauthorized;
+                    mr.Status = checkOutStatusResult.status;
+                    mr.Code = checkOutStatusResult.code;
+                    mr.Message = checkOutStatusResult.message;
                 }
                 return mr;
 

@@ -196,10 +196,10 @@ namespace TelreVo
             }
             catch (WebException EX)
             {
-                var response1 = EX.Response;
+                var webResponse = EX.Response;
                 try
                 {
-                    response = (HttpWebResponse)response1;
+                    response = (HttpWebResponse)webResponse;
                     if (response != null)
                     {
                         if (response.StatusCode == HttpStatusCode.Unauthorized)
@@ -220,9 +220,9 @@ namespace TelreVo
                 }
                 finally
                 {
-                    if (response1 != null)
+                    if (webResponse != null)
                     {
-                        response1.Dispose();
+                        webResponse.Dispose();
                     }
                 }
                 if (_responseData == null)
@@ -303,8 +303,7 @@ namespace TelreVo
             string _endpointCashSettlement = "api/v2/cashsettlement/sync";
             HttpWebRequest _requestCashSettlement = (HttpWebRequest)WebRequest.Create(mainUrl + _endpointCashSettlement);
             _requestCashSettlement.Method = "POST";
-            CashSettlementListClass _obj = cashSettlementForSync;
-            var _dataCashSettlement = JsonConvert.SerializeObject(_obj, Formatting.None, new IsoDateTimeConverter { DateTimeFormat = "yyyy-MM-dd HH:mm:ss", Culture = CultureInfo.InvariantCulture });
+            var _dataCashSettlement = JsonConvert.SerializeObject(cashSettlementForSync, Formatting.None, new IsoDateTimeConverter { DateTimeFormat = "yyyy-MM-dd HH:mm:ss", Culture = CultureInfo.InvariantCulture });
             var _bytesCashSettlement = Encoding.UTF8.GetBytes(_dataCashSettlement.Trim());
             _requestCashSettlement.ContentType = "application/json";
             _requestCashSettlement.ContentLength = _bytesCashSettlement.Length;
@@ -401,7 +400,7 @@ namespace TelreVo
         {
             AllowSsl();
             GiftCardClass _responseData = null;
-            string _endpoint = "api/v1/giftcard/info?_format=json&giftCardNumber=" + giftCardNumber.ToString().Trim();
+            string _endpoint = "api/v1/giftcard/info?_format=json&giftCardNumber=" + giftCardNumber.Trim();
             HttpWebRequest _request = (HttpWebRequest)WebRequest.Create(mainUrl + _endpoint);
             _request.Method = "GET";
             HttpWebResponse response;
@@ -419,10 +418,10 @@ namespace TelreVo
             }
             catch (WebException EX)
             {
-                var response1 = EX.Response;
+                var webResponse = EX.Response;
                 try
                 {
-                    response = (HttpWebResponse)response1;
+                    response = (HttpWebResponse)webResponse;
                     if (response != null)
                     {
                         if (response.StatusCode == HttpStatusCode.Unauthorized)
@@ -443,9 +442,9 @@ namespace TelreVo
                 }
                 finally
                 {
-                    if (response1 != null)
+                    if (webResponse != null)
                     {
-                        response1.Dispose();
+                        webResponse.Dispose();
                     }
                 }
                 if (_responseData == null)
@@ -489,7 +488,7 @@ namespace TelreVo
         {
             AllowSsl();
             CreditNotesClass _responseData = null;
-            string _endpoint = "api/v1/creditnote/info?_format=json&creditNoteNumber=" + creditNotesNumber.ToString().Trim();
+            string _endpoint = "api/v1/creditnote/info?_format=json&creditNoteNumber=" + creditNotesNumber.Trim();
             HttpWebRequest _request = (HttpWebRequest)WebRequest.Create(mainUrl + _endpoint);
             _request.Method = "GET";
             HttpWebResponse response;
@@ -507,10 +506,10 @@ namespace TelreVo
             }
             catch (WebException EX)
             {
-                var response1 = EX.Response;
+                var webResponse = EX.Response;
                 try
                 {
-                    response = (HttpWebResponse)response1;
+                    response = (HttpWebResponse)webResponse;
                     if (response != null)
                     {
                         if (response.StatusCode == HttpStatusCode.Unauthorized)
@@ -531,9 +530,9 @@ namespace TelreVo
                 }
                 finally
                 {
-                    if (response1 != null)
+                    if (webResponse != null)
                     {
-                        response1.Dispose();
+                        webResponse.Dispose();
                     }
                 }
                 if (_responseData == null)
@@ -577,7 +576,7 @@ namespace TelreVo
         {
             AllowSsl();
             OrderInfoClass _responseData = null;
-            string _endpoint = "api/v1/order/info?_format=json&receiptNumber=" + orderNumber.ToString().Trim(); 
+            string _endpoint = "api/v1/order/info?_format=json&receiptNumber=" + orderNumber.Trim(); 
             HttpWebRequest _request = (HttpWebRequest)WebRequest.Create(mainUrl + _endpoint);
             _request.Method = "GET";
             HttpWebResponse response;
@@ -595,10 +594,10 @@ namespace TelreVo
             }
             catch (WebException EX)
             {
-                var response1 = EX.Response;
+                var webResponse = EX.Response;
                 try
                 {
-                    response = (HttpWebResponse)response1;
+                    response = (HttpWebResponse)webResponse;
                     if (response != null)
                     {
                         if (response.StatusCode == HttpStatusCode.Unauthorized)
@@ -619,9 +618,9 @@ namespace TelreVo
                 }
                 finally
                 {
-                    if (response1 != null)
+                    if (webResponse != null)
                     {
-                        response1.Dispose();
+                        webResponse.Dispose();
                     }
                 }
                 if (_responseData == null)
@@ -665,7 +664,7 @@ namespace TelreVo
         {
             AllowSsl();
             CustomerInfoClass _responseData = null;
-            string _endpoint = "api/v1/customer/info?_format=json&customerUuid=" + customerUuid.ToString().Trim();
+            string _endpoint = "api/v1/customer/info?_format=json&customerUuid=" + customerUuid.Trim();
             HttpWebRequest _request = (HttpWebRequest)WebRequest.Create(mainUrl + _endpoint);
             _request.Method = "GET";
             HttpWebResponse response;
@@ -683,10 +682,10 @@ namespace TelreVo
             }
             catch (WebException EX)
             {
-                var response1 = EX.Response;
+                var webResponse = EX.Response;
                 try
                 {
-                    response = (HttpWebResponse)response1;
+                    response = (HttpWebResponse)webResponse;
                     if (response != null)
                     {
                         if (response.StatusCode == HttpStatusCode.Unauthorized)
@@ -707,9 +706,9 @@ namespace TelreVo
                 }
                 finally
                 {
-                    if (response1 != null)
+                    if (webResponse != null)
                     {
-                        response1.Dispose();
+                        webResponse.Dispose();
                     }
                 }
                 if (_responseData == null)

@@ -331,7 +331,7 @@ namespace TelreVo
                         return methodResponse;
                     }
 
-                    IList<TelreVo.DTO.ProductDTO> products = productClass.products;
+                    IList<ProductDTO> products = productClass.products;
 
                     if (isFirstTime)
                     {
@@ -398,7 +398,7 @@ namespace TelreVo
 
             bool isAnyError = false;
             bool isFirstTime = true;
-            bool isAlreadyRemove = false;
+            bool isOldDataRemoved = false;
             DateTime lastSyncDate;
             DateTime dateTimeBeforeQryExec = CoreHelper.DefaultDateTime;
 
@@ -449,15 +449,13 @@ namespace TelreVo
                         if (!_isFullSync && _isRemoveAllOldData)
                         {
                             if (!isAlreadyProceed)
-                                isAlreadyRemove = _tileGroupDAO.RemoveOldFolderAndTileData();
+                                isOldDataRemoved = _tileGroupDAO.RemoveOldFolderAndTileData();
 
-                            if (isAlreadyRemove && !isAlreadyProceed)
+                            if (isOldDataRemoved && !isAlreadyProceed)
                             {
                                 isAlreadyProceed = true;
 
-                                MethodResponse meth = new MethodResponse();
-
-                                meth = ReceiveTileGroupList(_limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix, true);
+                                MethodResponse meth = ReceiveTileGroupList(_limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix, true);
                                 if (!(meth.Status || meth.IsEmptyDataFound))
                                 {
                                     methodResponse.Status = false;
@@ -474,12 +472,10 @@ namespace TelreVo
                             {
                                 if (!_isFullSync && _isRemoveAllOldData)
                                 {
-                                    if (isAlreadyRemove)
+                                    if (isOldDataRemoved)
                                     {
 
-                                        MethodResponse meth = new MethodResponse();
-
-                                        meth = ReceiveTilesList(_limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix, true);
+                                        MethodResponse meth = ReceiveTilesList(_limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix, true);
                                         if (meth.Status || meth.IsEmptyDataFound)
                                         {
                                             meth = ReceiveTileProductsList(_limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix, true);
@@ -562,7 +558,7 @@ namespace TelreVo
 
             bool isAnyError = false;
             bool isFirstTime = true;
-            bool isAlreadyRemove = false;
+            bool isOldDataRemoved = false;
             DateTime lastSyncDate;
             DateTime dateTimeBeforeQryExec = CoreHelper.DefaultDateTime;
 
@@ -611,14 +607,14 @@ namespace TelreVo
                         if (_isFullSync && _isRemoveAllOldData)
                         {
                             if (!isAlreadyProceed)
-                                isAlreadyRemove = tileGroupDAO.RemoveOldFolderAndTileData();
+                                isOldDataRemoved = tileGroupDAO.RemoveOldFolderAndTileData();
                         }
                         else if (!_isFullSync && _isRemoveAllOldData)
                         {
                             if (!isAlreadyProceed)
-                                isAlreadyRemove = tileGroupDAO.RemoveOldFolderAndTileData();
+                                isOldDataRemoved = tileGroupDAO.RemoveOldFolderAndTileData();
                         }
-                        if (isAlreadyRemove)
+                        if (isOldDataRemoved)
                             isAlreadyProceed = true;
 
                         isAnyError = tileGroupDAO.SaveTileGroup(tileGroups);
@@ -629,11 +625,9 @@ namespace TelreVo
                             {
                                 if ((_isFullSync && _isRemoveAllOldData) || (!_isFullSync && _isRemoveAllOldData))
                                 {
-                                    if (isAlreadyRemove)
+                                    if (isOldDataRemoved)
                                     {
-                                        MethodResponse meth = new MethodResponse();
-
-                                        meth = ReceiveFoldersList(_limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix, true);
+                                        MethodResponse meth = ReceiveFoldersList(_limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix, true);
                                         if (meth.Status || meth.IsEmptyDataFound)
                                         {
                                             meth = ReceiveTilesList(_limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix, true);
@@ -724,7 +718,7 @@ namespace TelreVo
 
             bool isAnyError = false;
             bool isFirstTime = true;
-            bool isAlreadyRemove = false;
+            bool isOldDataRemoved = false;
             DateTime lastSyncDate;
             DateTime dateTimeBeforeQryExec = CoreHelper.DefaultDateTime;
 
@@ -775,15 +769,13 @@ namespace TelreVo
                         if (!_isFullSync && _isRemoveAllOldData)
                         {
                             if (!isAlreadyProceed)
-                                isAlreadyRemove = tileGroupDAO.RemoveOldFolderAndTileData();
+                                isOldDataRemoved = tileGroupDAO.RemoveOldFolderAndTileData();
 
-                            if (isAlreadyRemove && !isAlreadyProceed)
+                            if (isOldDataRemoved && !isAlreadyProceed)
                             {
                                 isAlreadyProceed = true;
 
-                                MethodResponse meth = new MethodResponse();
-
-                                meth = ReceiveTileGroupList(_limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix, true);
+                                MethodResponse meth = ReceiveTileGroupList(_limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix, true);
                                 if (meth.Status || meth.IsEmptyDataFound)
                                 {
                                     meth = ReceiveFoldersList(_limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix, true);
@@ -809,12 +801,10 @@ namespace TelreVo
                             {
                                 if (!_isFullSync && _isRemoveAllOldData)
                                 {
-                                    if (isAlreadyRemove)
+                                    if (isOldDataRemoved)
                                     {
 
-                                        MethodResponse meth = new MethodResponse();
-
-                                        meth = ReceiveTileProductsList(_limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix, true);
+                                        MethodResponse meth = ReceiveTileProductsList(_limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix, true);
                                         if (meth.Status || meth.IsEmptyDataFound)
                                         {
                                             if (tileGroupDAO.IsCopyTilesDataSuccessful())

@@ -24,10 +24,10 @@ namespace TelreVo
             MethodResponse objMethodResponse = new MethodResponse();
             bool isAttemptToRemoveOldData = false;
 
-            int _offset;
+            int offset;
             bool isAnyException = false;
             string stringResponse = string.Empty;
-            bool isRemoveOldDataByShinySystemFailed = false;
+            bool isOldDataRemoved = false;
             bool isFirstSync = true;
             DateTime dateTimeBeforeQryExec = CoreHelper.DefaultDateTime;
 
@@ -36,40 +36,40 @@ namespace TelreVo
                 TileProductDAO objTileProductDAO = new TileProductDAO();
                 TileGroupDAO objTileGroupDAO = new TileGroupDAO();
 
-                _offset = 0;
-                DateTime _lastSyncDate;
+                offset = 0;
+                DateTime lastSyncDate;
                 if (_isFullSync)
-                    _lastSyncDate = CoreHelper.DefaultDateTime;
+                    lastSyncDate = CoreHelper.DefaultDateTime;
                 else
-                    _lastSyncDate = objTileProductDAO.GetTileProductLastSyncDate();
+                    lastSyncDate = objTileProductDAO.GetTileProductLastSyncDate();
                 while (true)
                 {
-                    TileProductClass products_class = StartReceiveTileProductsList(_lastSyncDate, _offset, _limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix, _isFullSync);
-                    if (products_class == null)
+                    TileProductClass tileProductClass = StartReceiveTileProductsList(lastSyncDate, offset, _limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix, _isFullSync);
+                    if (tileProductClass == null)
                     {
                         objMethodResponse.Status = false;
                         return objMethodResponse;
                     }
-                    else if (products_class.isUnauthorized)
+                    else if (tileProductClass.isUnauthorized)
                     {
                         objMethodResponse.IsUnauthorized = true;
                         return objMethodResponse;
                     }
-                    else if (!products_class.status)
+                    else if (!tileProductClass.status)
                     {
-                        AppLog.Error("TelreVoClass", "ReceiveTileProductsList", "Error in getting Tile products : \t" + "error code - " + products_class.code + " || error - " + products_class.message, "");
+                        AppLog.Error("TelreVoClass", "ReceiveTileProductsList", "Error in getting Tile products : \t" + "error code - " + tileProductClass.code + " || error - " + tileProductClass.message, "");
                         objMethodResponse.Status = false;
-                        objMethodResponse.Code = products_class.code;
-                        objMethodResponse.Message = products_class.message;
+                        objMethodResponse.Code = tileProductClass.code;
+                        objMethodResponse.Message = tileProductClass.message;
                         return objMethodResponse;
                     }
-                    IList<TileProductDTO> products = products_class.tile_products;
+                    IList<TileProductDTO> tileProducts = tileProductClass.tile_products;
                     if (isFirstSync)
                     {
-                        dateTimeBeforeQryExec = products_class.dateTimeBeforeQryExec;
+                        dateTimeBeforeQryExec = tileProductClass.dateTimeBeforeQryExec;
                         isFirstSync = false;
                     }
-                    if (products != null && (products.Count > 0 || _offset > 0))
+                    if (tileProducts != null && (tileProducts.Count > 0 || offset > 0))
                     {
                         if (!_isFullSync && _isRemoveAllOldData)
                         {
@@ -77,14 +77,13 @@ namespace TelreVo
                             if (!isAttemptToRemoveOldData)
                             {
                                 //Shiny database - remove all Tile Folders and all Tile data/configurations.
-                                isRemoveOldDataByShinySystemFailed = objTileGroupDAO.RemoveOldFolderAndTileData();
+                                isOldDataRemoved = objTileGroupDAO.RemoveOldFolderAndTileData();
                             }
-                            if (isRemoveOldDataByShinySystemFailed && !isAttemptToRemoveOldData)
+                            if (isOldDataRemoved && !isAttemptToRemoveOldData)
                             {
                                 isAttemptToRemoveOldData = true;
 
-                                MethodResponse receiveReply = new MethodResponse();
-                                receiveReply = ReceiveTileGroupList(_limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix, true);
+                                MethodResponse receiveReply = ReceiveTileGroupList(_limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix, true);
                                 if (receiveReply.Status || receiveReply.IsEmptyDataFound)
                                 {
                                     receiveReply = ReceiveFoldersList(_limit, _accessToken, _mainUrl, _headerName, _headerValuePrefix, true);
@@ -110,10 +109,10 @@ namespace TelreVo
                                 }
                             }
                         }
-                        isAnyException = objTileProductDAO.SaveTileProducts(products);
-                        _offset += _limit;
+                        isAnyException = objTileProductDAO.SaveTileProducts(tileProducts);
+                        offset += _limit;
 
-                        if (products.Count < _limit)
+                        if (tileProducts.Count < _limit)
                         {
                             if (!isAnyException)
                             {
@@ -135,7 +134,7 @@ namespace TelreVo
                     else
                     {
                         objTileProductDAO.UpdateSyncDateTime(dateTimeBeforeQryExec);
-                        if (products_class.total_count == 0)
+                        if (tileProductClass.total_count == 0)
                         {
                             objMethodResponse.Status = false;
                             objMethodResponse.IsEmptyDataFound = true;
@@ -166,9 +165,9 @@ namespace TelreVo
             AllowSsl();
             while (true)
             {
-                TileProductClass products_class = null;
-                string path_url = "api/v1/tileproduct/list?_format=json&fromDate=" + lastSyncDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture).Trim() + "&offset=" + offset.ToString().Trim() + "&limit=" + limit.ToString().Trim();
-                var httpWebRequest = (HttpWebRequest)WebRequest.Create(mainUrl + path_url);
+                TileProductClass tileProductClass = null;
+                string url = "api/v1/tileproduct/list?_format=json&fromDate=" + lastSyncDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture).Trim() + "&offset=" + offset.ToString().Trim() + "&limit=" + limit.ToString().Trim();
+                var httpWebRequest = (HttpWebRequest)WebRequest.Create(mainUrl + url);
 
                 httpWebRequest.Method = "GET";
                 try
@@ -178,15 +177,15 @@ namespace TelreVo
                     using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
                     {
                         var result = streamReader.ReadToEnd();
-                        products_class = JsonConvert.DeserializeObject<TileProductClass>(result);
-                        if (products_class.total_count > 0 && !isFullSync && !_isFromDefaultDateTime)
+                        tileProductClass = JsonConvert.DeserializeObject<TileProductClass>(result);
+                        if (tileProductClass.total_count > 0 && !isFullSync && !_isFromDefaultDateTime)
                         {
                             lastSyncDate = CoreHelper.DefaultDateTime;
                             _isFromDefaultDateTime = true;
                             continue;
                         }
                     }
-                    return products_class;
+                    return tileProductClass;
 
 
                 }
@@ -200,7 +199,7 @@ namespace TelreVo
                         {
                             if (response.StatusCode == HttpStatusCode.Unauthorized)
                             {
-                                products_class = new TileProductClass()
+                                tileProductClass = new TileProductClass()
                                 {
                                     isUnauthorized = true
                                 };
@@ -210,15 +209,15 @@ namespace TelreVo
                                 using (var streamReader = new StreamReader(response.GetResponseStream()))
                                 {
                                     var result = streamReader.ReadToEnd();
-                                    products_class = JsonConvert.DeserializeObject<TileProductClass>(result);
+                                    tileProductClass = JsonConvert.DeserializeObject<TileProductClass>(result);
                                 }
                                 AppLog.Error("TelreVoClass", "StartReceiveTileProductsList", ex.ToString(), "");
                             }
                         }
                     }
-                    if (products_class == null)
-                            products_class = new TileProductClass();
-                    return products_class;
+                    if (tileProductClass == null)
+                            tileProductClass = new TileProductClass();
+                    return tileProductClass;
                 }
 
             }
@@ -473,7 +472,7 @@ namespace TelreVo
         //Stock Update
         public ProductStockUpdateClass SendProductStockUpdate(int _productID, int _quantity, int _limit, string _accessToken, string _mainUrl, string _headerName, string _headerValuePrefix)
         {
-            ProductStockUpdateDAO objUpdateProductStockUpdateDAO = new ProductStockUpdateDAO();
+            ProductStockUpdateDAO objProductStockUpdateDAO = new ProductStockUpdateDAO();
             ProductStockUpdateClass objProductStockUpdateClass = null;
             try
             {
@@ -509,9 +508,9 @@ namespace TelreVo
         public ProductStockUpdateClass StartSendProductStockUpdate(int productID, int quantity, string accessToken, string mainUrl, string headerName, string headerValuePrefix)
         {
             AllowSsl();
-            ProductStockUpdateClass _responseProducts = null;
-            string path_url = "api/v1/productstock/update?_format=json&productId=" + productID.ToString().Trim() + "&quantity=" + quantity.ToString().Trim();
-            var httpWebRequest = (HttpWebRequest)WebRequest.Create(mainUrl + path_url);
+            ProductStockUpdateClass objProductStockUpdateClass = null;
+            string url = "api/v1/productstock/update?_format=json&productId=" + productID.ToString().Trim() + "&quantity=" + quantity.ToString().Trim();
+            var httpWebRequest = (HttpWebRequest)WebRequest.Create(mainUrl + url);
 
             httpWebRequest.Method = "GET";
             try
@@ -521,9 +520,9 @@ namespace TelreVo
                 using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
                 {
                     var result = streamReader.ReadToEnd();
-                    _responseProducts = JsonConvert.DeserializeObject<ProductStockUpdateClass>(result);
+                    objProductStockUpdateClass = JsonConvert.DeserializeObject<ProductStockUpdateClass>(result);
                 }
-                return _responseProducts;
+                return objProductStockUpdateClass;
             }
             catch (WebException ex)
             {
@@ -534,7 +533,7 @@ namespace TelreVo
                     {
                         if (response.StatusCode == HttpStatusCode.Unauthorized)
                         {
-                            _responseProducts = new ProductStockUpdateClass()
+                            objProductStockUpdateClass = new ProductStockUpdateClass()
                             {
                                 isUnauthorized = true
                             };
@@ -544,7 +543,7 @@ namespace TelreVo
                             using (var streamReader = new StreamReader(response.GetResponseStream()))
                             {
                                 var result = streamReader.ReadToEnd();
-                                _responseProducts = JsonConvert.DeserializeObject<ProductStockUpdateClass>(result);
+                                objProductStockUpdateClass = JsonConvert.DeserializeObject<ProductStockUpdateClass>(result);
                             }
                             AppLog.Error("TelreVoClass", "StartSendProductStockUpdate", ex.ToString(), "");
                         }
@@ -552,10 +551,10 @@ namespace TelreVo
                     }
                 }
 
-                if (_responseProducts == null)
-                    _responseProducts = new ProductStockUpdateClass();
+                if (objProductStockUpdateClass == null)
+                    objProductStockUpdateClass = new ProductStockUpdateClass();
 
-                return _responseProducts;
+                return objProductStockUpdateClass;
             }
 
 
@@ -676,13 +675,12 @@ namespace TelreVo
         {
             AllowSsl();
             OrdersReponse _responseOrders = null;
-            string path_url = "api/v2/orders/sync";
-            var httpWebRequest = (HttpWebRequest)WebRequest.Create(mainUrl + path_url);
+            string url = "api/v2/orders/sync";
+            var httpWebRequest = (HttpWebRequest)WebRequest.Create(mainUrl + url);
 
             httpWebRequest.Method = "POST";
 
-            var orderData = orderForSync;
-            var postData = JsonConvert.SerializeObject(orderData, Formatting.None, new JsonConverter[] { new IsoDateTimeConverter { DateTimeFormat = "yyyy-MM-dd HH:mm:ss", Culture = CultureInfo.InvariantCulture } });
+            var postData = JsonConvert.SerializeObject(orderForSync, Formatting.None, new JsonConverter[] { new IsoDateTimeConverter { DateTimeFormat = "yyyy-MM-dd HH:mm:ss", Culture = CultureInfo.InvariantCulture } });
             var data = Encoding.UTF8.GetBytes(postData);
 
 
@@ -751,14 +749,14 @@ namespace TelreVo
 
             try
             {
-                CustomerDAO objOrderDAO = new CustomerDAO();
-                CustomersListClass orders = objOrderDAO.GetCustomer(_limit, _maxAttempt, _attemptDurationInHours);
+                CustomerDAO objCustomerDAO = new CustomerDAO();
+                CustomersListClass customers = objCustomerDAO.GetCustomer(_limit, _maxAttempt, _attemptDurationInHours);
 
-                if (orders != null)
+                if (customers != null)
                 {
-                    if (orders.customerData.Count > 0)
+                    if (customers.customerData.Count > 0)
                     {
-                        _customerResponse = StartSendCustomer(orders, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
+                        _customerResponse = StartSendCustomer(customers, _accessToken, _mainUrl, _headerName, _headerValuePrefix);
 
                         if (_customerResponse == null)
                         {
@@ -770,7 +768,7 @@ namespace TelreVo
                         }
                         else if (_customerResponse != null)
                         {
-                            if (orders.customerData.Select(c => objOrderDAO.UpdateCustomerSyncStatus(_customerResponse, c.customerId, _maxAttempt)).ToList().All(isUpdated => isUpdated))
+                            if (customers.customerData.Select(c => objCustomerDAO.UpdateCustomerSyncStatus(_customerResponse, c.customerId, _maxAttempt)).ToList().All(isUpdated => isUpdated))
                             {
                                 if (_customerResponse.status)
                                     objMethodResponse.Status = true;
@@ -784,7 +782,7 @@ namespace TelreVo
                             }
                         }
                     }
-                    else if (orders.customerData.Count == 0)
+                    else if (customers.customerData.Count == 0)
                     {
                         objMethodResponse.Status = false;
                         objMethodResponse.IsEmptyDataFound = true;
@@ -804,13 +802,12 @@ namespace TelreVo
         {
             AllowSsl();
             CustomersReponse _responseCustomers = null;
-            string path_url = "api/v2/customers/sync";
-            var httpWebRequest = (HttpWebRequest)WebRequest.Create(mainUrl + path_url);
+            string url = "api/v2/customers/sync";
+            var httpWebRequest = (HttpWebRequest)WebRequest.Create(mainUrl + url);
 
             httpWebRequest.Method = "POST";
 
-            var orderData = customerForSync;
-            var postData = JsonConvert.SerializeObject(orderData, Formatting.None, new JsonConverter[] { new IsoDateTimeConverter { DateTimeFormat = "yyyy-MM-dd HH:mm:ss", Culture = CultureInfo.InvariantCulture } });
+            var postData = JsonConvert.SerializeObject(customerForSync, Formatting.None, new JsonConverter[] { new IsoDateTimeConverter { DateTimeFormat = "yyyy-MM-dd HH:mm:ss", Culture = CultureInfo.InvariantCulture } });
             var data = Encoding.UTF8.GetBytes(postData);
 
 

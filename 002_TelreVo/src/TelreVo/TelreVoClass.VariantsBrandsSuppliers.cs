@@ -130,7 +130,7 @@ namespace TelreVo
                     }
                     else
                     {
-                        IList<VariantGroupValueDTO> variantGroupList = jsonRes.variant_group_values;
+                        IList<VariantGroupValueDTO> variantGroupValueList = jsonRes.variant_group_values;
 
                         if (isFirstRecord)
                         {
@@ -138,13 +138,13 @@ namespace TelreVo
                             isFirstRecord = false;
                         }
 
-                        if (variantGroupList != null && variantGroupList.Count > 0)
+                        if (variantGroupValueList != null && variantGroupValueList.Count > 0)
                         {
-                            var result = variantGroupValueDAOObj.SaveVariantGroupValues(variantGroupList);
+                            var result = variantGroupValueDAOObj.SaveVariantGroupValues(variantGroupValueList);
                             offset += _limit;
 
                             // Means that we have not received a complete set of values from PT-Server
-                            if (variantGroupList.Count < _limit)
+                            if (variantGroupValueList.Count < _limit)
                             {
                                 if (result)
                                 {
@@ -271,7 +271,7 @@ namespace TelreVo
 
             try
             {
-                VatRateDAO vateRateDAOObj = new VatRateDAO();
+                VatRateDAO vatRateDAOObj = new VatRateDAO();
                 offset = 0;
 
                 if (_isFullSync)
@@ -282,7 +282,7 @@ namespace TelreVo
                 else
                 {
                     // get the last sync date
-                    syncDateTime = vateRateDAOObj.GetVatRateLastSyncDate();
+                    syncDateTime = vatRateDAOObj.GetVatRateLastSyncDate();
                 }
 
                 while (true)
@@ -322,7 +322,7 @@ namespace TelreVo
 
                         if (vatRateList != null && vatRateList.Count > 0)
                         {
-                            var result = vateRateDAOObj.SaveVatRate(vatRateList);
+                            var result = vatRateDAOObj.SaveVatRate(vatRateList);
                             offset += _limit;
 
                             // Means that we have not received a complete set of vat rates from PT-Server
@@ -335,7 +335,7 @@ namespace TelreVo
                                 }
                                 else
                                 {
-                                    vateRateDAOObj.UpdateSyncDateTime(dateTimeBeforeQryExec);
+                                    vatRateDAOObj.UpdateSyncDateTime(dateTimeBeforeQryExec);
                                 }
                                 break;
                             }
@@ -351,7 +351,7 @@ namespace TelreVo
                         }
                         else
                         {
-                            vateRateDAOObj.UpdateSyncDateTime(dateTimeBeforeQryExec);
+                            vatRateDAOObj.UpdateSyncDateTime(dateTimeBeforeQryExec);
                             if (jsonRes.total_count == 0)
                             {
                                 responseObj.Status = false;

@@ -149,12 +149,12 @@ namespace TelreVo
 
                         if (!isError)
                         {
-                            dao.UpdateSyncDateTime(Convert.ToDateTime(DateTime.Now));
+                            dao.UpdateSyncDateTime(DateTime.Now);
                         }
                     }
                     else
                     {
-                        dao.UpdateSyncDateTime(Convert.ToDateTime(DateTime.Now));
+                        dao.UpdateSyncDateTime(DateTime.Now);
 
                         response.Status = false;
                         response.IsEmptyDataFound = true;
@@ -181,10 +181,10 @@ namespace TelreVo
         {
             AllowSsl();
 
-            String output = "api/v1/client/info?_format=json&fromDate=" +
+            String url = "api/v1/client/info?_format=json&fromDate=" +
                          lastSyncDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture).Trim();
 
-            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(mainUrl + output);
+            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(mainUrl + url);
 
             webRequest.Method = "GET";
 
@@ -327,10 +327,10 @@ namespace TelreVo
         {
             AllowSsl();
 
-            String output = "api/v1/department/info?_format=json&fromDate=" +
+            String url = "api/v1/department/info?_format=json&fromDate=" +
                          lastSyncDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture).Trim();
 
-            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(mainUrl + output);
+            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(mainUrl + url);
 
             webRequest.Method = "GET";
 
@@ -498,11 +498,11 @@ namespace TelreVo
         {
             AllowSsl();
 
-            String output = "api/v1/pos/list?_format=json&fromDate=" +
+            String url = "api/v1/pos/list?_format=json&fromDate=" +
                          lastSyncDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture).Trim() +
                          "&offset=" + offset.ToString().Trim() + "&limit=" + limit.ToString().Trim();
 
-            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(mainUrl + output);
+            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(mainUrl + url);
 
             webRequest.Method = "GET";
 
@@ -673,11 +673,11 @@ namespace TelreVo
         {
             AllowSsl();
 
-            String output = "api/v1/paymenttypes/list?_format=json&fromDate=" +
+            String url = "api/v1/paymenttypes/list?_format=json&fromDate=" +
                          lastSyncDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture).Trim() +
                          "&offset=" + offset.ToString().Trim() + "&limit=" + limit.ToString().Trim();
 
-            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(mainUrl + output);
+            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(mainUrl + url);
 
             webRequest.Method = "GET";
 
@@ -849,11 +849,11 @@ namespace TelreVo
         {
             AllowSsl();
 
-            String output = "api/v1/supportcontactdetails/list?_format=json&fromDate=" +
+            String url = "api/v1/supportcontactdetails/list?_format=json&fromDate=" +
                          lastSyncDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture).Trim() +
                          "&offset=" + offset.ToString().Trim() + "&limit=" + limit.ToString().Trim();
 
-            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(mainUrl + output);
+            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(mainUrl + url);
 
             webRequest.Method = "GET";
 
@@ -1024,11 +1024,11 @@ namespace TelreVo
         {
             AllowSsl();
 
-            String output = "api/v1/customer/list?_format=json&fromDate=" +
+            String url = "api/v1/customer/list?_format=json&fromDate=" +
                          lastSyncDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture).Trim() + "&offset=" +
                          offset.ToString().Trim() + "&limit=" + limit.ToString().Trim();
 
-            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(mainUrl + output);
+            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(mainUrl + url);
 
             webRequest.Method = "GET";
 
