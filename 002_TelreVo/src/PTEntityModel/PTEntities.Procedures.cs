@@ -17,9 +17,8 @@ namespace PTEntityModel
         // Replaces the tile screens' tables with the received Temp tables.
         public virtual ObjectResult<Nullable<int>> sp_CopyTilesData(ObjectParameter isSuccess)
         {
-            int result = CopyTempTables(isSuccess, new[] { "TileProducts", "Tiles", "Folders", "Groups" },
-                new[] { "Groups", GroupColumns, "Folders", FolderColumns, "Tiles", TileColumns, "TileProducts", TileProductColumns });
-            return new ValueResult(result);
+            return new ValueResult(CopyTempTables(isSuccess, new[] { "TileProducts", "Tiles", "Folders", "Groups" },
+                new[] { "Groups", GroupColumns, "Folders", FolderColumns, "Tiles", TileColumns, "TileProducts", TileProductColumns }));
         }
 
         // Replaces the floor plan's tables with the received Temp tables.

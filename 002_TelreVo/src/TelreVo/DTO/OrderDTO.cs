@@ -36,7 +36,7 @@ namespace TelreVo.DTO
         private CustomerDTO _customer;
         private IList<OrderTableMiscDTO> _orderTableMisc;
         private string _receiptType;
-        private string _ReceiptTypeValue;
+        private string _receiptTypeValue;
         private string _returnPaymentDescription;
         private string _orderHandlingReceiptNumber;
 
@@ -217,8 +217,8 @@ namespace TelreVo.DTO
         }
         public string receiptTypeValue
         {
-            get { return _ReceiptTypeValue; }
-            set { _ReceiptTypeValue = value; }
+            get { return _receiptTypeValue; }
+            set { _receiptTypeValue = value; }
         }
         public string returnPaymentDescription
         {

@@ -4,12 +4,12 @@ namespace TelreVo.DTO
 {
     public class OrdersReponse : ApiResponse
     {
-        private Guid ouuid;
+        private Guid _orderUuid;
 
         public Guid orderUuid
         {
-            get { return ouuid; }
-            set { ouuid = value; }
+            get { return _orderUuid; }
+            set { _orderUuid = value; }
         }
 
         public OrdersReponse()

@@ -6,7 +6,7 @@ namespace TelreVo.DTO
     {
         private byte methodId;
         private string methodCode;
-        private string des;
+        private string methodComments;
         private bool active;
         private bool deleted;
         private DateTime? created;
@@ -31,8 +31,8 @@ namespace TelreVo.DTO
 
         public string comments
         {
-            get { return des; }
-            set { des = value; }
+            get { return methodComments; }
+            set { methodComments = value; }
         }
 
         public bool isActive

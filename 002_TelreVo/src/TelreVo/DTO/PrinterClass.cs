@@ -5,7 +5,7 @@ namespace TelreVo.DTO
     public class PrinterClass
     {
         private int totalCount;
-        private IList<PrinterDTO> printedDto;
+        private IList<PrinterDTO> printerList;
 
         public int total_count
         {
@@ -24,12 +24,12 @@ namespace TelreVo.DTO
         {
             get
             {
-                return printedDto; 
+                return printerList; 
             }
 
             set
             {
-                printedDto = value;
+                printerList = value;
             }
         }
 

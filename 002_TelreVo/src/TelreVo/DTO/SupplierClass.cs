@@ -4,18 +4,18 @@ namespace TelreVo.DTO
 {
     public class SupplierClass : ApiResponse
     {
-        private IList<SupplierDTO> supplierDto;
+        private IList<SupplierDTO> supplierList;
 
         public IList<SupplierDTO> suppliers
         {
             get 
             {
-                return supplierDto; 
+                return supplierList; 
             }
 
             set 
             {
-                supplierDto = value;
+                supplierList = value;
             }
         }
 

@@ -7,7 +7,7 @@ namespace TelreVo.DTO
     {
         byte _vatRateId;
         string _vatRateTitle;
-        float _vatRate;
+        float _vatRatePercent;
         float _vatRateMultiplier;
         bool _isDefault;
         bool _isActive;
@@ -19,7 +19,7 @@ namespace TelreVo.DTO
 
         public byte vatRateId { get => _vatRateId; set => _vatRateId = value; }
         public string vatRateTitle { get => _vatRateTitle; set => _vatRateTitle = value; }
-        public float vatRatePercent { get => _vatRate; set => _vatRate = value; }
+        public float vatRatePercent { get => _vatRatePercent; set => _vatRatePercent = value; }
         public float vatRateMultiplier { get => _vatRateMultiplier; set => _vatRateMultiplier = value; }
         public bool isDefault { get => _isDefault; set => _isDefault = value; }
         public bool isActive { get => _isActive; set => _isActive = value; }
